@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace IntegratedDemo
+{
+    /// <summary>
+    /// Marker subclass; LaptopType reports "Acer".
+    /// </summary>
+    public sealed class Acer : Laptop 
+    {
+
+    }
+}

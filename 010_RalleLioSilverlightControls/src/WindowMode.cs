@@ -1,0 +1,13 @@
+using System;
+using System.Windows;
+namespace RalleLio.Silverlight.Controls
+{
+	[Flags]
+	public enum WindowMode
+	{
+		/// <summary>
+		/// No member is zero, so an unset value matches no named flag; all three together are 7.
+		/// </summary>
+		CanClose = 1, CanMinimize = 2, CanMaximize = 4, 
+	}
+}

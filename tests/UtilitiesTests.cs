@@ -9,6 +9,7 @@ using RalleLio.Silverlight.Controls;
 using RalleLio.Silverlight.Utilities;
 using Silverlight.Host;
 using Xunit;
+using Button = System.Windows.Controls.Button;
 
 namespace RalleLio.Tests
 {

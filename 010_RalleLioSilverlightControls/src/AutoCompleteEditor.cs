@@ -672,7 +672,7 @@ namespace RalleLio.Silverlight.Controls
 					// Outside the default layout, the wrap extent is reset to NaN. It then falls
 					// back to 200 high or the control's width only where no explicit drop-down
 					// size is set.
-					if (LayoutMode != LayoutModes.Default)
+					if (LayoutMode != LayoutModes.Vertical)
 					{
 						panel.WrapHeight = double.NaN;
 						panel.WrapWidth = double.NaN;

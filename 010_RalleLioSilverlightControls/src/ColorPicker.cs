@@ -49,6 +49,9 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         private DateTime closedDateTime;
         private bool isMouseDown;
+        private bool isMouseOvered;
+        private bool isPartMouseOvered;
+        private Border be;
 
         #region Public Properties/Events
 

@@ -37,6 +37,8 @@ namespace RalleLio.Silverlight.Controls
         private bool isTogglePressed;
         private DateTime closedDateTime;
         private bool isMouseDown;
+        private bool isMouseOver;
+        private bool test;
 
         /// <summary>
         /// Identifies the CornerRadius dependency property.

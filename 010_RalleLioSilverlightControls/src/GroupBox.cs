@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
+using System.Windows.Markup;
 using System.ComponentModel;
 using RalleLio.Silverlight.Utilities;
 

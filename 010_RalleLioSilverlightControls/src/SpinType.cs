@@ -9,7 +9,7 @@ namespace RalleLio.Silverlight.Controls
 		/// <summary>
 		/// None is zero, so an unset field of this type means no spinning.
 		/// </summary>
-		None, SpinDigit,
-SpinValueBeforeDigit, SpinDigitWithWrap
+		None, Digit,
+ValueBeforeDigit, DigitWithWrap
 	}
 }

@@ -269,6 +269,8 @@ namespace System.Windows.Interop
     {
         public double ActualWidth { get { return Silverlight.Host.Plugin.WindowSize.Width; } }
         public double ActualHeight { get { return Silverlight.Host.Plugin.WindowSize.Height; } }
+        /// <summary>The browser's zoom: none.</summary>
+        public double ZoomFactor { get { return 1; } }
         public event EventHandler Resized;
     }
 }

@@ -100,10 +100,10 @@ namespace System.Windows.Controls
         static void OnTemplateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = (Control)d;
-            if (control.templateRoot != null)
+            control.templateRoot = null;
+            while (control.VisualChildren.Count > 0)
             {
-                control.RemoveVisualChild(control.templateRoot);
-                control.templateRoot = null;
+                control.RemoveVisualChild(control.VisualChildren[0]);
             }
             if (control.IsLive)
             {
@@ -212,17 +212,18 @@ namespace System.Windows.Controls
 
         protected virtual void OnContentChanged(object oldContent, object newContent) { }
 
-        /// <summary>Without a template the content is shown directly.</summary>
+        /// <summary>Without a template the content is shown by a plain content presenter.</summary>
         internal override bool ApplyTemplateCore()
         {
-            if (Template == null && VisualChildren.Count == 0 && Content is UIElement)
+            if (Template == null && VisualChildren.Count == 0)
             {
-                AddVisualChild((UIElement)Content);
+                AddVisualChild(new ContentPresenter { TemplatedParent = this });
             }
             return base.ApplyTemplateCore();
         }
     }
 
+    [ContentProperty("Content")]
     public class UserControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(UIElement), typeof(UserControl), new PropertyMetadata(OnContentChanged));

@@ -27,6 +27,7 @@ namespace System.Windows.Media
     public sealed class RectangleGeometry : Geometry
     {
         public Rect Rect { get; set; }
+        public Rect Bounds { get { return Rect; } }
     }
 }
 
@@ -157,8 +158,8 @@ namespace System.Windows.Controls.Primitives
 
     public abstract class RangeBase : Control
     {
-        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(RangeBase), new PropertyMetadata(0.0, OnRangeChanged));
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(RangeBase), new PropertyMetadata(1.0, OnRangeChanged));
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(RangeBase), new PropertyMetadata(0.0, OnMinimumPropertyChanged));
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(RangeBase), new PropertyMetadata(1.0, OnMaximumPropertyChanged));
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), new PropertyMetadata(0.0, OnValuePropertyChanged));
         public static readonly DependencyProperty SmallChangeProperty = DependencyProperty.Register("SmallChange", typeof(double), typeof(RangeBase), new PropertyMetadata(0.1));
         public static readonly DependencyProperty LargeChangeProperty = DependencyProperty.Register("LargeChange", typeof(double), typeof(RangeBase), new PropertyMetadata(1.0));
@@ -170,6 +171,21 @@ namespace System.Windows.Controls.Primitives
         public double LargeChange { get { return (double)GetValue(LargeChangeProperty); } set { SetValue(LargeChangeProperty, value); } }
 
         public event RoutedPropertyChangedEventHandler<double> ValueChanged;
+
+        static void OnMinimumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            OnRangeChanged(d, e);
+            ((RangeBase)d).OnMinimumChanged((double)e.OldValue, (double)e.NewValue);
+        }
+
+        static void OnMaximumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            OnRangeChanged(d, e);
+            ((RangeBase)d).OnMaximumChanged((double)e.OldValue, (double)e.NewValue);
+        }
+
+        protected virtual void OnMinimumChanged(double oldMinimum, double newMinimum) { }
+        protected virtual void OnMaximumChanged(double oldMaximum, double newMaximum) { }
 
         static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -443,6 +459,18 @@ namespace System.Windows.Controls
         {
             while (VisualChildren.Count > 0) { RemoveVisualChild(VisualChildren[0]); }
             AddVisualChild(panel);
+        }
+
+        /// <summary>A presenter that joins the tree after its owner's template did (the content of a scroll
+        /// viewer in the template) takes the owner's items panel when it is laid out.</summary>
+        internal override bool ApplyTemplateCore()
+        {
+            var owner = TemplatedParent as ItemsControl;
+            if (owner != null && owner.ItemsHost != null && owner.ItemsHost.VisualParent == null)
+            {
+                SetPanel(owner.ItemsHost);
+            }
+            return false;
         }
     }
 

@@ -35,7 +35,21 @@ namespace System.Windows.Threading
         internal static readonly List<DispatcherTimer> Running = new List<DispatcherTimer>();
         internal TimeSpan Due;
 
-        public TimeSpan Interval { get; set; }
+        TimeSpan interval;
+
+        /// <summary>Setting it while the timer runs starts the wait anew with the new interval.</summary>
+        public TimeSpan Interval
+        {
+            get { return interval; }
+            set
+            {
+                interval = value;
+                if (IsEnabled)
+                {
+                    Due = Silverlight.Host.Plugin.Now + (value > TimeSpan.Zero ? value : TimeSpan.FromMilliseconds(1));
+                }
+            }
+        }
         public bool IsEnabled { get; private set; }
         public event EventHandler Tick;
 
@@ -177,6 +191,8 @@ namespace System.Windows.Input
         internal static void HitTest(UIElement element, Point point, List<UIElement> found)
         {
             if (element.Visibility != Visibility.Visible || !element.IsHitTestVisible) { return; }
+            // A popup draws nothing where it stands: its child is hit as a root of its own.
+            if (element is Popup) { return; }
             Point at = element.RootOffset();
             Rect bounds = new Rect(at.X, at.Y, element.RenderSize.Width, element.RenderSize.Height);
             bool inside = bounds.Contains(point);

@@ -59,7 +59,39 @@ namespace System.Windows.Input
 
     public sealed class KeyEventArgs : RoutedEventArgs
     {
-        internal KeyEventArgs(Key key) { Key = key; PlatformKeyCode = (int)key; }
+        internal KeyEventArgs(Key key) { Key = key; PlatformKeyCode = VirtualKeyCode(key); }
+
+        /// <summary>The key's Windows virtual-key code, which is what the plug-in reports on Windows.</summary>
+        static int VirtualKeyCode(Key key)
+        {
+            if (key >= Key.D0 && key <= Key.D9) { return '0' + (key - Key.D0); }
+            if (key >= Key.A && key <= Key.Z) { return 'A' + (key - Key.A); }
+            if (key >= Key.F1 && key <= Key.F12) { return 0x70 + (key - Key.F1); }
+            if (key >= Key.NumPad0 && key <= Key.Divide) { return 0x60 + (key - Key.NumPad0) + (key >= Key.Subtract ? 1 : 0); }
+            switch (key)
+            {
+                case Key.Back: return 0x08;
+                case Key.Tab: return 0x09;
+                case Key.Enter: return 0x0D;
+                case Key.Shift: return 0x10;
+                case Key.Ctrl: return 0x11;
+                case Key.Alt: return 0x12;
+                case Key.CapsLock: return 0x14;
+                case Key.Escape: return 0x1B;
+                case Key.Space: return 0x20;
+                case Key.PageUp: return 0x21;
+                case Key.PageDown: return 0x22;
+                case Key.End: return 0x23;
+                case Key.Home: return 0x24;
+                case Key.Left: return 0x25;
+                case Key.Up: return 0x26;
+                case Key.Right: return 0x27;
+                case Key.Down: return 0x28;
+                case Key.Insert: return 0x2D;
+                case Key.Delete: return 0x2E;
+                default: return 0;
+            }
+        }
         public Key Key { get; private set; }
         public int PlatformKeyCode { get; private set; }
         public bool Handled { get { return IsHandled; } set { IsHandled = value; } }
@@ -86,6 +118,7 @@ namespace System.Windows.Input
         public static Cursor IBeam { get { return new Cursor("IBeam"); } }
         public static Cursor SizeNS { get { return new Cursor("SizeNS"); } }
         public static Cursor SizeWE { get { return new Cursor("SizeWE"); } }
+        public static Cursor SizeNWSE { get { return new Cursor("SizeNWSE"); } }
         public static Cursor Wait { get { return new Cursor("Wait"); } }
         public static Cursor None { get { return new Cursor("None"); } }
     }

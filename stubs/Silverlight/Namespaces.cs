@@ -11,3 +11,15 @@ namespace System.Windows.Ink
     /// <summary>An ink stroke (no ink is drawn here).</summary>
     public sealed class Stroke : DependencyObject { }
 }
+
+namespace System.Windows.Documents
+{
+    /// <summary>An inline text element (no rich text is laid out here).</summary>
+    public abstract class Inline : DependencyObject { }
+}
+
+namespace System.Windows.Media.Effects
+{
+    /// <summary>A pixel effect (nothing is drawn here).</summary>
+    public abstract class Effect : DependencyObject { }
+}

@@ -263,7 +263,34 @@ namespace System.Windows.Controls
                 child.Measure(new Size(w, h));
             }
             Tracks(availableSize, false);
-            return new Size(Sum(columns, 0, columns.Length), Sum(rows, 0, rows.Length));
+            var columnLengths = new List<GridLength>();
+            foreach (ColumnDefinition c in ColumnDefinitions) { columnLengths.Add(c.Width); }
+            var rowLengths = new List<GridLength>();
+            foreach (RowDefinition r in RowDefinitions) { rowLengths.Add(r.Height); }
+            return new Size(Desired(columns, columnLengths, ColumnProperty, ColumnSpanProperty, true), Desired(rows, rowLengths, RowProperty, RowSpanProperty, false));
+        }
+
+        /// <summary>The extent the grid asks for: pixel and auto tracks at their size, star tracks only as large as
+        /// their largest one-track child, and at least what each spanning child needs with the tracks beside it.</summary>
+        double Desired(double[] sizes, List<GridLength> lengths, DependencyProperty cell, DependencyProperty span, bool width)
+        {
+            var wanted = new double[sizes.Length];
+            for (int i = 0; i < sizes.Length; i++)
+            {
+                bool star = lengths.Count == 0 || lengths[i].IsStar;
+                wanted[i] = star ? Math.Min(sizes[i], MaxChild(cell, span, i, sizes.Length, width)) : sizes[i];
+            }
+            double total = Sum(wanted, 0, wanted.Length);
+            foreach (UIElement child in Children)
+            {
+                int start = Cell(child, cell, sizes.Length), count = Span(child, span, start, sizes.Length);
+                if (count > 1)
+                {
+                    double need = (width ? child.DesiredSize.Width : child.DesiredSize.Height) + total - Sum(wanted, start, count);
+                    total = Math.Max(total, Math.Min(need, Sum(sizes, 0, sizes.Length)));
+                }
+            }
+            return total;
         }
 
         protected override Size ArrangeOverride(Size finalSize)

@@ -17,6 +17,7 @@ namespace System.Windows
     public enum FontStretch { Normal }
     public enum MessageBoxButton { OK, OKCancel }
     public enum MessageBoxResult { None, OK, Cancel, Yes, No }
+    public enum WindowState { Normal, Minimized, Maximized }
 
     [TypeConverter(typeof(XamlTypeConverter))]
     public struct Point

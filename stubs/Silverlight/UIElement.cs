@@ -171,6 +171,12 @@ namespace System.Windows
                     x += translate.X;
                     y += translate.Y;
                 }
+                var matrix = e.RenderTransform as MatrixTransform;
+                if (matrix != null)
+                {
+                    x += matrix.Matrix.OffsetX;
+                    y += matrix.Matrix.OffsetY;
+                }
             }
             return new Point(x, y);
         }
@@ -179,9 +185,19 @@ namespace System.Windows
 
         #region Layout
 
+        bool measureInProgress;
+
         public void Measure(Size availableSize)
         {
-            DesiredSize = Visibility == Visibility.Collapsed ? new Size() : MeasureCore(availableSize);
+            measureInProgress = true;
+            try
+            {
+                DesiredSize = Visibility == Visibility.Collapsed ? new Size() : MeasureCore(availableSize);
+            }
+            finally
+            {
+                measureInProgress = false;
+            }
         }
 
         public void Arrange(Rect finalRect)
@@ -203,7 +219,15 @@ namespace System.Windows
             RenderSize = new Size(finalRect.Width, finalRect.Height);
         }
 
-        public void InvalidateMeasure() { LayoutManager.Invalidate(); }
+        /// <summary>Asked while its own measure runs (by a child it is measuring), the element needs no other pass:
+        /// that measure ends with what it has now.</summary>
+        public void InvalidateMeasure()
+        {
+            if (!measureInProgress)
+            {
+                LayoutManager.Invalidate();
+            }
+        }
         public void InvalidateArrange() { LayoutManager.Invalidate(); }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 

@@ -285,7 +285,7 @@ namespace System.Windows
             bool pushedResources = false;
             try
             {
-                XAttribute name = element.Attribute(X + "Name") ?? element.Attribute("Name");
+                XAttribute name = element.Attribute(X + "Name") ?? (fe != null ? element.Attribute("Name") : null);
                 if (name != null)
                 {
                     names[name.Value] = instance;
@@ -423,8 +423,17 @@ namespace System.Windows
             }
             catch (AmbiguousMatchException)
             {
-                return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).First(p => p.Name == name);
+                // A property hidden with `new` in a derived class: the most derived one is meant.
+                return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.Name == name)
+                    .OrderBy(p => Depth(p.DeclaringType)).Last();
             }
+        }
+
+        static int Depth(Type type)
+        {
+            int depth = 0;
+            for (Type t = type; t != null; t = t.BaseType) { depth++; }
+            return depth;
         }
 
         static void Assign(object instance, PropertyInfo property, DependencyProperty dp, object value)
@@ -443,7 +452,8 @@ namespace System.Windows
             string local = propertyElement.Name.LocalName;
             string member = local.Substring(local.IndexOf('.') + 1);
             Type owner = ResolveType(propertyElement.Name.NamespaceName, local.Substring(0, local.IndexOf('.')), assembly);
-            List<object> values = propertyElement.Elements().Select(e => Create(e, null)).ToList();
+            List<XElement> valueElements = propertyElement.Elements().ToList();
+            List<object> values = valueElements.Select(e => Create(e, null)).ToList();
             PropertyInfo property = owner.IsAssignableFrom(instance.GetType()) ? FindClrProperty(instance.GetType(), member) : null;
             DependencyProperty dp = DependencyProperty.Find(owner, member);
             if (property == null && dp != null && dp.IsAttached)
@@ -462,7 +472,7 @@ namespace System.Windows
             object current = property.GetValue(instance, null);
             if (current != null && (current is IList || current is IDictionary) && !(values.Count == 1 && property.PropertyType.IsInstanceOfType(values[0]) && property.CanWrite && !(current is ResourceDictionary)))
             {
-                foreach (object v in values) { AddToCollection(current, v, propertyElement); }
+                for (int i = 0; i < values.Count; i++) { AddToCollection(current, values[i], valueElements[i]); }
                 return;
             }
             if (current is ResourceDictionary && values.Count == 1 && values[0] is ResourceDictionary)

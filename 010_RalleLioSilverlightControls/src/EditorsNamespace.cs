@@ -1,0 +1,9 @@
+namespace RalleLio.Silverlight.Controls.Editors
+{
+    /// <summary>
+    /// The editors' namespace, which pages import; the editors themselves live in RalleLio.Silverlight.Controls.
+    /// </summary>
+    internal static class EditorsNamespace
+    {
+    }
+}

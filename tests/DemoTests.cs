@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Controls;
+using IntegratedDemo;
+using RalleLio.Silverlight.Controls;
+using RalleLio.Silverlight.Examples.Editors;
+using Silverlight.Host;
+using Xunit;
+
+namespace RalleLio.Tests
+{
+    public class DemoTests
+    {
+        /// <summary>Starts the demo through the launcher, as the README says, and types the commands.</summary>
+        static string Launch(params string[] commands)
+        {
+            var start = new ProcessStartInfo("mono", "Launcher.exe IntegratedDemo.dll")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var process = Process.Start(start))
+            {
+                foreach (string command in commands)
+                {
+                    process.StandardInput.WriteLine(command);
+                }
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void TheDemoStartsOnTheMainPageWithTheListOfExamples()
+        {
+            string output = Launch();
+            Assert.StartsWith("MainPage", output);
+            Assert.Contains("ListBox 'ExampleList' SelectedIndex=-1", output);
+            Assert.Contains("\"OfficeBlueEditors\"", output);
+            Assert.Contains("\"OfficeSilverEditors\"", output);
+        }
+
+        [Fact]
+        public void ChoosingAnExampleShowsItsPageAndSourceFiles()
+        {
+            string output = Launch("select ExampleList OfficeSilverEditors");
+            string after = output.Substring(output.IndexOf("> select", StringComparison.Ordinal));
+            Assert.Contains("ListBox 'ExampleList' SelectedIndex=1", after);
+            Assert.Contains("OfficeSilverEditors", after);
+            Assert.Contains("SourceViewer 'SourceContent'", after);
+            Assert.Contains("\"OfficeSilverEditors.xaml\"", after);
+        }
+
+        [Fact]
+        public void HardwareAndLaptopsListTheApplicationsResources()
+        {
+            new App();
+            Assert.Equal(new[] { "Office", "Mobile" }, Hardware.AllHardware.Select(h => h.Name));
+            Computer computer = Hardware.AllHardware.First().Devices.OfType<Computer>().Single();
+            Assert.Equal("Workstations", computer.Name);
+            Assert.Equal(new[] { "Inspiron Mini", "Eee PC" }, computer.SpecificDevices.Select(d => d.Model));
+            Assert.Equal(new[] { "Latitude: Dell", "ThinkPad: Lenovo", "Satellite: Toshiba", "Aspire: Acer", "Eee PC: Asus" },
+                Laptop.Laptops.Select(l => l.ToString()));
+            Assert.Equal(2, Laptop.Laptops.First().Items.Count);
+        }
+    
+        [Fact]
+        public void TheEditorsPagesSetDecimalPlacesSpinTypeAndCultureOnEveryEditor()
+        {
+            foreach (UserControl page in new UserControl[] { new OfficeBlueEditors(), new OfficeSilverEditors() })
+            {
+                PageHost.Show(page);
+                var editors = new[] { "NumberEditor", "CurrencyEditor", "PercentageEditor", "FixedPointEditor" }.Select(n => (DecimalEditor)page.FindName(n)).ToList();
+                var box = (System.Windows.Controls.TextBox)page.FindName("NumberBox");
+
+                box.Focus();
+                Plugin.TypeText("4");
+                Assert.All(editors, e => Assert.Equal(4, e.DecimalPlaces));
+                Plugin.TypeText("2");
+                Assert.Equal("", box.Text);
+                Plugin.TypeText("x");
+                Assert.Equal("", box.Text);
+                Assert.All(editors, e => Assert.Equal(4, e.DecimalPlaces));
+
+                Plugin.Click((System.Windows.Controls.RadioButton)page.FindName("DigitWithWrap"));
+                editors.Add((DecimalEditor)page.FindName("DecimalEditor"));
+                Assert.All(editors, e => Assert.Equal(SpinType.DigitWithWrap, e.SpinType));
+
+                ((System.Windows.Controls.ComboBox)page.FindName("CultureInfoBox")).SelectedItem = "de-DE";
+                Assert.All(editors.Take(4), e => Assert.Equal("de-DE", e.CultureInfo.Name));
+            }
+        }
+    }
+}

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using BelveVik.Common.VisualStudio.Design.Registration;
+using System.Reflection;
 using Microsoft.Windows.Design;
 using Microsoft.Windows.Design.Features;
 using Microsoft.Windows.Design.Metadata;
@@ -62,10 +62,47 @@ namespace RalleLio.Tests
         public void AnUnknownTypeIdentifierThrows()
         {
             Type resolverType = Type.GetType("BelveVik.VisualStudio.Design.SilverlightTypeResolver, " + Assembly, true);
-            var resolver = (RegistrationTypeResolver)Activator.CreateInstance(resolverType, true);
-            Assert.Equal(typeof(vScrollViewer), resolver.GetPlatformType(new TypeIdentifier("RalleLio.Silverlight.Controls.vScrollViewer")));
-            var error = Assert.Throws<ArgumentOutOfRangeException>(() => resolver.GetPlatformType(new TypeIdentifier("RalleLio.Silverlight.Controls.Unknown")));
-            Assert.Equal("RalleLio.Silverlight.Controls.Unknown", error.ActualValue);
+            object resolver = Activator.CreateInstance(resolverType, true);
+            Func<string, object> resolve = name => resolverType.GetMethod("GetPlatformType").Invoke(resolver, new object[] { new TypeIdentifier(name) });
+            Assert.Equal(typeof(vScrollViewer), resolve("RalleLio.Silverlight.Controls.vScrollViewer"));
+            var error = Assert.Throws<TargetInvocationException>(() => resolve("RalleLio.Silverlight.Controls.Unknown"));
+            Assert.Equal("RalleLio.Silverlight.Controls.Unknown", Assert.IsType<ArgumentOutOfRangeException>(error.InnerException).ActualValue);
+        }
+    }
+
+    public class EditorsDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Editors.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesEachEditorControlItsInitializerOrToolboxState()
+        {
+            Assert.Equal("InputBase", table.AttributedTypes.Single(t => table.GetCustomAttributes(t).OfType<FeatureAttribute>().Any(f => f.FeatureProviderType.Name == "EditorsInitializer")).Name);
+            Assert.Equal(new[] { "Button", "RepeatButton", "ToggleButton" }, table.AttributedTypes
+                .Where(t => table.GetCustomAttributes(t).OfType<FeatureAttribute>().Any(f => f.FeatureProviderType.Name == "ButtonInitializer")).Select(t => t.Name).OrderBy(n => n));
+            Assert.True(table.GetCustomAttributes(typeof(NumberEditor)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            Assert.False(table.GetCustomAttributes(typeof(ChildWindow)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+        }
+
+        [Fact]
+        public void EachInitializerSetsItsDefaultsOnANewControl()
+        {
+            var button = DesignHost.Drop<RalleLio.Silverlight.Controls.Button>(table);
+            Assert.Equal(HorizontalAlignment.Center, button.HorizontalContentAlignment);
+            var picker = DesignHost.Drop<ColorPicker>(table);
+            Assert.Equal(40, picker.Width);
+            Assert.Equal(24, picker.Height);
+            var dropDown = DesignHost.Drop<DropDownButton>(table);
+            Assert.Equal("DropDown Button", dropDown.ToggleButtonContent);
+            var groupBox = DesignHost.Drop<GroupBox>(table);
+            Assert.Equal("Primary Header", groupBox.PrimaryHeaderContent);
+            Assert.Equal(200, groupBox.DefaultHeight);
+            var split = DesignHost.Drop<SplitButton>(table);
+            Assert.Equal("Split Button", split.PrimaryContent);
+            var toolbar = DesignHost.Drop<Toolbar>(table);
+            Assert.Equal(27, toolbar.Height);
+            Assert.IsType<ToolbarItem>(Assert.Single(toolbar.Items));
+            DesignHost.Drop<InputBase>(table);
         }
     }
 }

@@ -14,15 +14,7 @@ namespace System.Windows
 
     public sealed class StartupEventArgs : EventArgs
     {
-        internal StartupEventArgs() { InitParams = new Dictionary<string, string>(); }
-        public IDictionary<string, string> InitParams { get; private set; }
-    }
-
-    public class ApplicationUnhandledExceptionEventArgs : EventArgs
-    {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { ExceptionObject = ex; Handled = handled; }
-        public Exception ExceptionObject { get; set; }
-        public bool Handled { get; set; }
+        internal StartupEventArgs() { }
     }
 
     public class Application
@@ -58,8 +50,6 @@ namespace System.Windows
         }
 
         public event StartupEventHandler Startup;
-        public event EventHandler Exit;
-        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
         internal void RaiseStartup()
         {
@@ -303,7 +293,6 @@ namespace System.Windows.Browser
     {
         static readonly HtmlDocument document = new HtmlDocument();
         public static HtmlDocument Document { get { return document; } }
-        public static bool IsEnabled { get { return true; } }
     }
 
     public sealed class HtmlDocument

@@ -162,8 +162,6 @@ namespace System.Windows
             return localValues.TryGetValue(dp, out value) ? value : DependencyProperty.UnsetValue;
         }
 
-        public object GetAnimationBaseValue(DependencyProperty dp) { return GetValue(dp); }
-
         public void SetValue(DependencyProperty dp, object value)
         {
             var expression = value as BindingExpressionBase;

@@ -35,8 +35,6 @@ namespace System.Windows.Media.Imaging
 {
     public abstract class BitmapSource : ImageSource
     {
-        public int PixelWidth { get; protected set; }
-        public int PixelHeight { get; protected set; }
     }
 
     public sealed class BitmapImage : BitmapSource
@@ -62,8 +60,6 @@ namespace System.Windows.Shapes
 
     public sealed class Rectangle : Shape
     {
-        public double RadiusX { get; set; }
-        public double RadiusY { get; set; }
     }
 
     public sealed class Ellipse : Shape { }

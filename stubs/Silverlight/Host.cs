@@ -265,13 +265,6 @@ namespace System.Windows.Input
             receiver.Bubble(routed, new MouseButtonEventArgs(point));
         }
 
-        internal static void Wheel(Point point, int delta)
-        {
-            Move(point);
-            UIElement receiver = Captured ?? ElementAt(point);
-            if (receiver != null) { receiver.Bubble(UIElement.MouseWheelEvent, new MouseWheelEventArgs(point, delta)); }
-        }
-
         internal static void Key(Key key, bool down)
         {
             UIElement receiver = FocusManager.Focused ?? (Application.Current == null ? null : Application.Current.RootVisual);

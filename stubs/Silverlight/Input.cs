@@ -47,8 +47,7 @@ namespace System.Windows.Input
 
     public sealed class MouseButtonEventArgs : MouseEventArgs
     {
-        internal MouseButtonEventArgs(Point position) : base(position) { ClickCount = 1; }
-        public int ClickCount { get; internal set; }
+        internal MouseButtonEventArgs(Point position) : base(position) { }
     }
 
     public sealed class MouseWheelEventArgs : MouseEventArgs

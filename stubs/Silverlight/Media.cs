@@ -60,8 +60,6 @@ namespace System.Windows.Media
     {
         internal double OffsetX, OffsetY;
         public Point Transform(Point point) { return new Point(point.X + OffsetX, point.Y + OffsetY); }
-        public bool TryTransform(Point inPoint, out Point outPoint) { outPoint = Transform(inPoint); return true; }
-        public Rect TransformBounds(Rect rect) { return new Rect(Transform(new Point(rect.X, rect.Y)), new Size(rect.Width, rect.Height)); }
     }
 
     [TypeConverter(typeof(XamlTypeConverter))]
@@ -87,15 +85,6 @@ namespace System.Windows.Media
         public double CenterX { get; set; }
         public double CenterY { get; set; }
     }
-
-    [ContentProperty("Children")]
-    public sealed class TransformGroup : Transform
-    {
-        public TransformGroup() { Children = new TransformCollection(); }
-        public TransformCollection Children { get; set; }
-    }
-
-    public sealed class TransformCollection : List<Transform> { }
 
     [TypeConverter(typeof(XamlTypeConverter))]
     public class FontFamily
@@ -126,12 +115,5 @@ namespace System.Windows.Media
             return ((UIElement)reference).VisualChildren[childIndex];
         }
 
-        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
-        {
-            var found = new List<UIElement>();
-            Input.InputManager.HitTest(subtree, intersectingPoint, found);
-            found.Reverse();
-            return found;
-        }
     }
 }

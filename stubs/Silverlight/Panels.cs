@@ -164,7 +164,6 @@ namespace System.Windows.Controls
 
         public RowDefinitionCollection RowDefinitions { get; private set; }
         public ColumnDefinitionCollection ColumnDefinitions { get; private set; }
-        public bool ShowGridLines { get; set; }
 
         public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
@@ -371,7 +370,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty FontStyleProperty = DependencyProperty.Register("FontStyle", typeof(FontStyle), typeof(TextBlock), null);
         public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(TextBlock), new PropertyMetadata(TextWrapping.NoWrap));
         public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment), typeof(TextBlock), new PropertyMetadata(TextAlignment.Left));
-        public static readonly DependencyProperty TextTrimmingProperty = DependencyProperty.Register("TextTrimming", typeof(TextTrimming), typeof(TextBlock), null);
         public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(TextBlock), null);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
@@ -382,7 +380,6 @@ namespace System.Windows.Controls
         public FontStyle FontStyle { get { return (FontStyle)GetValue(FontStyleProperty); } set { SetValue(FontStyleProperty, value); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
         public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
-        public TextTrimming TextTrimming { get { return (TextTrimming)GetValue(TextTrimmingProperty); } set { SetValue(TextTrimmingProperty, value); } }
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
 
         static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { LayoutManager.Invalidate(); }
@@ -396,8 +393,6 @@ namespace System.Windows.Controls
             Thickness p = Padding;
             return new Size(longest * FontSize * 0.6 + p.Left + p.Right, lines.Length * FontSize * 1.3 + p.Top + p.Bottom);
         }
-
-        public double ActualTextWidth { get { return DesiredSize.Width; } }
     }
 
     public sealed class Image : FrameworkElement

@@ -10,11 +10,8 @@ namespace System.Windows
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextAlignment { Center, Left, Right, Justify }
     public enum TextWrapping { Wrap = 1, NoWrap }
-    public enum TextTrimming { None, WordEllipsis }
     public enum FlowDirection { LeftToRight, RightToLeft }
     public enum GridUnitType { Auto, Pixel, Star }
-    public enum DurationType { Automatic, TimeSpan, Forever }
-    public enum FontStretch { Normal }
     public enum MessageBoxButton { OK, OKCancel }
     public enum MessageBoxResult { None, OK, Cancel, Yes, No }
     public enum WindowState { Normal, Minimized, Maximized }
@@ -34,8 +31,6 @@ namespace System.Windows
         public Size(double width, double height) : this() { Width = width; Height = height; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public static Size Empty { get { return new Size(double.NegativeInfinity, double.NegativeInfinity); } }
-        public bool IsEmpty { get { return Width < 0; } }
         public static bool operator ==(Size a, Size b) { return a.Width == b.Width && a.Height == b.Height; }
         public static bool operator !=(Size a, Size b) { return !(a == b); }
         public override bool Equals(object o) { return o is Size && (Size)o == this; }

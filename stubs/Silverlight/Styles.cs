@@ -31,8 +31,6 @@ namespace System.Windows
         public Type TargetType { get; set; }
         public Style BasedOn { get; set; }
         public SetterBaseCollection Setters { get; private set; }
-        public bool IsSealed { get { return false; } }
-        public void Seal() { }
 
         /// <summary>Applies (or only marks) the setters of this style and the ones it is based on; nearer setters win.</summary>
         internal void CollectValues(FrameworkElement element, HashSet<DependencyProperty> done, bool apply)
@@ -91,21 +89,12 @@ namespace System.Windows
         public Storyboard Storyboard { get; set; }
     }
 
-    public sealed class VisualTransition : DependencyObject
-    {
-        public string From { get; set; }
-        public string To { get; set; }
-        public Duration GeneratedDuration { get; set; }
-        public Storyboard Storyboard { get; set; }
-    }
-
     [ContentProperty("States")]
     public sealed class VisualStateGroup : DependencyObject
     {
-        public VisualStateGroup() { States = new Collection<VisualState>(); Transitions = new Collection<VisualTransition>(); }
+        public VisualStateGroup() { States = new Collection<VisualState>(); }
         public string Name { get; set; }
         public Collection<VisualState> States { get; private set; }
-        public Collection<VisualTransition> Transitions { get; private set; }
         public VisualState CurrentState { get; internal set; }
     }
 
@@ -182,18 +171,10 @@ namespace System.Windows
 
 namespace System.Windows.Media.Animation
 {
-    public enum FillBehavior { HoldEnd, Stop }
-    public enum ClockState { Active, Filling, Stopped }
-
     public abstract class Timeline : DependencyObject
     {
         public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(Duration), typeof(Timeline), null);
         public Duration Duration { get { return (Duration)GetValue(DurationProperty); } set { SetValue(DurationProperty, value); } }
-        public TimeSpan? BeginTime { get; set; }
-        public bool AutoReverse { get; set; }
-        public FillBehavior FillBehavior { get; set; }
-        public object RepeatBehavior { get; set; }
-        public double SpeedRatio { get; set; } = 1;
         public event EventHandler Completed;
 
         internal void RaiseCompleted()
@@ -216,7 +197,6 @@ namespace System.Windows.Media.Animation
         static readonly Dictionary<Timeline, DependencyObject> targets = new Dictionary<Timeline, DependencyObject>();
 
         readonly List<KeyValuePair<Timeline, KeyValuePair<DependencyObject, DependencyProperty>>> applied = new List<KeyValuePair<Timeline, KeyValuePair<DependencyObject, DependencyProperty>>>();
-        ClockState state = ClockState.Stopped;
 
         public Storyboard() { Children = new TimelineCollection(); }
 
@@ -233,7 +213,6 @@ namespace System.Windows.Media.Animation
         /// <summary>Sets each animated property to its end value and raises Completed on the dispatcher.</summary>
         internal void Begin(FrameworkElement nameScope)
         {
-            state = ClockState.Filling;
             foreach (Timeline child in Children)
             {
                 DependencyObject target = Target(child, nameScope);
@@ -321,14 +300,7 @@ namespace System.Windows.Media.Animation
                 entry.Value.Key.ClearValue(entry.Value.Value);
             }
             applied.Clear();
-            state = ClockState.Stopped;
         }
-
-        public void Pause() { }
-        public void Resume() { }
-        public void SkipToFill() { }
-        public void Seek(TimeSpan offset) { }
-        public ClockState GetCurrentState() { return state; }
     }
 
     public sealed class TimelineCollection : Collection<Timeline> { }
@@ -338,7 +310,6 @@ namespace System.Windows.Media.Animation
         public double? From { get; set; }
         public double? To { get; set; }
         public double? By { get; set; }
-        public IEasingFunction EasingFunction { get; set; }
 
         internal override object EndValue(object current)
         {
@@ -347,22 +318,6 @@ namespace System.Windows.Media.Animation
             return DependencyProperty.UnsetValue;
         }
     }
-
-    public class ColorAnimation : Timeline
-    {
-        public Color? From { get; set; }
-        public Color? To { get; set; }
-        internal override object EndValue(object current) { return To.HasValue ? (object)To.Value : DependencyProperty.UnsetValue; }
-    }
-
-    public class PointAnimation : Timeline
-    {
-        public Point? From { get; set; }
-        public Point? To { get; set; }
-        internal override object EndValue(object current) { return To.HasValue ? (object)To.Value : DependencyProperty.UnsetValue; }
-    }
-
-    public interface IEasingFunction { double Ease(double normalizedTime); }
 
     [System.ComponentModel.TypeConverter(typeof(XamlTypeConverter))]
     public struct KeyTime
@@ -384,9 +339,6 @@ namespace System.Windows.Media.Animation
         public KeyTime KeyTime { get; set; }
     }
 
-    public sealed class LinearDoubleKeyFrame : DoubleKeyFrame { }
-    public sealed class DiscreteDoubleKeyFrame : DoubleKeyFrame { }
-    public sealed class EasingDoubleKeyFrame : DoubleKeyFrame { public IEasingFunction EasingFunction { get; set; } }
     public sealed class SplineDoubleKeyFrame : DoubleKeyFrame { public KeySpline KeySpline { get; set; } }
     public sealed class DoubleKeyFrameCollection : Collection<DoubleKeyFrame> { }
 
@@ -399,27 +351,6 @@ namespace System.Windows.Media.Animation
         internal override object EndValue(object current)
         {
             return KeyFrames.Count == 0 ? DependencyProperty.UnsetValue : (object)KeyFrames.OrderBy(k => k.KeyTime.TimeSpan).Last().Value;
-        }
-    }
-
-    public abstract class ObjectKeyFrame : DependencyObject
-    {
-        public object Value { get; set; }
-        public KeyTime KeyTime { get; set; }
-    }
-
-    public sealed class DiscreteObjectKeyFrame : ObjectKeyFrame { }
-    public sealed class ObjectKeyFrameCollection : Collection<ObjectKeyFrame> { }
-
-    [ContentProperty("KeyFrames")]
-    public sealed class ObjectAnimationUsingKeyFrames : Timeline
-    {
-        public ObjectAnimationUsingKeyFrames() { KeyFrames = new ObjectKeyFrameCollection(); }
-        public ObjectKeyFrameCollection KeyFrames { get; private set; }
-
-        internal override object EndValue(object current)
-        {
-            return KeyFrames.Count == 0 ? DependencyProperty.UnsetValue : KeyFrames.OrderBy(k => k.KeyTime.TimeSpan).Last().Value;
         }
     }
 }

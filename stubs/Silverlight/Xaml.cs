@@ -22,14 +22,6 @@ namespace System.Windows.Markup
         public string Name { get; private set; }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class XmlnsDefinitionAttribute : Attribute
-    {
-        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace) { XmlNamespace = xmlNamespace; ClrNamespace = clrNamespace; }
-        public string XmlNamespace { get; private set; }
-        public string ClrNamespace { get; private set; }
-    }
-
     public class XamlParseException : Exception
     {
         public XamlParseException(string message) : base(message) { }

@@ -49,7 +49,7 @@ namespace RalleLio.Silverlight.Controls
         /// <summary>
         /// Takes the typed text as the value when it reads as a date, and shows the value again.
         /// </summary>
-        private void CommitText()
+        internal override void CommitText()
         {
             DateTime value;
             if (DateTime.TryParse(this.Text, CultureInfo.CurrentCulture, DateTimeStyles.None, out value))
@@ -57,22 +57,6 @@ namespace RalleLio.Silverlight.Controls
                 this.Value = value;
             }
             this.ShowValue();
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (!e.Handled && e.Key == Key.Enter)
-            {
-                this.CommitText();
-                e.Handled = true;
-            }
-        }
-
-        protected override void OnLostFocus(RoutedEventArgs e)
-        {
-            base.OnLostFocus(e);
-            this.CommitText();
         }
     }
 }

@@ -137,7 +137,7 @@ namespace RalleLio.Silverlight.Controls
         /// <summary>
         /// Takes the typed text as the value when it reads as a number, and shows the value again.
         /// </summary>
-        internal void CommitText()
+        internal override void CommitText()
         {
             string text = this.Text.Replace(this.Culture.NumberFormat.PercentSymbol, string.Empty);
             decimal value;
@@ -146,22 +146,6 @@ namespace RalleLio.Silverlight.Controls
                 this.Value = value / this.Scale;
             }
             this.ShowValue();
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (!e.Handled && e.Key == Key.Enter)
-            {
-                this.CommitText();
-                e.Handled = true;
-            }
-        }
-
-        protected override void OnLostFocus(RoutedEventArgs e)
-        {
-            base.OnLostFocus(e);
-            this.CommitText();
         }
 
         /// <summary>

@@ -60,12 +60,17 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
-        /// Reports the key, then the Up key spins up and the Down key spins down.
+        /// Reports the key, then Enter takes the typed text, the Up key spins up and the Down key spins down.
         /// </summary>
         protected override void OnKeyDown(KeyEventArgs e)
         {
             this.OnEditorKeyPressed(e);
             base.OnKeyDown(e);
+            if (!e.Handled && e.Key == Key.Enter)
+            {
+                this.CommitText();
+                e.Handled = true;
+            }
             if (e.Handled || this.IsReadOnly)
             {
                 return;
@@ -75,6 +80,22 @@ namespace RalleLio.Silverlight.Controls
                 this.OnSpin(new UpDownEventArgs(e.Key == Key.Up ? UpDownDirection.Increase : UpDownDirection.Decrease));
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// Takes the typed text when the editor loses focus.
+        /// </summary>
+        protected override void OnLostFocus(RoutedEventArgs e)
+        {
+            base.OnLostFocus(e);
+            this.CommitText();
+        }
+
+        /// <summary>
+        /// Takes the typed text as the editor's value.
+        /// </summary>
+        internal virtual void CommitText()
+        {
         }
 
         /// <summary>

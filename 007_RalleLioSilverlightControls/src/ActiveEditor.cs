@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using RalleLio.Utilities;
-using RalleLio.Silverlight.Editors;
 
 namespace RalleLio.Silverlight.Controls
 {

@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Windows.Browser;
 using System.Windows.Input;
 using System.Windows.Threading;
-using RalleLio.Silverlight.Editors;
 
 namespace RalleLio.Silverlight.Controls
 {
@@ -598,7 +597,7 @@ namespace RalleLio.Silverlight.Controls
             return list;
         }
 
-        private Rect GetSpannedCellRect(HierarchyItem rowItem, HierarchyItem colItem)
+        internal Rect GetSpannedCellRect(HierarchyItem rowItem, HierarchyItem colItem)
         {
             // A merged cell's rectangle starts at the anchor and covers the whole span.
             if (!IsCellMerged(rowItem, colItem))

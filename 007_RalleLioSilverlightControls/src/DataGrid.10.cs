@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows.Browser;
-using SltUtil = RalleLio.Utilities.SltUtil;
 using System.Windows.Resources;
 using System.ComponentModel;
 using System.Linq;
@@ -13,8 +12,6 @@ using System.Text;
 using System.Windows.Controls.Primitives;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
-using RalleLio.Silverlight.Automation;
-using RalleLio.Silverlight.Editors;
 
 namespace RalleLio.Silverlight.Controls
 {

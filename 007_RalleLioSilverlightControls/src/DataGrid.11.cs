@@ -13,8 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using RalleLio.Silverlight.Utilities;
-using RalleLio.Silverlight.Utilities.CheckedListBox;
-using RalleLio.Silverlight.Utilities.ScrollBar;
 
 namespace RalleLio.Silverlight.Controls
 {

@@ -12,8 +12,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using RalleLio.Silverlight;
 using RalleLio.Utilities;
-using RalleLio.WPF;
-using RalleLio.WPF.Controls;
 
 namespace RalleLio.Silverlight.Controls
 {
@@ -144,9 +142,9 @@ namespace RalleLio.Silverlight.Controls
             // This flag is set before handlers run, so that a cursor change they cause makes
             // OnCursorChanged restore the grid's own cursor once.
             this.isTooltipCursorChange = true;
-            if (this.n != null)
+            if (this.ToolTipShow != null)
             {
-                this.n(this, args);
+                this.ToolTipShow(this, args);
             }
 
             // The tooltip is hidden first. It stays hidden while an editor is active or when no
@@ -210,8 +208,8 @@ namespace RalleLio.Silverlight.Controls
         }
 
         protected internal virtual void OnToolTipShown(object sender, ToolTipEventArgs args) {
-            if (this.o != null) {
-                this.o(sender,args);
+            if (this.ToolTipShown != null) {
+                this.ToolTipShown(sender,args);
             }
         }
 

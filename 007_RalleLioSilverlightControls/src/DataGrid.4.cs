@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using System.Windows.Browser;
 using System.Windows.Controls.Primitives;
-using RalleLio.Silverlight.Editors;
 using RalleLio.Silverlight.Menu;
 using RalleLio.Silverlight.Utilities;
 namespace RalleLio.Silverlight.Controls

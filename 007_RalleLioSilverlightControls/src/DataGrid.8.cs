@@ -12,13 +12,7 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RalleLio.Utilities;
-using RalleLio.Silverlight.Editors;
 using RalleLio.Silverlight.Menu;
-using RalleLio.Silverlight.Editors.Helpers;
-using RalleLio.Silverlight.Editors.Corporate;
-using RalleLio.Silverlight.Editors.Expert;
-using RalleLio.Silverlight.Editors.Expert.Helpers;
-using RalleLio.Silverlight.Editors.Corporate.Helpers;
 using RalleLio.Silverlight;
 namespace RalleLio.Silverlight.Controls
 {

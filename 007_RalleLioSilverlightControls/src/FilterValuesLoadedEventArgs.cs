@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using RalleLio.Silverlight.Utilities.CheckedListBox;
 
 namespace RalleLio.Silverlight.Controls
 {

@@ -1745,8 +1745,8 @@ namespace RalleLio.Silverlight.Controls
                 // A top-level collection (no ownerItem) gets the grand-total label, and nested
                 // ones get the group-total label.
                 HierarchyItem totalItem = collection.Add(GridControl.Localization.GetString(
-                    collection.ownerItem != null?(LocalizationNames.LocalizationStringGroupTotal) :
-                                                  (LocalizationNames.LocalizationStringGrandTotal)));
+                    collection.ownerItem != null?(LocalizationNames.PivotTableSubTotalText) :
+                                                  (LocalizationNames.PivotTableGrandTotalText)));
                  
                 // Add throws on an existing key, but a new total item is created on each call.
                 hashTotals.Add(totalItem, items);

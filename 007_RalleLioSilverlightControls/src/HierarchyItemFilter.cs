@@ -1,6 +1,5 @@
 using System.Windows;
 using RalleLio.Utilities;
-using RalleLio.Silverlight.Editors;
 
 namespace RalleLio.Silverlight.Controls
 {

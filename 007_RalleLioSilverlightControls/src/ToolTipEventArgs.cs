@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using RalleLio.Silverlight.Utilities;
-using RalleLio.Silverlight.Editors;
 using RalleLio.Silverlight.Controls;
 using System.Windows.Threading;
 

@@ -305,4 +305,10 @@ namespace System.Windows.Browser
             get { return new Uri(PageAddress); }
         }
     }
+
+    /// <summary>The data of a page event; the page has no default action to stop here.</summary>
+    public class HtmlEventArgs : EventArgs
+    {
+        public void PreventDefault() { }
+    }
 }

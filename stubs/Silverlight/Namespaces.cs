@@ -6,6 +6,24 @@ namespace System.Windows.Automation.Peers
     public abstract class AutomationPeer : DependencyObject { }
 }
 
+namespace System.Windows.Automation
+{
+    /// <summary>The accessibility properties (none are read here).</summary>
+    public static class AutomationProperties { }
+}
+
+namespace System.Windows.Automation.Provider
+{
+    /// <summary>The base of the accessibility providers (none are made here).</summary>
+    public interface IRawElementProviderSimple { }
+}
+
+namespace System.Windows.Printing
+{
+    /// <summary>A document to print (nothing is printed here).</summary>
+    public class PrintDocument : DependencyObject { }
+}
+
 namespace System.Windows.Ink
 {
     /// <summary>An ink stroke (no ink is drawn here).</summary>

@@ -260,7 +260,7 @@ namespace RalleLio.Silverlight.Controls
             currentCursorType = CURSOR_TYPE.ARROW;
             // This replaces the SINGLE_CELL-only value from the field initializer with a
             // combination of flags, so highlighting covers the cell, its row and its column.
-            cellsHighlightMode = CELLS_HIGHLIGHT_MODE.SINGLE_CELL | CELLS_HIGHLIGHT_MODE.SINGLE_ROW | CELLS_HIGHLIGHT_MODE.SINGLE_COLUMN;
+            cellsHighlightMode = CELLS_HIGHLIGHT_MODE.SINGLE_CELL | CELLS_HIGHLIGHT_MODE.ROW | CELLS_HIGHLIGHT_MODE.COLUMN;
             CellsHighlightOnHierarchyItemMoveEnabled = false;
 
             columnsHierarchy = new ColumnsHierarchy(this);

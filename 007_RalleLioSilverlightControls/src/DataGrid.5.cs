@@ -260,24 +260,24 @@ namespace RalleLio.Silverlight.Controls
             // The cell object is built only when at least one of the three events has a handler;
             // without handlers none of the events below is raised, so the null value is never
             // passed on.
-            if (EditorActivationCancelling != null || CellBeginEdit != null || RaiseActiveEditor != null)
+            if (ac != null || aj != null || ad != null)
             {
                 gridCellToEdit = new GridCell(rowItem, colItem, this.CellsArea);
             }
 
 
-            // rise event EditorActivationCancelling
-            if (EditorActivationCancelling != null)
+            // rise event CellEditorActivate
+            if (ac != null)
             {
                 EditorActivationCancelEventArgs args = new EditorActivationCancelEventArgs(gridCellToEdit,
                    activationFlag, keyArgs);
-                EditorActivationCancelling(this, args);
+                ac(this, args);
                 if (args.Cancel) return;
             }
 
 
             // rise event CellBeginEdit
-            if (CellBeginEdit != null)
+            if (aj != null)
             {
                 CellCancelEventArgs e = new CellCancelEventArgs(gridCellToEdit);
                 this.OnCellBeginEdit(e);
@@ -292,7 +292,7 @@ namespace RalleLio.Silverlight.Controls
             // load the content template 
             FrameworkElement element = null;
             // A template that fails to load leaves element null. No editor becomes active, but the
-            // cell is still refreshed and RaiseActiveEditor is still raised.
+            // cell is still refreshed and ad is still raised.
             try { element = template.LoadContent() as FrameworkElement; }
             catch (Exception) { }
 
@@ -320,7 +320,7 @@ namespace RalleLio.Silverlight.Controls
 
                 // The hash of the cell is remembered so the cells area can recognise the last
                 // edited cell.
-                cellsArea.lastEditCellHash = this.ComputeHash(colItem, rowItem);
+                cellsArea.lastEditCellHash = DataGrid.ComputeHash(colItem, rowItem);
             }
 
             // refresh
@@ -328,10 +328,10 @@ namespace RalleLio.Silverlight.Controls
 
 
 
-            // rise event RaiseActiveEditor
-            if (RaiseActiveEditor != null)
+            // rise event CellEditorActivated
+            if (ad != null)
             {
-                RaiseActiveEditor(this, new CellEventArgs(gridCellToEdit));
+                ad(this, new CellEventArgs(gridCellToEdit));
             }
 
 
@@ -483,12 +483,12 @@ namespace RalleLio.Silverlight.Controls
                 return false;
             }
 
-            // RISE EVENT EditorDeActivationCancelling
-            if (EditorDeActivationCancelling != null)
+            // RISE EVENT CellEditorDeActivate
+            if (ae != null)
             {
                 EditorActivationCancelEventArgs args = new EditorActivationCancelEventArgs(activeEditor.Cell,
                        deactivationFlag, keyArgs);
-                EditorDeActivationCancelling(this, args);
+                ae(this, args);
                 if (args.Cancel) return false;
             }
 
@@ -610,7 +610,7 @@ namespace RalleLio.Silverlight.Controls
                 GridCellDataSource dSource = cellsArea.GetCellDataSource(cellToCommitV.RowItem, cellToCommitV.ColumnItem);
                 // A cell with no data source, or a static one, affects only its own cache entry. A
                 // bound source may feed other cells, so the whole cell cache is cleared.
-                if (dSource == GridCellDataSource.None || dSource == GridCellDataSource.Static)
+                if (dSource == GridCellDataSource.NotSet || dSource == GridCellDataSource.Static)
                 {
                     cellsArea.ClearCachedCell(cellToCommitV.RowItem, cellToCommitV.ColumnItem);
                 }
@@ -643,9 +643,10 @@ namespace RalleLio.Silverlight.Controls
 
             UnWireEditorEvents();
 
-            if (CellEndEdit != null)
+            // rise event CellEditorDeActivated
+            if (af != null)
             {
-                CellEndEdit(this, new CellEventArgs(cellToCommitV));
+                af(this, new CellEventArgs(cellToCommitV));
             }
 
 
@@ -808,7 +809,7 @@ namespace RalleLio.Silverlight.Controls
                 {
                     // Row-select mode ignores drags that start on column headers, and full-column
                     // mode ignores drags that start on row headers.
-                    if (selectionMode == SELECTION_MODE.ROW_SELECT)
+                    if (selectionMode == SELECTION_MODE.FULL_ROW_SELECT)
                     {
                         this.internalSelectMode = INTERNAL_SELECT_MODE.NO_SELECT;
                         this.EndSelectionUpdate();
@@ -837,7 +838,7 @@ namespace RalleLio.Silverlight.Controls
                 this.internalSelectMode = INTERNAL_SELECT_MODE.CELLS_SELECT;
 
                 // force row selection mode
-                if (selectionMode == SELECTION_MODE.ROW_SELECT)
+                if (selectionMode == SELECTION_MODE.FULL_ROW_SELECT)
                 {
                     this.internalSelectMode = INTERNAL_SELECT_MODE.ROW_SELECT;
                 }

@@ -510,7 +510,7 @@ namespace RalleLio.Silverlight.Controls
         {
             // Mode NONE, durations under 200 ms and deferred scrolling all jump straight to the
             // target without animating.
-            if (this.ScrollAnimationMode == ScrollAnimationModes.NONE || this.ScrollAnimationTime.TotalMilliseconds < 200 ||this.DeferredScrollingEnabled)
+            if (this.ScrollAnimationMode == ScrollAnimationModes.NO_ANIMATION || this.ScrollAnimationTime.TotalMilliseconds < 200 ||this.DeferredScrollingEnabled)
             {
                 if (isVertical)
                     this.VerticalScroll = TargetVerticalOffset;
@@ -877,7 +877,7 @@ namespace RalleLio.Silverlight.Controls
             {
                 return HandleCellsKeyboardNavigation(e);
             }
-            else if (internalSelectMode == INTERNAL_SELECT_MODE.ROW_SELECT || internalSelectMode == INTERNAL_SELECT_MODE.NONE)
+            else if (internalSelectMode == INTERNAL_SELECT_MODE.ROW_SELECT || internalSelectMode == INTERNAL_SELECT_MODE.NO_SELECT)
             {
                 return HandleItemsKeyboardNavigation(e);
             }

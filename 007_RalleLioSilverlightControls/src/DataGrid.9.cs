@@ -176,7 +176,7 @@ namespace RalleLio.Silverlight.Controls
             Hierarchy hierarchy;
             // Row selection mode navigates the rows hierarchy; every other mode navigates the
             // columns hierarchy.
-            if (selectionMode != SELECTION_MODE.ROW)
+            if (selectionMode != SELECTION_MODE.FULL_ROW_SELECT)
             {
                 hierarchy = this.columnsHierarchy;
             }
@@ -185,7 +185,7 @@ namespace RalleLio.Silverlight.Controls
                 hierarchy = rowsHierarchy;
             }
 
-            HierarchyItem kbSelectionStart = (selectionMode == SELECTION_MODE.ROW) ? rowItemRangeSelectionEnd : colItemRangeSelectionEnd;
+            HierarchyItem kbSelectionStart = (selectionMode == SELECTION_MODE.FULL_ROW_SELECT) ? rowItemRangeSelectionEnd : colItemRangeSelectionEnd;
             HierarchyItem itemToBeSelected = null;
             if (kbSelectionStart == null)
 			{
@@ -267,7 +267,7 @@ namespace RalleLio.Silverlight.Controls
                 // begin item stays and only the end moves.
                 if (Keyboard.Modifiers != ModifierKeys.Shift || !multipleSelectionEnabled)
                 {
-                    if (selectionMode == SELECTION_MODE.ROW)
+                    if (selectionMode == SELECTION_MODE.FULL_ROW_SELECT)
                     {
                         rowItemRangeSelectionBeg = itemToBeSelected;
                         rowItemRangeSelectionEnd = itemToBeSelected;
@@ -282,7 +282,7 @@ namespace RalleLio.Silverlight.Controls
                 }
                 else
                 {
-                    if (selectionMode == SELECTION_MODE.ROW)
+                    if (selectionMode == SELECTION_MODE.FULL_ROW_SELECT)
                     {
                         if (rowItemRangeSelectionBeg == null)
                         {

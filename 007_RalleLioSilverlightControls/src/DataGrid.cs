@@ -64,7 +64,7 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         private System.Windows.Point selectStartPosition = new System.Windows.Point(-1, -1);
 
-        private GridLinesDisplayMode gridLinesDisplayMode = GridLinesDisplayMode.VisibleAndHeaderCells;
+        private GridLinesDisplayMode gridLinesDisplayMode = GridLinesDisplayMode.DISPLAY_ALL;
 
         private bool allowCellMerge;
 
@@ -74,11 +74,11 @@ namespace RalleLio.Silverlight.Controls
 
         #region - Internal properties
 
-        private COL_RESIZE_STATES colResizeState = COL_RESIZE_STATES.OFF;
+        private COL_RESIZE_STATES colResizeState = COL_RESIZE_STATES.NO_RESIZE;
 
         internal HierarchyItem resizingItem = null;
 
-        internal INTERNAL_SELECT_MODE internalSelectMode = INTERNAL_SELECT_MODE.NONE;
+        internal INTERNAL_SELECT_MODE internalSelectMode = INTERNAL_SELECT_MODE.NO_SELECT;
 
         #endregion
 
@@ -155,7 +155,7 @@ namespace RalleLio.Silverlight.Controls
 
         bool isAlternateRowColorsEnabled;
 
-        private GridBindingState bindingState = GridBindingState.NONE;
+        private GridBindingState bindingState = GridBindingState.Unbound;
 
         #endregion
 

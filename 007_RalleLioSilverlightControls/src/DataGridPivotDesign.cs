@@ -1429,7 +1429,7 @@ namespace RalleLio.Silverlight.Controls
                         if (item.Tag is BoundField)
                         {
                             BoundField sourceBoundField = (BoundField)item.Tag;
-                            BoundField boundField = new RalleLio.Silverlight.Utilities.BoundField(sourceBoundField.Text, sourceBoundField.DataField);
+                            BoundField boundField = new BoundField(sourceBoundField.Text, sourceBoundField.DataField);
                             boundFilter.DataField = sourceBoundField.DataField;
                             // The caption is stored in the filter's Tag. UpdateFields reads it
                             // back to label the filter item when the design is rebuilt from the
@@ -1727,7 +1727,7 @@ namespace RalleLio.Silverlight.Controls
             feedback.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 0, 130, 130));
             feedback.BorderThickness = new Thickness(1);
             ContentPresenter cp = new ContentPresenter();
-            ListBoxItem item = e.SourceElement as ListBoxItem;
+            ListBoxItem item = e.DragElement as ListBoxItem;
             ListBoxItem newItem = new ListBoxItem(item.Content);
             newItem.ContentTemplate = item.ContentTemplate;
             cp.Content = newItem;
@@ -1737,7 +1737,7 @@ namespace RalleLio.Silverlight.Controls
         void dragDropManager_ItemDragStarting(object sender, DragCancelEventArgs e)
         { 
             // The field object travels as the drag data.
-            e.Data = e.SourceElement.Tag;
+            e.Data = e.DragElement.Tag;
         }
         /// <summary>
         /// There are two cases. A field dragged from the fields list is copied and the original
@@ -1746,29 +1746,29 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         void dragDropManager_DragDrop(object sender, DragEventArgs e)
         {
-            ListBox box = e.TargetElement as ListBox;
-            ListBoxItem item = e.SourceElement as ListBoxItem;
+            ListBox box = e.DropElement as ListBox;
+            ListBoxItem item = e.DragElement as ListBoxItem;
             if (box != null)
             {
                 if (item.ListBox == this.listBoxFieldsArea)
                 {
                     // A field from the fields list is refused if any area already holds its data
                     // field as a BoundField.
-                    if (e.SourceElement.Tag != null)
+                    if (e.DragElement.Tag != null)
                     {
-                        if (ContainsDataField(this.listBoxFilterArea, (e.SourceElement.Tag as BoundField).DataField))
+                        if (ContainsDataField(this.listBoxFilterArea, (e.DragElement.Tag as BoundField).DataField))
                         {
                             return;
                         }
-                        if (ContainsDataField(this.listBoxDataArea, (e.SourceElement.Tag as BoundField).DataField))
+                        if (ContainsDataField(this.listBoxDataArea, (e.DragElement.Tag as BoundField).DataField))
                         {
                             return;
                         }
-                        if (ContainsDataField(this.listBoxRowArea, (e.SourceElement.Tag as BoundField).DataField))
+                        if (ContainsDataField(this.listBoxRowArea, (e.DragElement.Tag as BoundField).DataField))
                         {
                             return;
                         }
-                        if (ContainsDataField(this.listBoxColumnArea, (e.SourceElement.Tag as BoundField).DataField))
+                        if (ContainsDataField(this.listBoxColumnArea, (e.DragElement.Tag as BoundField).DataField))
                         {
                             return;
                         }
@@ -1798,7 +1798,7 @@ namespace RalleLio.Silverlight.Controls
                     // If the target already holds this data field, the drop is ignored. The one
                     // exception is dropping on the fields list, where the item is just taken out
                     // of its area.
-                    if (e.SourceElement.Tag != null && ContainsDataField(box, (e.SourceElement.Tag as BoundField).DataField))
+                    if (e.DragElement.Tag != null && ContainsDataField(box, (e.DragElement.Tag as BoundField).DataField))
                     {
                         if (box == this.listBoxFieldsArea && item.ListBox != this.listBoxFieldsArea)
                         {

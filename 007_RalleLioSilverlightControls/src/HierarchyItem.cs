@@ -1018,7 +1018,7 @@ namespace RalleLio.Silverlight.Controls
             {
                 // Filters for column items are kept in the rows hierarchy, and filters for row
                 // items in the columns hierarchy.
-                Hierarchy hierarchy = IsColumnsHierarchyItem ? GridControl.RowsHierarchy : GridControl.ColumnsHierarchy;
+                Hierarchy hierarchy = IsColumnsHierarchyItem ? (Hierarchy)GridControl.RowsHierarchy : GridControl.ColumnsHierarchy;
                 foreach (HierarchyItemFilter filter in hierarchy.Filters)
                 {
                     if (filter.Item == this) return true;
@@ -1798,11 +1798,11 @@ namespace RalleLio.Silverlight.Controls
         public void AutoResize(AutoResizeMode autoResizeMode)
         {
             DesiredWidth = MinimumWidth;
-            if (autoResizeMode == AutoResizeMode.FIT_TO_BEST || autoResizeMode == AutoResizeMode.FIT_ITEM_CONTENT)
+            if (autoResizeMode == AutoResizeMode.FIT_ALL || autoResizeMode == AutoResizeMode.FIT_ITEM_CONTENT)
             {
                 AutoResizeBestItemContent();
             }
-            if (autoResizeMode == AutoResizeMode.FIT_TO_BEST || autoResizeMode == AutoResizeMode.FIT_CELL_CONTENT)
+            if (autoResizeMode == AutoResizeMode.FIT_ALL || autoResizeMode == AutoResizeMode.FIT_CELL_CONTENT)
             {
                 AutoResizeBestCellFit();   
             }

@@ -53,6 +53,15 @@ namespace RalleLio.Silverlight.Controls
             this.DefaultStyleKey = typeof(ListBoxItem);
         }
 
+        /// <summary>
+        /// Creates a new item that shows the given content.
+        /// </summary>
+        public ListBoxItem(object content)
+            : this()
+        {
+            this.Content = content;
+        }
+
         #region Properties
 
         /// <summary>
@@ -73,6 +82,19 @@ namespace RalleLio.Silverlight.Controls
         /// Gets the presenter of the template that shows Content.
         /// </summary>
         protected internal ContentPresenter ContentPresenter { get; private set; }
+
+        /// <summary>
+        /// Gets or sets a key that the item's owner uses to know the item.
+        /// </summary>
+        public object Key { get; set; }
+
+        /// <summary>
+        /// Gets the list that holds the item.
+        /// </summary>
+        public ListBox ListBox
+        {
+            get { return this.selector as ListBox ?? this.Parent as ListBox; }
+        }
 
         #endregion Properties
 
@@ -120,6 +142,14 @@ namespace RalleLio.Silverlight.Controls
         {
             VisualStateManager.GoToState(this, this.isMouseOver ? "MouseOver" : "Normal", false);
             VisualStateManager.GoToState(this, this.IsSelected ? "Selected" : "Unselected", false);
+        }
+
+        /// <summary>
+        /// Brings the visual states in line with the item's selection and the mouse.
+        /// </summary>
+        public void UpdateVisualStates()
+        {
+            this.SynchronizeForegrounds();
         }
 
         /// <summary>

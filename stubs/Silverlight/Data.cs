@@ -51,7 +51,7 @@ namespace System.Windows.Data
         internal virtual bool IsTwoWay { get { return false; } }
         internal abstract void Attach(DependencyObject target, DependencyProperty dp);
         internal abstract void Detach();
-        internal virtual void UpdateSource() { }
+        public virtual void UpdateSource() { }
 
         internal void Push(object value)
         {
@@ -207,7 +207,7 @@ namespace System.Windows.Data
             return null;
         }
 
-        internal override void UpdateSource()
+        public override void UpdateSource()
         {
             if (leaf == null) { return; }
             object value = Target.GetValue(TargetProperty);

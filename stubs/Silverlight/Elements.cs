@@ -42,6 +42,8 @@ namespace System.Windows.Media.Imaging
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
         public Uri UriSource { get; set; }
+        /// <summary>Takes the image from a stream (nothing is decoded here).</summary>
+        public void SetSource(IO.Stream streamSource) { }
     }
 }
 
@@ -105,6 +107,7 @@ namespace System.Windows.Controls.Primitives
         public bool IsMouseOver { get { return (bool)GetValue(IsMouseOverProperty); } protected internal set { SetValue(IsMouseOverProperty, value); } }
         public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
         public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+        public bool IsFocused { get { return FocusManager.Focused == this; } }
 
         public event RoutedEventHandler Click;
 

@@ -22,6 +22,10 @@ namespace System.Windows
         public Point(double x, double y) : this() { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
+        public static bool operator ==(Point a, Point b) { return a.X == b.X && a.Y == b.Y; }
+        public static bool operator !=(Point a, Point b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Point && (Point)o == this; }
+        public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode(); }
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y); }
     }
 
@@ -54,6 +58,10 @@ namespace System.Windows
         public double Bottom { get { return Y + Height; } }
         public static Rect Empty { get { return new Rect(double.PositiveInfinity, double.PositiveInfinity, double.NegativeInfinity, double.NegativeInfinity); } }
         public bool IsEmpty { get { return Width < 0; } }
+        public static bool operator ==(Rect a, Rect b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
+        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Rect && (Rect)o == this; }
+        public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode() ^ Width.GetHashCode() ^ Height.GetHashCode(); }
         public bool Contains(Point point) { return point.X >= X && point.X - Width <= X && point.Y >= Y && point.Y - Height <= Y; }
         public void Intersect(Rect rect)
         {

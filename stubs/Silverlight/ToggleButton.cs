@@ -135,6 +135,15 @@ namespace System.Windows.Controls.Primitives
             Point now = e.GetPosition(null);
             if (DragCompleted != null) { DragCompleted(this, new DragCompletedEventArgs(now.X - origin.X, now.Y - origin.Y, false) { OriginalSource = this }); }
         }
+
+        /// <summary>Ends a drag at once, reporting it as canceled.</summary>
+        public void CancelDrag()
+        {
+            if (!IsDragging) { return; }
+            IsDragging = false;
+            ReleaseMouseCapture();
+            if (DragCompleted != null) { DragCompleted(this, new DragCompletedEventArgs(last.X - origin.X, last.Y - origin.Y, true) { OriginalSource = this }); }
+        }
     }
 }
 

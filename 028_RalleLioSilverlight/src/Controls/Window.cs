@@ -118,6 +118,18 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
+        /// Lets go of the close button of the template.
+        /// </summary>
+        public void Dispose()
+        {
+            if (closeButton != null)
+            {
+                closeButton.Click -= new RoutedEventHandler(closeButton_Click);
+                closeButton = null;
+            }
+        }
+
+        /// <summary>
         /// Hides the window and raises Close.
         /// </summary>
         public void Hide()

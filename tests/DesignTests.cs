@@ -17,9 +17,9 @@ namespace RalleLio.Tests
     /// </summary>
     static class DesignHost
     {
-        public static AttributeTable Table(string designAssembly)
+        public static AttributeTable Table(string designAssembly, string ns = "BelveVik.VisualStudio.Design")
         {
-            Type provider = Type.GetType("BelveVik.VisualStudio.Design.RegisterMetadata, " + designAssembly, true);
+            Type provider = Type.GetType(ns + ".RegisterMetadata, " + designAssembly, true);
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls;
 using IntegratedDemo;
@@ -15,25 +14,10 @@ namespace RalleLio.Tests
         /// <summary>Starts the demo through the launcher, as the README says, and types the commands.</summary>
         static string Launch(params string[] commands)
         {
-            var start = new ProcessStartInfo("mono", "Launcher.exe IntegratedDemo.dll")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var process = Process.Start(start))
-            {
-                foreach (string command in commands)
-                {
-                    process.StandardInput.WriteLine(command);
-                }
-                process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
+            int exitCode;
+            string output = LauncherProcess.Run("IntegratedDemo.dll", out exitCode, commands);
+            Assert.Equal(0, exitCode);
+            return output;
         }
 
         [Fact]

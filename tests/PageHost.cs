@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using Silverlight.Host;
@@ -31,6 +33,33 @@ namespace RalleLio.Tests
             root.Children.Add(element);
             Plugin.Pump();
             return element;
+        }
+    }
+
+    /// <summary>Runs the launcher (copied beside the tests) on an application or a page, typing the commands.</summary>
+    static class LauncherProcess
+    {
+        public static string Run(string arguments, out int exitCode, params string[] commands)
+        {
+            var start = new ProcessStartInfo("mono", "Launcher.exe " + arguments)
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var process = Process.Start(start))
+            {
+                foreach (string command in commands)
+                {
+                    process.StandardInput.WriteLine(command);
+                }
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                exitCode = process.ExitCode;
+                return output;
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Silverlight browser plug-in's part: loads a Silverlight application assembly,
-// creates its App, runs Startup, lays the root visual out at a window size, pumps the dispatcher and
-// prints the visual tree. Typed commands stand in for mouse and keyboard:
+// creates its App, runs Startup (or loads a loose .xaml page as the root visual), lays the root visual
+// out at a window size, pumps the dispatcher and prints the visual tree. Typed commands stand in for
+// mouse and keyboard:
 //   click NAME | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
 using System;
 using System.Collections;
@@ -12,19 +13,20 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Markup;
 using Silverlight.Host;
 
 namespace Launcher
 {
     class Program
     {
-        static readonly string[] stateProperties = { "IsChecked", "IsSelected", "IsExpanded", "IsOpen", "SelectedIndex", "Value" };
+        static readonly string[] stateProperties = { "IsChecked", "IsSelected", "IsExpanded", "IsOpen", "SelectedIndex", "Value", "VerticalOffset", "HorizontalOffset" };
 
         static int Main(string[] args)
         {
             if (args.Length < 1)
             {
-                Console.WriteLine("Usage:\n\tmono Launcher.exe <application assembly.dll> [WIDTHxHEIGHT]");
+                Console.WriteLine("Usage:\n\tmono Launcher.exe <application assembly.dll | page.xaml> [WIDTHxHEIGHT]");
                 return 2;
             }
             if (args.Length > 1)
@@ -32,9 +34,21 @@ namespace Launcher
                 string[] size = args[1].Split('x');
                 Plugin.WindowSize = new Size(double.Parse(size[0]), double.Parse(size[1]));
             }
-            Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
-            Type appType = assembly.GetTypes().Single(t => typeof(Application).IsAssignableFrom(t));
-            var app = (Application)Activator.CreateInstance(appType);
+            Application app;
+            if (args[0].EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+            {
+                app = LoadPage(Path.GetFullPath(args[0]));
+                if (app == null)
+                {
+                    return 1;
+                }
+            }
+            else
+            {
+                Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
+                Type appType = assembly.GetTypes().Single(t => typeof(Application).IsAssignableFrom(t));
+                app = (Application)Activator.CreateInstance(appType);
+            }
             Plugin.Start(app);
             PrintTree();
 
@@ -62,6 +76,42 @@ namespace Launcher
                 PrintTree();
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Makes an application whose root visual is the loose .xaml page. The assemblies that its xmlns
+        /// name are taken from the build output: NAME.dll in the bin/Debug/net48 folder beside the
+        /// NAME.csproj of a folder above the page.
+        /// </summary>
+        static Application LoadPage(string path)
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            {
+                string name = new AssemblyName(e.Name).Name;
+                for (DirectoryInfo folder = new FileInfo(path).Directory; folder != null; folder = folder.Parent)
+                {
+                    foreach (DirectoryInfo project in folder.GetDirectories())
+                    {
+                        string dll = Path.Combine(project.FullName, "bin", "Debug", "net48", name + ".dll");
+                        if (File.Exists(Path.Combine(project.FullName, name + ".csproj")) && File.Exists(dll))
+                        {
+                            return Assembly.LoadFrom(dll);
+                        }
+                    }
+                }
+                return null;
+            };
+            var app = new Application();
+            try
+            {
+                app.RootVisual = (UIElement)XamlReader.Load(File.ReadAllText(path));
+                return app;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("error: " + path + " is no page that can be loaded: " + (ex is TargetInvocationException ? ex.InnerException : ex).Message);
+                return null;
+            }
         }
 
         static void Run(string line)

@@ -202,4 +202,22 @@ namespace RalleLio.Tests
             Assert.Equal(DependencyProperty.UnsetValue, picker.ReadLocalValue(DateTimePicker.FormatValueProperty));
         }
     }
+
+    public class ExtensionsExampleTests
+    {
+        [Fact]
+        public void TheExampleStepsItsCalendarAndItsPickerTakesATypedDateAndOpensOnIt()
+        {
+            int exitCode;
+            string output = LauncherProcess.Run("examples/Extensions.xaml", out exitCode, "click NextButton", "type Picker 2026-03-24", "key Enter", "click Button");
+            Func<int, string> header = month => "TextBlock \"" + new DateTime(2026, month, 1).ToString("Y", CultureInfo.CurrentCulture) + "\"";
+            Assert.Equal(0, exitCode);
+            Assert.StartsWith("UserControl", output);
+            Assert.Contains(header(3), output.Substring(0, output.IndexOf("> click NextButton", StringComparison.Ordinal)));
+            Assert.Contains(header(4), output.Substring(output.IndexOf("> click NextButton", StringComparison.Ordinal)));
+            Assert.Contains("DatePickerTextBox 'TextBox' \"2026-03-24\"", output.Substring(output.IndexOf("> key Enter", StringComparison.Ordinal)));
+            string opened = output.Substring(output.IndexOf("> click Button", StringComparison.Ordinal));
+            Assert.Contains(header(3), opened.Substring(opened.IndexOf("Popup 'Popup' IsOpen=True", StringComparison.Ordinal)));
+        }
+    }
 }

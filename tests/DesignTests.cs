@@ -12,6 +12,8 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
+    using BannerRotator = RalleLio.Silverlight.Controls.BannerRotator;
+
     /// <summary>
     /// Reads a design assembly's metadata as the designer host does: through its IProvideAttributeTable.
     /// </summary>
@@ -19,7 +21,7 @@ namespace RalleLio.Tests
     {
         public static AttributeTable Table(string designAssembly)
         {
-            Type provider = Type.GetType("BelveVik.VisualStudio.Design.RegisterMetadata, " + designAssembly, true);
+            Type provider = System.Reflection.Assembly.Load(designAssembly).GetTypes().Single(t => typeof(IProvideAttributeTable).IsAssignableFrom(t));
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 
@@ -103,6 +105,25 @@ namespace RalleLio.Tests
             Assert.Equal(27, toolbar.Height);
             Assert.IsType<ToolbarItem>(Assert.Single(toolbar.Items));
             DesignHost.Drop<InputBase>(table);
+        }
+    }
+
+    public class BannerRotatorDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.BannerRotator.VisualStudio.Design");
+
+        [Fact]
+        public void TheRotatorGetsItsInitializerAndTheItemStaysOffTheToolbox()
+        {
+            Assert.Equal("BannerRotatorControlInitializer", table.GetCustomAttributes(typeof(BannerRotator)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(BannerItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+
+            var banner = DesignHost.Drop<BannerRotator>(table);
+            Assert.Equal(new Thickness(1), banner.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)banner.BorderBrush).Color);
+            Assert.Equal(300, banner.Width);
+            Assert.Equal(150, banner.Height);
+            Assert.Equal(new[] { "Banner Item 1", "Banner Item 2" }, banner.Items.Cast<BannerItem>().Select(i => i.Content));
         }
     }
 }

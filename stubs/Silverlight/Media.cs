@@ -67,8 +67,10 @@ namespace System.Windows.Media
 
     public sealed class TranslateTransform : Transform
     {
-        public double X { get; set; }
-        public double Y { get; set; }
+        public static readonly DependencyProperty XProperty = DependencyProperty.Register("X", typeof(double), typeof(TranslateTransform), new PropertyMetadata(0d));
+        public static readonly DependencyProperty YProperty = DependencyProperty.Register("Y", typeof(double), typeof(TranslateTransform), new PropertyMetadata(0d));
+        public double X { get { return (double)GetValue(XProperty); } set { SetValue(XProperty, value); } }
+        public double Y { get { return (double)GetValue(YProperty); } set { SetValue(YProperty, value); } }
     }
 
     public sealed class ScaleTransform : Transform

@@ -181,7 +181,7 @@ namespace RalleLio.Tests
 
     public class ExtensionsDesignTests
     {
-        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Extensions.VisualStudio.Design", "Extensions.VisualStudio.Design");
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Extensions.VisualStudio.Design");
 
         [Fact]
         public void TheTableGivesTheDateTimePickerItsInitializerAndHidesTheCalendarParts()

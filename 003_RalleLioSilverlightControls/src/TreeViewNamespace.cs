@@ -7,3 +7,13 @@ namespace RalleLio.Silverlight.TreeView
     {
     }
 }
+
+namespace RalleLio.Silverlight.Controls.Extended
+{
+    /// <summary>
+    /// A namespace that the demo's CheckBoxes page imports and calls nothing from.
+    /// </summary>
+    internal static class ExtendedNamespace
+    {
+    }
+}

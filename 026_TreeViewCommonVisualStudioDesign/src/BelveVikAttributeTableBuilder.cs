@@ -42,7 +42,7 @@ namespace TreeView.Common.VisualStudio.Design
             AddTypeAttributes(tDataGridColumn, ToolboxBrowsableAttribute.No);
 
             Type tDataGridColumnCollection = _registrationTypeResolver.GetPlatformType(MyPlatformTypes.TreeView.TreeViewItemTypeId);
-            AddTypeAttributes(tDataGridColumnCollection, ToolboxBrowsableAttribute.No);
+            AddTypeAttributes(tDataGridColumnCollection, ToolboxBrowsableAttribute.No, new FeatureAttribute(typeof(TreeViewItemControlInitializer)));
         }
 
         private void AddTypeAttributes(Type type, params Attribute[] attribs)

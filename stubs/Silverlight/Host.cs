@@ -172,6 +172,9 @@ namespace System.Windows.Input
         internal static UIElement Captured;
         internal static Point Position;
         internal static UIElement Over;
+        static Point lastPress = new Point(double.NaN, double.NaN);
+        static TimeSpan lastPressTime;
+        static int clicks;
 
         internal static bool Capture(UIElement element)
         {
@@ -261,8 +264,15 @@ namespace System.Windows.Input
                     if (control != null && control.IsTabStop && control.IsEnabled) { control.Focus(); break; }
                 }
             }
+            if (down)
+            {
+                TimeSpan now = Silverlight.Host.Plugin.Now;
+                clicks = point.Equals(lastPress) && now - lastPressTime <= TimeSpan.FromMilliseconds(500) ? clicks + 1 : 1;
+                lastPress = point;
+                lastPressTime = now;
+            }
             RoutedEvent routed = left ? (down ? UIElement.MouseLeftButtonDownEvent : UIElement.MouseLeftButtonUpEvent) : (down ? UIElement.MouseRightButtonDownEvent : UIElement.MouseRightButtonUpEvent);
-            receiver.Bubble(routed, new MouseButtonEventArgs(point));
+            receiver.Bubble(routed, new MouseButtonEventArgs(point) { ClickCount = clicks });
         }
 
         internal static void Key(Key key, bool down)

@@ -47,7 +47,10 @@ namespace System.Windows.Input
 
     public sealed class MouseButtonEventArgs : MouseEventArgs
     {
-        internal MouseButtonEventArgs(Point position) : base(position) { }
+        internal MouseButtonEventArgs(Point position) : base(position) { ClickCount = 1; }
+
+        /// <summary>2 for the second press at the same place within half a second of the host's clock.</summary>
+        public int ClickCount { get; internal set; }
     }
 
     public sealed class MouseWheelEventArgs : MouseEventArgs

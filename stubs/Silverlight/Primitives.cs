@@ -10,6 +10,14 @@ namespace System.Windows
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextAlignment { Center, Left, Right, Justify }
     public enum TextWrapping { Wrap = 1, NoWrap }
+
+    /// <summary>Lines drawn with text (kept, not drawn).</summary>
+    public sealed class TextDecorationCollection { }
+
+    public static class TextDecorations
+    {
+        public static readonly TextDecorationCollection Underline = new TextDecorationCollection();
+    }
     public enum FlowDirection { LeftToRight, RightToLeft }
     public enum GridUnitType { Auto, Pixel, Star }
     public enum MessageBoxButton { OK, OKCancel }

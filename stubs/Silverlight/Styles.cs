@@ -64,9 +64,17 @@ namespace System.Windows
         }
     }
 
-    public sealed class DataTemplate : FrameworkTemplate
+    public class DataTemplate : FrameworkTemplate
     {
         public DependencyObject LoadContent() { return Instantiate(null); }
+    }
+
+    /// <summary>A data template for items with children: ItemsSource names them on the item, ItemTemplate shows them
+    /// (this template again when it is not set). The items control that shows the item reads both.</summary>
+    public sealed class HierarchicalDataTemplate : DataTemplate
+    {
+        public Data.Binding ItemsSource { get; set; }
+        public DataTemplate ItemTemplate { get; set; }
     }
 }
 

@@ -327,6 +327,13 @@ namespace System.Windows
             template.Scope = new Scope { Root = root, Assembly = assembly, Resources = new List<ResourceDictionary>(resources) };
             XAttribute targetType = element.Attribute("TargetType");
             if (targetType != null && template is ControlTemplate) { ((ControlTemplate)template).TargetType = FindType(element, targetType.Value); }
+            var hierarchical = template as HierarchicalDataTemplate;
+            foreach (XAttribute attribute in element.Attributes().Where(a => hierarchical != null && !a.IsNamespaceDeclaration && a.Name.Namespace != XNs))
+            {
+                object value = Value(attribute.Value, element, template, typeof(object), null);
+                var binding = value as BindingExpression;
+                FindClrProperty(type, attribute.Name.LocalName).SetValue(template, binding != null ? binding.ParentBinding : value, null);
+            }
             return template;
         }
 

@@ -96,5 +96,47 @@ namespace RalleLio.Tests
                 Assert.All(editors.Take(4), e => Assert.Equal("de-DE", e.CultureInfo.Name));
             }
         }
+
+        /// <summary>The part of the launcher's output after the last command.</summary>
+        static string After(string output, string command)
+        {
+            return output.Substring(output.LastIndexOf("> " + command, StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void TheCheckBoxesPageChecksChildrenAndItsToggleSwitchesTriState()
+        {
+            string output = Launch("select ExampleList CheckBoxes", "select TreeView Computers", "key Space", "click button11", "select TreeView Laptops", "key Space");
+            string afterCheck = After(output.Substring(0, output.IndexOf("> click", StringComparison.Ordinal)), "key Space");
+            Assert.Contains("TreeViewItem \"Hardware\" IsChecked=False", afterCheck);
+            Assert.Contains("TreeViewItem \"Netbooks\" IsChecked=True", afterCheck);
+            Assert.Contains("TreeViewItem \"Hardware\" IsChecked=null", After(output, "click button11"));
+            string last = After(output, "key Space");
+            Assert.Contains("TreeViewItem \"Computers\" IsChecked=null", last);
+            Assert.Contains("TreeViewItem \"Laptops\" IsChecked=False IsSelected=True", last);
+        }
+
+        [Fact]
+        public void InTheCustomStylePageChoosingAChildAlsoSelectsItsRootItem()
+        {
+            string last = After(Launch("select ExampleList CustomStyle", "select TreeView Faxes"), "select TreeView Faxes");
+            Assert.Contains("TreeViewItem \"Communication\" IsChecked=False IsSelected=True", last);
+            Assert.Contains("TreeViewItem \"Faxes\" IsChecked=False IsSelected=True", last);
+            Assert.Contains("TreeViewItem \"Computers\" IsChecked=False IsSelected=False", last);
+        }
+
+        [Fact]
+        public void TheThemePagesShowTheHardwareAndTheLaptopsAsATree()
+        {
+            string output = Launch("select ExampleList OfficeBlack", "select TreeView Office", "select TreeView Office", "select TreeView Workstations", "select TreeView Workstations",
+                "select ExampleList OfficeBlue", "select TreeView Latitude", "select TreeView Latitude", "select ExampleList OfficeSilver");
+            string black = After(output, "select TreeView Workstations");
+            Assert.Contains("\"Inspiron Mini\"", black.Substring(0, black.IndexOf("\"Printers\"", StringComparison.Ordinal)));
+            string blue = After(output, "select TreeView Latitude");
+            Assert.True(blue.IndexOf("\"Latitude E6400\"", StringComparison.Ordinal) < blue.IndexOf("\"ThinkPad\"", StringComparison.Ordinal));
+            string silver = After(output, "select ExampleList OfficeSilver");
+            Assert.Contains("\"Office\"", silver);
+            Assert.Contains("\"Mobile\"", silver);
+        }
     }
 }

@@ -17,9 +17,9 @@ namespace RalleLio.Tests
     /// </summary>
     static class DesignHost
     {
-        public static AttributeTable Table(string designAssembly)
+        public static AttributeTable Table(string designAssembly, string ns = "BelveVik.VisualStudio.Design")
         {
-            Type provider = Type.GetType("BelveVik.VisualStudio.Design.RegisterMetadata, " + designAssembly, true);
+            Type provider = Type.GetType(ns + ".RegisterMetadata, " + designAssembly, true);
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 
@@ -103,6 +103,30 @@ namespace RalleLio.Tests
             Assert.Equal(27, toolbar.Height);
             Assert.IsType<ToolbarItem>(Assert.Single(toolbar.Items));
             DesignHost.Drop<InputBase>(table);
+        }
+    }
+
+    public class TreeViewDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.TreeView.VisualStudio.Design", "TreeView.VisualStudio.Design");
+
+        [Fact]
+        public void ANewTreeGetsItsBorderSizeAndSampleItemsAndANewItemItsDefaultRotation()
+        {
+            Assert.False(table.GetCustomAttributes(typeof(IndicatorButton)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            var tree = DesignHost.Drop<RalleLio.Silverlight.Controls.TreeView>(table);
+            Assert.Equal(new Thickness(1), tree.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)tree.BorderBrush).Color);
+            Assert.Equal(new[] { 200.0, 250.0 }, new[] { tree.Width, tree.Height });
+            var first = (TreeViewItem)tree.Items[0];
+            Assert.Equal(new[] { "Tree Item 1", "Tree Item 2" }, tree.Items.Cast<TreeViewItem>().Select(i => i.Text));
+            Assert.True(first.IsExpanded);
+            Assert.Equal(new[] { "Tree Sub Item 1", "Tree Sub Item 2", "Tree Sub Item 3" }, first.Items.Cast<TreeViewItem>().Select(i => i.Text));
+
+            var item = new TreeViewItem { AllowDefaultIndicatorsRotation = false };
+            var feature = table.GetCustomAttributes(typeof(TreeViewItem)).OfType<FeatureAttribute>().Single();
+            ((DefaultInitializer)Activator.CreateInstance(feature.FeatureProviderType, true)).InitializeDefaults(new ModelItem(item));
+            Assert.True(item.AllowDefaultIndicatorsRotation);
         }
     }
 }

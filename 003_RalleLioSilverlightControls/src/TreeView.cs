@@ -245,7 +245,7 @@ namespace RalleLio.Silverlight.Controls
             {
                 this.ItemDoubleClick(this, args);
             }
-            if (this.ExpandType == ExpandType.SingleClick || doubleClick)
+            if (item.Items.Count > 0 && (this.ExpandType == ExpandType.SingleClick || doubleClick))
             {
                 item.IsExpanded = !item.IsExpanded;
             }
@@ -329,7 +329,10 @@ namespace RalleLio.Silverlight.Controls
 
         #region Keyboard and incremental search
 
-        /// <summary>F2 edits the selected item; Escape ends the search, Back takes its last letter away.</summary>
+        /// <summary>
+        /// F2 edits the selected item, Space checks or unchecks it; Escape ends the search, Back takes
+        /// its last letter away.
+        /// </summary>
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
@@ -342,6 +345,11 @@ namespace RalleLio.Silverlight.Controls
             {
                 e.Handled = true;
                 selected.BeginEdit();
+            }
+            else if (e.Key == Key.Space && selected != null && this.ListItemType != ListItemType.None)
+            {
+                e.Handled = true;
+                selected.IsChecked = this.ListItemType == ListItemType.RadioButton || selected.IsChecked != true;
             }
             else if (e.Key == Key.Escape && this.searchText.Length > 0)
             {

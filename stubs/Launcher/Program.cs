@@ -110,23 +110,38 @@ namespace Launcher
             }
         }
 
-        /// <summary>Clicks the container of the item whose text is the given one.</summary>
+        /// <summary>Clicks the shown text of the item whose text is the given one (the same text first, else one
+        /// that holds it), among the list's items and, in a tree, their items.</summary>
         static void Select(ItemsControl list, string text)
         {
             if (list == null)
             {
                 throw new ArgumentException("not a list");
             }
-            for (int i = 0; i < list.Items.Count; i++)
+            TextBlock block = FindText(list, t => t == text) ?? FindText(list, t => t.Contains(text));
+            if (block == null)
             {
-                var container = list.ItemContainerGenerator.ContainerFromIndex(i) as UIElement;
-                if (container != null && TextOf(container).Contains(text))
+                throw new ArgumentException("no item " + text);
+            }
+            Plugin.Click(block);
+        }
+
+        static TextBlock FindText(UIElement element, Func<string, bool> match)
+        {
+            var block = element as TextBlock;
+            if (block != null && match(block.Text ?? ""))
+            {
+                return block;
+            }
+            foreach (UIElement child in Plugin.ChildrenOf(element))
+            {
+                TextBlock found = child.Visibility == Visibility.Visible ? FindText(child, match) : null;
+                if (found != null)
                 {
-                    Plugin.Click(container);
-                    return;
+                    return found;
                 }
             }
-            throw new ArgumentException("no item " + text);
+            return null;
         }
 
         static FrameworkElement Find(string name)
@@ -158,22 +173,6 @@ namespace Launcher
                 }
             }
             return null;
-        }
-
-        /// <summary>The text an element shows: its own and its descendants'.</summary>
-        static string TextOf(UIElement element)
-        {
-            var text = new StringBuilder();
-            var block = element as TextBlock;
-            if (block != null)
-            {
-                text.Append(block.Text);
-            }
-            foreach (UIElement child in Plugin.ChildrenOf(element))
-            {
-                text.Append(TextOf(child));
-            }
-            return text.ToString();
         }
 
         static void PrintTree()

@@ -452,8 +452,15 @@ namespace System.Windows
             string member = local.Substring(local.IndexOf('.') + 1);
             Type owner = ResolveType(propertyElement.Name.NamespaceName, local.Substring(0, local.IndexOf('.')), assembly);
             List<XElement> valueElements = propertyElement.Elements().ToList();
-            List<object> values = valueElements.Select(e => Create(e, null)).ToList();
             PropertyInfo property = owner.IsAssignableFrom(instance.GetType()) ? FindClrProperty(instance.GetType(), member) : null;
+            var resourcesHere = property == null ? null : property.GetValue(instance, null) as IDictionary;
+            if (resourcesHere != null && !valueElements.Any(e => e.Name.LocalName == "ResourceDictionary"))
+            {
+                // Each resource is added as it is made, so the later ones can refer to it.
+                foreach (XElement valueElement in valueElements) { AddToCollection(resourcesHere, Create(valueElement, null), valueElement); }
+                return;
+            }
+            List<object> values = valueElements.Select(e => Create(e, null)).ToList();
             DependencyProperty dp = DependencyProperty.Find(owner, member);
             if (property == null && dp != null && dp.IsAttached)
             {

@@ -39,13 +39,15 @@ namespace RalleLio.Tests
         public void ItemsExpandByTheExpandTypesClickOrTheirIndicatorAndTheEventsSayWhich()
         {
             var actions = new List<TreeViewAction>();
+            var doubleClicked = new List<TreeViewItem>();
             tree.ItemExpandedChanged += (s, e) => actions.Add(e.Action);
+            tree.ItemDoubleClick += (s, e) => doubleClicked.Add(e.HitItem);
 
             ClickHeader(computers);
             Assert.False(computers.IsExpanded);
             ClickHeader(computers);
             Assert.True(computers.IsExpanded);
-            Assert.Equal(Visibility.Visible, laptops.Visibility);
+            Assert.Same(computers, Assert.Single(doubleClicked));
 
             Plugin.Click(Ui.Named<IndicatorButton>(computers, "Indicator"));
             Assert.False(computers.IsExpanded);

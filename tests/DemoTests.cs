@@ -96,5 +96,24 @@ namespace RalleLio.Tests
                 Assert.All(editors.Take(4), e => Assert.Equal("de-DE", e.CultureInfo.Name));
             }
         }
+
+        [Fact]
+        public void CreateByCodeShowsFileAndEditAndFileDropsDownItsItemsWithoutClose()
+        {
+            string output = Launch("select ExampleList CreateByCode", "click File", "click Exit");
+            string page = output.Substring(output.IndexOf("> select", StringComparison.Ordinal));
+            page = page.Substring(0, page.IndexOf("> click File", StringComparison.Ordinal));
+            Assert.Contains("MenuItem \"File\"", page);
+            Assert.Contains("MenuItem \"Edit\"", page);
+            Assert.DoesNotContain("DropDownBorder", page);
+
+            string dropDown = output.Substring(output.IndexOf("Border 'DropDownBorder'", StringComparison.Ordinal));
+            dropDown = dropDown.Substring(0, dropDown.IndexOf("> click Exit", StringComparison.Ordinal));
+            var items = dropDown.Split('\n').Where(l => l.TrimStart().StartsWith("MenuItem ", StringComparison.Ordinal)).Select(l => l.Trim().Split('"')[1]);
+            Assert.Equal(new[] { "New", "Open", "Add", "", "Save All", "", "Exit" }, items);
+
+            string after = output.Substring(output.IndexOf("> click Exit", StringComparison.Ordinal));
+            Assert.DoesNotContain("DropDownBorder", after);
+        }
     }
 }

@@ -12,6 +12,10 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
+    // inside the namespace: the design assembly's own namespace Menu stands at the top level
+    using Menu = RalleLio.Silverlight.Controls.Menu;
+    using MenuItem = RalleLio.Silverlight.Controls.MenuItem;
+
     /// <summary>
     /// Reads a design assembly's metadata as the designer host does: through its IProvideAttributeTable.
     /// </summary>
@@ -19,7 +23,7 @@ namespace RalleLio.Tests
     {
         public static AttributeTable Table(string designAssembly)
         {
-            Type provider = Type.GetType("BelveVik.VisualStudio.Design.RegisterMetadata, " + designAssembly, true);
+            Type provider = Assembly.Load(designAssembly).GetTypes().Single(t => typeof(IProvideAttributeTable).IsAssignableFrom(t));
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 
@@ -103,6 +107,34 @@ namespace RalleLio.Tests
             Assert.Equal(27, toolbar.Height);
             Assert.IsType<ToolbarItem>(Assert.Single(toolbar.Items));
             DesignHost.Drop<InputBase>(table);
+        }
+    }
+
+    public class MenuDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Menu.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesMenuAndMenuItemTheirInitializersAndHidesMenuItem()
+        {
+            Assert.Equal(new[] { typeof(Menu), typeof(MenuItem) }, table.AttributedTypes.OrderBy(t => t.Name));
+            Assert.Equal("MenuControlInitializer", table.GetCustomAttributes(typeof(Menu)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal("MenuItemInitializer", table.GetCustomAttributes(typeof(MenuItem)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(MenuItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+        }
+
+        [Fact]
+        public void TheInitializersGiveANewMenuItsItemsAndANewMenuItemItsBorder()
+        {
+            var menu = DesignHost.Drop<Menu>(table);
+            Assert.Equal(new Thickness(2), menu.BorderThickness);
+            Assert.Equal(200, menu.Width);
+            Assert.Equal(VerticalAlignment.Top, menu.VerticalAlignment);
+            Assert.Equal(new[] { "Item 1", "Item 2" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.Equal(new[] { "Sub Item 1", "Sub Item 2", "Sub Item 3" }, ((MenuItem)menu.Items[0]).Items.Cast<MenuItem>().Select(i => i.Text));
+            var item = DesignHost.Drop<MenuItem>(table);
+            Assert.Equal(new Thickness(1), item.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)item.BorderBrush).Color);
         }
     }
 }

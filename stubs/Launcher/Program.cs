@@ -1,7 +1,7 @@
 // Stand-in for the Silverlight browser plug-in's part: loads a Silverlight application assembly,
 // creates its App, runs Startup, lays the root visual out at a window size, pumps the dispatcher and
 // prints the visual tree. Typed commands stand in for mouse and keyboard:
-//   click NAME | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
+//   click NAME (or the TEXT an element shows) | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
 using System;
 using System.Collections;
 using System.IO;
@@ -85,6 +85,11 @@ namespace Launcher
                 return;
             }
             FrameworkElement element = Find(words[1]);
+            if (element == null && command == "click")
+            {
+                // an element without a name is clicked by the text it shows
+                element = FindText(line.Substring(command.Length + 1));
+            }
             if (element == null)
             {
                 throw new ArgumentException("no element named " + words[1]);
@@ -152,6 +157,42 @@ namespace Launcher
             foreach (UIElement child in Plugin.ChildrenOf(element))
             {
                 FrameworkElement found = Find(child, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The shown text block with the given text, in the topmost root first.</summary>
+        static FrameworkElement FindText(string text)
+        {
+            foreach (UIElement root in Plugin.Roots.Reverse())
+            {
+                FrameworkElement found = FindText(root, text);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        static FrameworkElement FindText(UIElement element, string text)
+        {
+            if (element.Visibility != Visibility.Visible)
+            {
+                return null;
+            }
+            var block = element as TextBlock;
+            if (block != null && block.Text == text)
+            {
+                return block;
+            }
+            foreach (UIElement child in Plugin.ChildrenOf(element))
+            {
+                FrameworkElement found = FindText(child, text);
                 if (found != null)
                 {
                     return found;

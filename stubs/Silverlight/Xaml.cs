@@ -462,17 +462,17 @@ namespace System.Windows
             }
             if (property == null) { throw new XamlParseException("Unknown property element " + local); }
             object current = property.GetValue(instance, null);
-            if (current != null && (current is IList || current is IDictionary) && !(values.Count == 1 && property.PropertyType.IsInstanceOfType(values[0]) && property.CanWrite && !(current is ResourceDictionary)))
-            {
-                for (int i = 0; i < values.Count; i++) { AddToCollection(current, values[i], valueElements[i]); }
-                return;
-            }
             if (current is ResourceDictionary && values.Count == 1 && values[0] is ResourceDictionary)
             {
                 var source = (ResourceDictionary)values[0];
                 var target = (ResourceDictionary)current;
                 foreach (ResourceDictionary merged in source.MergedDictionaries) { target.MergedDictionaries.Add(merged); }
                 foreach (object key in source.Keys.ToList()) { target[key] = source[key]; }
+                return;
+            }
+            if (current != null && (current is IList || current is IDictionary) && !(values.Count == 1 && property.PropertyType.IsInstanceOfType(values[0]) && property.CanWrite && !(current is ResourceDictionary)))
+            {
+                for (int i = 0; i < values.Count; i++) { AddToCollection(current, values[i], valueElements[i]); }
                 return;
             }
             object value = values.Count == 1 ? values[0] : string.Concat(propertyElement.Nodes().OfType<XText>().Select(t => t.Value)).Trim();

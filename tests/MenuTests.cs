@@ -153,5 +153,93 @@ namespace RalleLio.Tests
             Assert.False(menu.IsOpened);
             Assert.Single(Plugin.Roots);
         }
+
+        [Fact]
+        public void AContextMenuPlacedInAPageMovesToThePointOrStandsThereWhenItsPopupIsOff()
+        {
+            var placed = new ContextMenu();
+            placed.Items.Add(Item("Sort"));
+            var inline = new ContextMenu { IsPopupEnabled = false };
+            MenuItem shown = Item("Shown");
+            inline.Items.Add(shown);
+            var canvas = new Canvas { Width = 800, Height = 600 };
+            canvas.Children.Add(placed);
+            canvas.Children.Add(inline);
+            PageHost.Show(canvas);
+            Assert.Equal(Visibility.Collapsed, placed.Visibility);
+            Assert.Equal(Visibility.Visible, inline.Visibility);
+
+            placed.Open(new Point(100, 50));
+            Plugin.Pump();
+            Assert.Equal(Visibility.Visible, placed.Visibility);
+            Assert.Equal(new Point(100, 50), Ui.Offset(placed, canvas));
+            Assert.Single(Plugin.Roots);
+            placed.Close();
+            Assert.Equal(Visibility.Collapsed, placed.Visibility);
+
+            MenuItem chosen = null;
+            inline.ItemClicked += (s, e) => chosen = e.Item;
+            Plugin.Click(shown);
+            Assert.Same(shown, chosen);
+            Assert.Equal(Visibility.Visible, inline.Visibility);
+        }
+
+        [Fact]
+        public void ItemsWithoutAStyleTakeTheItemContainerStyleAlsoWhenItIsSetLater()
+        {
+            var own = new Style(typeof(MenuItem));
+            var first = new Style(typeof(MenuItem));
+            var later = new Style(typeof(MenuItem));
+            var menu = new ContextMenu { ItemContainerStyle = first, IsPopupEnabled = false };
+            MenuItem plain = Item("Plain"), styled = new MenuItem("Styled") { Style = own };
+            menu.Items.Add(plain);
+            menu.Items.Add(styled);
+            PageHost.Show(menu);
+            Assert.Same(first, plain.Style);
+            Assert.Same(own, styled.Style);
+
+            menu.ItemContainerStyle = later;
+            Assert.Same(later, plain.Style);
+            Assert.Same(own, styled.Style);
+        }
+
+        [Fact]
+        public void ADropDownThatWouldPassTheApplicationsEdgeIsMovedBackInside()
+        {
+            MenuItem far = Item("Far", Item("Far away item"));
+            MenuItem near = Item("Near", Item("Near item"));
+            far.UseBoundaryDetection = true;
+            var menu = new Menu { Height = 20, HorizontalAlignment = HorizontalAlignment.Left };
+            menu.Items.Add(near);
+            menu.Items.Add(far);
+            PageHost.Show(menu, left: 950);
+
+            Plugin.Click(far);
+            var dropDown = (FrameworkElement)Plugin.Roots[1];
+            Assert.Equal(((FrameworkElement)Application.Current.RootVisual).ActualWidth, Ui.Offset(dropDown, null).X + dropDown.ActualWidth, 6);
+            Plugin.Click(near);
+            Assert.Equal(Ui.Offset(near, null).X, Ui.Offset((UIElement)Plugin.Roots[1], null).X);
+            Plugin.KeyDown(Key.Escape);
+        }
+
+        [Fact]
+        public void AClickExecutesTheItemsCommand()
+        {
+            var command = new Command();
+            var menu = new ContextMenu { IsPopupEnabled = false };
+            MenuItem item = new MenuItem("Move") { Command = command };
+            menu.Items.Add(item);
+            PageHost.Show(menu);
+            Plugin.Click(item);
+            Assert.Equal(1, command.Executed);
+        }
+
+        class Command : ICommand
+        {
+            public int Executed;
+            public event EventHandler CanExecuteChanged;
+            public bool CanExecute(object parameter) { return true; }
+            public void Execute(object parameter) { Executed++; }
+        }
     }
 }

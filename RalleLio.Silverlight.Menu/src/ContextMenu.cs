@@ -105,6 +105,11 @@ namespace RalleLio.Silverlight.Controls
             IsOpened = false;
         }
 
+        internal override bool IsMenuOpen
+        {
+            get { return IsOpened || base.IsMenuOpen; }
+        }
+
         internal override void CloseMenu()
         {
             Close();

@@ -155,6 +155,25 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
+        /// Whether a drop-down of an item is open.
+        /// </summary>
+        internal virtual bool IsMenuOpen
+        {
+            get
+            {
+                foreach (object item in Items)
+                {
+                    MenuItem menuItem = item as MenuItem;
+                    if (menuItem != null && menuItem.IsDropDownOpen)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Closes the drop-downs of the items, with their own.
         /// </summary>
         internal void CloseDropDowns()
@@ -215,7 +234,15 @@ namespace RalleLio.Silverlight.Controls
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (!e.Handled && e.Key == Key.Escape)
+            CloseOnEscape(e);
+        }
+
+        /// <summary>
+        /// Escape closes what is open; a key that closes nothing goes on.
+        /// </summary>
+        internal void CloseOnEscape(KeyEventArgs e)
+        {
+            if (!e.Handled && e.Key == Key.Escape && IsMenuOpen)
             {
                 CloseMenu();
                 e.Handled = true;

@@ -479,10 +479,9 @@ namespace RalleLio.Silverlight.Controls
         {
             base.OnKeyDown(e);
             Menu menu = RootMenu;
-            if (!e.Handled && e.Key == Key.Escape && menu != null)
+            if (menu != null)
             {
-                menu.CloseMenu();
-                e.Handled = true;
+                menu.CloseOnEscape(e);
             }
         }
 

@@ -15,6 +15,7 @@ namespace RalleLio.Tests
     // inside the namespace: the design assembly's own namespace Menu stands at the top level
     using Menu = RalleLio.Silverlight.Controls.Menu;
     using MenuItem = RalleLio.Silverlight.Controls.MenuItem;
+    using BannerRotator = RalleLio.Silverlight.Controls.BannerRotator;
 
     /// <summary>
     /// Reads a design assembly's metadata as the designer host does: through its IProvideAttributeTable.
@@ -23,7 +24,7 @@ namespace RalleLio.Tests
     {
         public static AttributeTable Table(string designAssembly)
         {
-            Type provider = Assembly.Load(designAssembly).GetTypes().Single(t => typeof(IProvideAttributeTable).IsAssignableFrom(t));
+            Type provider = System.Reflection.Assembly.Load(designAssembly).GetTypes().Single(t => typeof(IProvideAttributeTable).IsAssignableFrom(t));
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 
@@ -135,6 +136,25 @@ namespace RalleLio.Tests
             var item = DesignHost.Drop<MenuItem>(table);
             Assert.Equal(new Thickness(1), item.BorderThickness);
             Assert.Equal(Colors.LightGray, ((SolidColorBrush)item.BorderBrush).Color);
+        }
+    }
+
+    public class BannerRotatorDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.BannerRotator.VisualStudio.Design");
+
+        [Fact]
+        public void TheRotatorGetsItsInitializerAndTheItemStaysOffTheToolbox()
+        {
+            Assert.Equal("BannerRotatorControlInitializer", table.GetCustomAttributes(typeof(BannerRotator)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(BannerItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+
+            var banner = DesignHost.Drop<BannerRotator>(table);
+            Assert.Equal(new Thickness(1), banner.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)banner.BorderBrush).Color);
+            Assert.Equal(300, banner.Width);
+            Assert.Equal(150, banner.Height);
+            Assert.Equal(new[] { "Banner Item 1", "Banner Item 2" }, banner.Items.Cast<BannerItem>().Select(i => i.Content));
         }
     }
 }

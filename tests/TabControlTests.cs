@@ -21,7 +21,7 @@ namespace RalleLio.Tests
             {
                 tabs.Items.Add(new TabItem("Tab " + i) { Content = new TextBlock { Text = "Content " + i } });
             }
-            tabs.SelectionChanged += (s, e) => events.Add("selected " + ((TabItem)e.AddedItems[0]).Text);
+            tabs.SelectionChanged += (s, e) => events.Add("selected " + (e.AddedItems.Count == 0 ? "none" : ((TabItem)e.AddedItems[0]).Text));
             tabs.ItemClicked += (s, e) => events.Add("clicked " + e.TabItem.Text);
             PageHost.Show(tabs);
         }
@@ -46,6 +46,78 @@ namespace RalleLio.Tests
             Assert.Same(Tab(1), tabs.SelectedItem);
             Assert.Equal(new[] { false, true, false }, tabs.Items.Cast<TabItem>().Select(t => t.IsSelected));
             Assert.Equal(new[] { "selected Tab 1", "selected Tab 2", "clicked Tab 2" }, events);
+        }
+
+        [Fact]
+        public void TheSelectionFollowsItsTabWhenTabsAreAddedAndRemoved()
+        {
+            tabs.SelectedIndex = 1;
+            tabs.Items.Insert(0, new TabItem("Tab 0") { Content = new TextBlock { Text = "Content 0" } });
+            Plugin.Pump();
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.Equal(new[] { "Content 2" }, Shown());
+
+            tabs.Items.RemoveAt(2);
+            Plugin.Pump();
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.Equal("Tab 3", ((TabItem)tabs.SelectedItem).Text);
+            Assert.Equal(new[] { "Content 3" }, Shown());
+            Assert.Equal(new[] { "selected Tab 2", "selected Tab 3" }, events);
+
+            tabs.Items.Clear();
+            Plugin.Pump();
+            Assert.Equal(-1, tabs.SelectedIndex);
+            Assert.Null(tabs.SelectedItem);
+            Assert.Empty(Shown());
+            Assert.Equal("selected none", events.Last());
+        }
+
+        [Fact]
+        public void TheTabStripGoesToTheSideItsAlignmentNames()
+        {
+            tabs.SelectedIndex = 0;
+            var strip = Ui.Named<AnimatedScrollViewer>(tabs, "ScrollViewer");
+            var content = Ui.Named<ContentPresenter>(tabs, "ContentPresenter");
+            Assert.True(Ui.Offset(strip, tabs).Y < Ui.Offset(content, tabs).Y);
+            Assert.Equal(0, Tab(0).BorderThickness.Bottom);
+            Assert.Equal(1, Tab(1).BorderThickness.Bottom);
+
+            tabs.TabAlignment = TabAlignment.Bottom;
+            Plugin.Pump();
+            Assert.True(Ui.Offset(strip, tabs).Y > Ui.Offset(content, tabs).Y);
+            Assert.Equal(new Thickness(1, 0, 1, 1), Tab(0).BorderThickness);
+
+            tabs.TabAlignment = TabAlignment.Left;
+            Plugin.Pump();
+            Assert.True(Ui.Offset(strip, tabs).X < Ui.Offset(content, tabs).X);
+            Assert.True(Ui.Offset(Tab(1), tabs).Y > Ui.Offset(Tab(0), tabs).Y);
+            Assert.Equal(Ui.Offset(Tab(1), tabs).X, Ui.Offset(Tab(0), tabs).X);
+        }
+
+        [Fact]
+        public void HeadersThatDontFitScrollWithTheScrollElements()
+        {
+            var strip = Ui.Named<AnimatedScrollViewer>(tabs, "ScrollViewer");
+            var back = Ui.Named<AnimatedScrollElement>(strip, "ScrollBackElement");
+            var forward = Ui.Named<AnimatedScrollElement>(strip, "ScrollForwardElement");
+            Assert.Equal(Visibility.Collapsed, forward.Visibility);
+
+            for (int i = 4; i <= 12; i++) { tabs.Items.Add(new TabItem("Tab " + i)); }
+            Plugin.Pump();
+            Assert.Equal(Visibility.Visible, forward.Visibility);
+            Assert.False(back.IsEnabled);
+            double first = Ui.Offset(Tab(0), tabs).X;
+
+            Plugin.Click(forward);
+            Plugin.Pump();
+            Assert.True(strip.Offset > 0);
+            Assert.Equal(first - strip.Offset, Ui.Offset(Tab(0), tabs).X, 3);
+            Assert.True(back.IsEnabled);
+
+            Plugin.Click(back);
+            Plugin.Pump();
+            Assert.Equal(0, strip.Offset);
+            Assert.Equal(first, Ui.Offset(Tab(0), tabs).X, 3);
         }
     }
 }

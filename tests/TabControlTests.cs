@@ -1,15 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using Microsoft.Windows.Design;
+using Microsoft.Windows.Design.Features;
+using Microsoft.Windows.Design.Metadata;
 using RalleLio.Silverlight.Controls;
 using Silverlight.Host;
 using Xunit;
-using TabControl = RalleLio.Silverlight.Controls.TabControl;
-using TabItem = RalleLio.Silverlight.Controls.TabItem;
-
 namespace RalleLio.Tests
 {
+    // Inside the namespace: the design assembly declares a namespace TabControl.
+    using TabControl = RalleLio.Silverlight.Controls.TabControl;
+    using TabItem = RalleLio.Silverlight.Controls.TabItem;
+
     public class TabControlTests
     {
         readonly TabControl tabs = new TabControl { Width = 300, Height = 200 };
@@ -118,6 +124,31 @@ namespace RalleLio.Tests
             Plugin.Pump();
             Assert.Equal(0, strip.Offset);
             Assert.Equal(first, Ui.Offset(Tab(0), tabs).X, 3);
+        }
+    }
+
+    public class TabControlDesignTests
+    {
+        readonly AttributeTable table = ((IProvideAttributeTable)Activator.CreateInstance(Type.GetType(
+            "TabControl.VisualStudio.Design.RegisterMetadata, RalleLio.Silverlight.TabControl.VisualStudio.Design", true), true)).AttributeTable;
+
+        [Fact]
+        public void TheTableAndInitializerGiveANewTabControlTwoTabsAndHideItsParts()
+        {
+            Assert.Equal("TabControlInitializer", table.GetCustomAttributes(typeof(TabControl)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            foreach (Type hidden in new[] { typeof(TabItem), typeof(TabItemBase), typeof(TabPositionElement), typeof(AnimatedScrollViewer), typeof(AnimatedScrollElement), typeof(AnimatedPanelContentPresenter) })
+            {
+                Assert.False(table.GetCustomAttributes(hidden).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            }
+
+            var tabs = DesignHost.Drop<TabControl>(table);
+            Assert.Equal(new Thickness(1), tabs.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)tabs.BorderBrush).Color);
+            Assert.Equal(new[] { 200.0, 150.0 }, new[] { tabs.Width, tabs.Height });
+            Assert.Equal(new[] { "Tab 1", "Tab 2" }, tabs.Items.Cast<TabItem>().Select(t => t.Text));
+            Assert.Equal(0, tabs.SelectedIndex);
+            PageHost.Show(tabs);
+            Assert.Equal("Content 1", Ui.Find<TextBlock>(Ui.Named<ContentPresenter>(tabs, "ContentPresenter")).Text);
         }
     }
 }

@@ -127,6 +127,27 @@ namespace RalleLio.Tests
         }
     }
 
+    public class TabControlExampleTests
+    {
+        [Fact]
+        public void TheExampleShowsTheContentOfTheTabThatIsClickedOrSelected()
+        {
+            int exitCode;
+            string output = LauncherProcess.Run("examples/TabControl.xaml", out exitCode, "click OrdersTab", "select Tabs Notes");
+            Assert.Equal(0, exitCode);
+            string[] steps = output.Split(new[] { "> click OrdersTab", "> select Tabs Notes" }, StringSplitOptions.None);
+            Assert.Equal(3, steps.Length);
+            string[] tabs = { "GeneralTab", "OrdersTab", "NotesTab" };
+            string[] contents = { "Name and address", "Three open orders", "No notes yet" };
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Contains("TabControl 'Tabs' SelectedIndex=" + i + "\n", steps[i]);
+                Assert.Contains("TabItem '" + tabs[i] + "' \"" + tabs[i].Replace("Tab", "") + "\" IsSelected=True\n", steps[i]);
+                Assert.Equal(contents.Where((c, j) => j == i), contents.Where(c => steps[i].Contains("TextBlock \"" + c + "\"")));
+            }
+        }
+    }
+
     public class TabControlDesignTests
     {
         readonly AttributeTable table = ((IProvideAttributeTable)Activator.CreateInstance(Type.GetType(

@@ -10,6 +10,7 @@ using Microsoft.Windows.Design.Metadata;
 using RalleLio.Silverlight.Controls;
 using Silverlight.Host;
 using Xunit;
+
 namespace RalleLio.Tests
 {
     // Inside the namespace: the design assembly declares a namespace TabControl.
@@ -32,11 +33,21 @@ namespace RalleLio.Tests
             PageHost.Show(tabs);
         }
 
-        /// <summary>The texts of the content shown in the content area.</summary>
+        /// <summary>The tabs' contents that the control shows, each with where it is: "ContentPresenter: Content 1".</summary>
         string[] Shown()
         {
-            var presenter = Ui.Named<ContentPresenter>(tabs, "ContentPresenter");
-            return Ui.Find<TextBlock>(presenter) == null ? new string[0] : new[] { Ui.Find<TextBlock>(presenter).Text };
+            return Shown(tabs, "").ToArray();
+        }
+
+        static IEnumerable<string> Shown(DependencyObject element, string part)
+        {
+            var block = element as TextBlock;
+            if (block != null && block.Text.StartsWith("Content")) { yield return part + ": " + block.Text; }
+            string name = element is FrameworkElement && ((FrameworkElement)element).Name != "" ? ((FrameworkElement)element).Name : part;
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                foreach (string shown in Shown(VisualTreeHelper.GetChild(element, i), name)) { yield return shown; }
+            }
         }
 
         TabItem Tab(int index) { return (TabItem)tabs.Items[index]; }
@@ -45,13 +56,22 @@ namespace RalleLio.Tests
         public void ClickingAHeaderOrSettingTheIndexShowsThatTabsContentAlone()
         {
             tabs.SelectedIndex = 0;
-            Assert.Equal(new[] { "Content 1" }, Shown());
+            Assert.Equal(new[] { "ContentPresenter: Content 1" }, Shown());
             Plugin.Click(Ui.Find<TextBlock>(Tab(1), t => t.Text == "Tab 2"));
-            Assert.Equal(new[] { "Content 2" }, Shown());
+            Assert.Equal(new[] { "ContentPresenter: Content 2" }, Shown());
             Assert.Equal(1, tabs.SelectedIndex);
             Assert.Same(Tab(1), tabs.SelectedItem);
             Assert.Equal(new[] { false, true, false }, tabs.Items.Cast<TabItem>().Select(t => t.IsSelected));
             Assert.Equal(new[] { "selected Tab 1", "selected Tab 2", "clicked Tab 2" }, events);
+
+            // A click on the selected tab changes no selection; a tab selected through IsSelected is.
+            Plugin.Click(Tab(1));
+            Assert.Equal("clicked Tab 2", events.Last());
+            Assert.Equal(4, events.Count);
+            Tab(2).IsSelected = true;
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.False(Tab(1).IsSelected);
+            Assert.Equal(new[] { "ContentPresenter: Content 3" }, Shown());
         }
 
         [Fact]
@@ -61,13 +81,13 @@ namespace RalleLio.Tests
             tabs.Items.Insert(0, new TabItem("Tab 0") { Content = new TextBlock { Text = "Content 0" } });
             Plugin.Pump();
             Assert.Equal(2, tabs.SelectedIndex);
-            Assert.Equal(new[] { "Content 2" }, Shown());
+            Assert.Equal(new[] { "ContentPresenter: Content 2" }, Shown());
 
             tabs.Items.RemoveAt(2);
             Plugin.Pump();
             Assert.Equal(2, tabs.SelectedIndex);
             Assert.Equal("Tab 3", ((TabItem)tabs.SelectedItem).Text);
-            Assert.Equal(new[] { "Content 3" }, Shown());
+            Assert.Equal(new[] { "ContentPresenter: Content 3" }, Shown());
             Assert.Equal(new[] { "selected Tab 2", "selected Tab 3" }, events);
 
             tabs.Items.Clear();
@@ -106,6 +126,7 @@ namespace RalleLio.Tests
             var strip = Ui.Named<AnimatedScrollViewer>(tabs, "ScrollViewer");
             var back = Ui.Named<AnimatedScrollElement>(strip, "ScrollBackElement");
             var forward = Ui.Named<AnimatedScrollElement>(strip, "ScrollForwardElement");
+            var headers = Ui.Named<AnimatedPanelContentPresenter>(strip, "ScrollContentPresenter");
             Assert.Equal(Visibility.Collapsed, forward.Visibility);
 
             for (int i = 4; i <= 12; i++) { tabs.Items.Add(new TabItem("Tab " + i)); }
@@ -116,13 +137,13 @@ namespace RalleLio.Tests
 
             Plugin.Click(forward);
             Plugin.Pump();
-            Assert.True(strip.Offset > 0);
-            Assert.Equal(first - strip.Offset, Ui.Offset(Tab(0), tabs).X, 3);
+            Assert.True(headers.HorizontalOffset > 0);
+            Assert.Equal(first - headers.HorizontalOffset, Ui.Offset(Tab(0), tabs).X, 3);
             Assert.True(back.IsEnabled);
 
             Plugin.Click(back);
             Plugin.Pump();
-            Assert.Equal(0, strip.Offset);
+            Assert.Equal(0, headers.HorizontalOffset);
             Assert.Equal(first, Ui.Offset(Tab(0), tabs).X, 3);
         }
     }

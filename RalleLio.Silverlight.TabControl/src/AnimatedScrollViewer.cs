@@ -95,9 +95,9 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
-        /// Gets how far the content is scrolled.
+        /// How far the content is scrolled.
         /// </summary>
-        public double Offset
+        private double Offset
         {
             get { return ScrollInfo == null ? 0 : IsHorizontal ? ScrollInfo.HorizontalOffset : ScrollInfo.VerticalOffset; }
         }

@@ -171,8 +171,7 @@ namespace RalleLio.Tests
 
     public class TabControlDesignTests
     {
-        readonly AttributeTable table = ((IProvideAttributeTable)Activator.CreateInstance(Type.GetType(
-            "TabControl.VisualStudio.Design.RegisterMetadata, RalleLio.Silverlight.TabControl.VisualStudio.Design", true), true)).AttributeTable;
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.TabControl.VisualStudio.Design");
 
         [Fact]
         public void TheTableAndInitializerGiveANewTabControlTwoTabsAndHideItsParts()

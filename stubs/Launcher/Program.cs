@@ -2,7 +2,7 @@
 // creates its App, runs Startup (or loads a loose .xaml page as the root visual), lays the root visual
 // out at a window size, pumps the dispatcher and prints the visual tree. Typed commands stand in for
 // mouse and keyboard:
-//   click NAME | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
+//   click NAME (or the TEXT an element shows) | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
 using System;
 using System.Collections;
 using System.IO;
@@ -135,6 +135,11 @@ namespace Launcher
                 return;
             }
             FrameworkElement element = Find(words[1]);
+            if (element == null && command == "click")
+            {
+                // an element without a name is clicked by the text it shows
+                element = FindText(line.Substring(command.Length + 1));
+            }
             if (element == null)
             {
                 throw new ArgumentException("no element named " + words[1]);
@@ -160,23 +165,38 @@ namespace Launcher
             }
         }
 
-        /// <summary>Clicks the container of the item whose text is the given one.</summary>
+        /// <summary>Clicks the shown text of the item whose text is the given one (the same text first, else one
+        /// that holds it), among the list's items and, in a tree, their items.</summary>
         static void Select(ItemsControl list, string text)
         {
             if (list == null)
             {
                 throw new ArgumentException("not a list");
             }
-            for (int i = 0; i < list.Items.Count; i++)
+            TextBlock block = FindText(list, t => t == text) ?? FindText(list, t => t.Contains(text));
+            if (block == null)
             {
-                var container = list.ItemContainerGenerator.ContainerFromIndex(i) as UIElement;
-                if (container != null && TextOf(container).Contains(text))
+                throw new ArgumentException("no item " + text);
+            }
+            Plugin.Click(block);
+        }
+
+        static TextBlock FindText(UIElement element, Func<string, bool> match)
+        {
+            var block = element as TextBlock;
+            if (block != null && match(block.Text ?? ""))
+            {
+                return block;
+            }
+            foreach (UIElement child in Plugin.ChildrenOf(element))
+            {
+                TextBlock found = child.Visibility == Visibility.Visible ? FindText(child, match) : null;
+                if (found != null)
                 {
-                    Plugin.Click(container);
-                    return;
+                    return found;
                 }
             }
-            throw new ArgumentException("no item " + text);
+            return null;
         }
 
         static FrameworkElement Find(string name)
@@ -210,20 +230,18 @@ namespace Launcher
             return null;
         }
 
-        /// <summary>The text an element shows: its own and its descendants'.</summary>
-        static string TextOf(UIElement element)
+        /// <summary>The shown text block with the given text, in the topmost root first.</summary>
+        static FrameworkElement FindText(string text)
         {
-            var text = new StringBuilder();
-            var block = element as TextBlock;
-            if (block != null)
+            foreach (UIElement root in Plugin.Roots.Reverse())
             {
-                text.Append(block.Text);
+                FrameworkElement found = root.Visibility == Visibility.Visible ? FindText(root, t => t == text) : null;
+                if (found != null)
+                {
+                    return found;
+                }
             }
-            foreach (UIElement child in Plugin.ChildrenOf(element))
-            {
-                text.Append(TextOf(child));
-            }
-            return text.ToString();
+            return null;
         }
 
         static void PrintTree()

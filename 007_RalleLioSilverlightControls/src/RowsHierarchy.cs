@@ -78,6 +78,7 @@ namespace RalleLio.Silverlight.Controls
 
         internal override void PreRender()
         {
+            ApplyFilters();
             RenderingManager.Clear();
             UpdateColumnsIndexes();
             UpdateColumnsCount();

@@ -258,7 +258,13 @@ namespace System.Windows
         object Create(XElement element, object instance)
         {
             Type type = instance != null ? instance.GetType() : ElementType(element.Name);
-            if (typeof(FrameworkTemplate).IsAssignableFrom(type)) { return CreateTemplate(element, type); }
+            if (typeof(FrameworkTemplate).IsAssignableFrom(type))
+            {
+                object template = CreateTemplate(element, type);
+                XAttribute templateName = element.Attribute(X + "Name");
+                if (templateName != null) { names[templateName.Value] = template; }
+                return template;
+            }
             if (type == typeof(Style)) { return CreateStyle(element); }
             if (instance == null)
             {

@@ -28,7 +28,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 			HierarchyItem allCountriesItem = this.pivotGrid1.RowsHierarchy.Items.Add("All Countries");
             HierarchyItem country = allCountriesItem.Items.Add("USA"); 
             country.DataTemplate = this.itemDataTemplate; 
-            country.ImageSource = "images/usa.png";
+            country.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/usa.png", UriKind.Relative));
 			country.Items.Add("California");
 			country.Items.Add("Oregon");
 			country.Items.Add("Washington");
@@ -39,7 +39,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 
 			HierarchyItem country2 = allCountriesItem.Items.Add("Canada");
 			country2.DataTemplate = this.itemDataTemplate;
-			country2.ImageSource = "images/canada.png";
+			country2.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/canada.png", UriKind.Relative));
 			country2.Items.Add("Ontario");
 			country2.Items.Add("Quebec");
 			country2.Items.Add("Nova Scotia");
@@ -50,7 +50,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 
 			HierarchyItem country3 = allCountriesItem.Items.Add("Mexico");
 			country3.DataTemplate = this.itemDataTemplate;
-			country3.ImageSource = "images/mexico.png";
+			country3.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/mexico.png", UriKind.Relative));
 			country3.Items.Add("Baja California");
 			country3.Items.Add("Distrito Federal");
 			country3.Items.Add("San Luis Potosí");
@@ -71,7 +71,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 			this.pivotGrid1.RowsHierarchy.CompactStyleRenderingEnabled = true;
 			this.pivotGrid1.RowsHierarchy.ExpandAllItems();
 			this.pivotGrid1.ColumnsHierarchy.ExpandAllItems();
-			this.pivotGrid1.ColumnsHierarchy.AutoResize(AutoResizeMode.Star);
+			this.pivotGrid1.ColumnsHierarchy.AutoResize(AutoResizeMode.FIT_ALL);
 			this.pivotGrid1.RowsHierarchy.SetColumnWidth(0, 131);
 
 			// Set after AutoResize so this fixed width is not overwritten by star sizing.
@@ -121,10 +121,10 @@ namespace RalleLio.Silverlight.Examples.Grid
 			allCustomersItem.Items[4].CellDataTemplate = this.currencyCellTotalDataTemplate;
 
 			// These columns show the value supplied through CellValueNeeded for the row.
-			allCustomersItem.CellDataSource = GridCellDataSource.FirstRowCell;
-			allCustomersItem.Items[4].CellDataSource = GridCellDataSource.FirstRowCell;
+			allCustomersItem.CellDataSource = GridCellDataSource.Virtual;
+			allCustomersItem.Items[4].CellDataSource = GridCellDataSource.Virtual;
 
-			this.pivotGrid1.CellValueNeeded += new DataGrid.GridCellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
+			this.pivotGrid1.CellValueNeeded += new DataGrid.CellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
 
 			Style officeBlackHierarchyItemElementStyle = (Style)this.Resources["OfficeBlackHierarchyItemElementStyle"];
 			Style officeBlackScrollBarStyle = (Style)this.Resources["OfficeBlackScrollBarStyle"];

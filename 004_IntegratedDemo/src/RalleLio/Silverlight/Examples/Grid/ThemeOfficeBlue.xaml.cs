@@ -25,7 +25,7 @@ namespace RalleLio.Silverlight.Examples.Grid
             HierarchyItem topItem1 = this.pivotGrid1.RowsHierarchy.Items.Add("All Countries");
             HierarchyItem bottomItem1 = topItem1.Items.Add("USA");
             bottomItem1.DataTemplate = itemDataTemplate;
-            bottomItem1.ImageSource = "images/usa.png";
+            bottomItem1.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/usa.png", UriKind.Relative));
 
 
             bottomItem1.Items.Add("California");
@@ -38,7 +38,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 
             HierarchyItem bottomItem2 = topItem1.Items.Add("Canada");
             bottomItem2.DataTemplate = itemDataTemplate;
-            bottomItem2.ImageSource = "images/canada.png";
+            bottomItem2.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/canada.png", UriKind.Relative));
             
 
             bottomItem2.Items.Add("Ontario");
@@ -51,7 +51,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 
             HierarchyItem bottomItem3 = topItem1.Items.Add("Mexico");
             bottomItem3.DataTemplate = itemDataTemplate;
-            bottomItem3.ImageSource = "images/mexico.png";
+            bottomItem3.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/mexico.png", UriKind.Relative));
             
             bottomItem3.Items.Add("Baja California");
             bottomItem3.Items.Add("Distrito Federal");
@@ -81,7 +81,7 @@ namespace RalleLio.Silverlight.Examples.Grid
             // expand all items - if not expanded, the data won't appear
             ((Hierarchy)pivotGrid1.RowsHierarchy).ExpandAllItems();
             ((Hierarchy)pivotGrid1.ColumnsHierarchy).ExpandAllItems();
-            ((Hierarchy)pivotGrid1.ColumnsHierarchy).AutoResize(AutoResizeMode.FitToAvailableSpace);
+            ((Hierarchy)pivotGrid1.ColumnsHierarchy).AutoResize(AutoResizeMode.FIT_ALL);
             ((Hierarchy)pivotGrid1.RowsHierarchy).SetColumnWidth(0, 131);
             // The Total width is set after the auto-resize so that the auto-resize does not
             // override it.
@@ -136,12 +136,12 @@ namespace RalleLio.Silverlight.Examples.Grid
 
             // last column and last row in the hierarchy
             topItem3.Items[4].CellDataTemplate = currencyCellTotalDataTemplate;
-            topItem3.CellDataSource = GridCellDataSource.Custom;
+            topItem3.CellDataSource = GridCellDataSource.Virtual;
             // With a Custom data source these cells are filled by CellValueNeeded instead of
             // stored values.
-            topItem3.Items[4].CellDataSource = GridCellDataSource.Custom;
+            topItem3.Items[4].CellDataSource = GridCellDataSource.Virtual;
 
-            pivotGrid1.CellValueNeeded += new DataGrid.GridCellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
+            pivotGrid1.CellValueNeeded += new DataGrid.CellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
 
             // apply the office blue styles
             Style itemStyle = (Style)this.Resources["OfficeBlueHierarchyItemElementStyle"];

@@ -27,7 +27,7 @@ namespace RalleLio.Silverlight.Examples.Grid
             HierarchyItem all = ((Hierarchy)pivotGrid1.RowsHierarchy).Items.Add("All Countries");
             HierarchyItem usa = all.Items.Add("USA");
             usa.DataTemplate = itemDataTemplate;
-            usa.ImageSource = "images/usa.png";
+            usa.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/usa.png", UriKind.Relative));
             usa.Items.Add("California");
             usa.Items.Add("Oregon");
             usa.Items.Add("Washington");
@@ -37,7 +37,7 @@ namespace RalleLio.Silverlight.Examples.Grid
             usa.Items.Add("Alaska");
             HierarchyItem canada = all.Items.Add("Canada");
             canada.DataTemplate = itemDataTemplate;
-            canada.ImageSource = "images/canada.png";
+            canada.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/canada.png", UriKind.Relative));
             canada.Items.Add("Ontario");
             canada.Items.Add("Quebec");
             canada.Items.Add("Nova Scotia");
@@ -47,7 +47,7 @@ namespace RalleLio.Silverlight.Examples.Grid
             canada.Items.Add("Alberta");
             HierarchyItem mexico = all.Items.Add("Mexico");
             mexico.DataTemplate = itemDataTemplate;
-            mexico.ImageSource = "images/mexico.png";
+            mexico.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("images/mexico.png", UriKind.Relative));
             mexico.Items.Add("Baja California");
             mexico.Items.Add("Distrito Federal");
             mexico.Items.Add("San Luis Potosí");
@@ -70,7 +70,7 @@ namespace RalleLio.Silverlight.Examples.Grid
 
             ((Hierarchy)pivotGrid1.RowsHierarchy).ExpandAllItems();
             ((Hierarchy)pivotGrid1.ColumnsHierarchy).ExpandAllItems();
-            ((Hierarchy)pivotGrid1.ColumnsHierarchy).AutoResize(AutoResizeMode.FillToDesiredWidth);
+            ((Hierarchy)pivotGrid1.ColumnsHierarchy).AutoResize(AutoResizeMode.FIT_ALL);
 
             ((Hierarchy)pivotGrid1.RowsHierarchy).SetColumnWidth(0, 131);
             // This is set after AutoResize, so the Total column keeps 100 instead of the
@@ -131,11 +131,11 @@ namespace RalleLio.Silverlight.Examples.Grid
             allCustomers.Items[4].CellDataTemplate = currencyCellTotalDataTemplate;
             // These columns are not read from stored cells. Their values come from
             // pivotGrid1_CellValueNeeded.
-            allCustomers.CellDataSource = GridCellDataSource.CustomDataSource;
-            allCustomers.Items[4].CellDataSource = GridCellDataSource.CustomDataSource;
+            allCustomers.CellDataSource = GridCellDataSource.Virtual;
+            allCustomers.Items[4].CellDataSource = GridCellDataSource.Virtual;
 
             // The handler is attached after all stored values exist, because the totals read them.
-            pivotGrid1.CellValueNeeded +=new DataGrid.GridCellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
+            pivotGrid1.CellValueNeeded +=new DataGrid.CellValueNeededEventHandler(pivotGrid1_CellValueNeeded);
 
             // Apply style.
             Style hierarchyItemStyle = (Style)this.Resources["OfficeSilverHierarchyItemElementStyle"];

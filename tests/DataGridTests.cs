@@ -107,6 +107,7 @@ namespace RalleLio.Tests
             for (int i = 0; i < 3; i++)
                 grid.CellsArea.SetCellValue(rows[i], column, values[i]);
             PageHost.Show(grid);
+            grid.Refresh();
             return column;
         }
 
@@ -137,6 +138,7 @@ namespace RalleLio.Tests
             HierarchyItem[] rows;
             HierarchyItem column = ThreeRows(out rows);
             column.AllowFiltering = true;
+            column.Render();
             FilterValuesLoadedEventArgs loaded = null;
             grid.FilterValuesLoaded += (s, e) => loaded = e;
             grid.Refresh();
@@ -153,6 +155,13 @@ namespace RalleLio.Tests
             Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
             grid.Refresh();
             Assert.Equal(new[] { false, true, false }, rows.Select(r => r.Filtered));
+
+            // opened again, the list shows the value left out unchecked
+            Plugin.MouseMove(Plugin.CenterOf(header));
+            header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            Plugin.Click(Ui.Named<ToggleButton>(header, "FilterButton"));
+            Assert.Equal(new[] { "1", "2" }, Ui.Named<CheckedListBox>(grid, "filterCheckedListBox").Items.Cast<CheckedListBoxItem>()
+                .Skip(1).Where(i => i.IsChecked == true).Select(i => i.Text).OrderBy(t => t));
         }
     
         [Fact]
@@ -210,6 +219,100 @@ namespace RalleLio.Tests
                 Assert.Contains("TextBlock \"Mexico\"", shown);
                 Assert.Contains("GridCellElement", shown);
             }
+        }
+
+        GridCellElement CellShowing(string text)
+        {
+            Plugin.Pump();
+            return Ui.Find<GridCellElement>(grid, e => e.Visibility == Visibility.Visible && Ui.Find<System.Windows.Controls.TextBlock>(e, t => t.Text == text) != null);
+        }
+
+        [Fact]
+        public void CellValueNeededFillsComputedCellsAndAutoResizeFitsTheColumns()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            HierarchyItem twice = grid.ColumnsHierarchy.Items.Add("Twice the amount of this row, computed");
+            twice.CellDataSource = GridCellDataSource.Virtual;
+            grid.CellValueNeeded += (s, e) => e.CellValue = 2 * (double)grid.CellsArea.GetCellValue(e.RowItem, column);
+            Assert.Equal(6.0, grid.CellsArea.GetCellValue(rows[1], twice));
+
+            grid.ColumnsHierarchy.AutoResize(AutoResizeMode.FIT_ITEM_CONTENT);
+            grid.Refresh();
+            Assert.True(twice.Width > column.Width);
+            grid.ColumnsHierarchy.SetColumnWidth(0, 150);
+            column.Width = 150;
+            Assert.Equal(150, column.Width);
+        }
+
+        [Fact]
+        public void ClickingACellSelectsItArrowKeysMoveTheSelectionAndEnsureVisibleScrolls()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.Refresh();
+            Plugin.Click(CellShowing("2"));
+            Assert.Equal(new[] { "A" }, grid.CellsArea.SelectedCells.Select(c => c.RowItem.Text));
+            Plugin.KeyDown(System.Windows.Input.Key.Down);
+            Plugin.KeyUp(System.Windows.Input.Key.Down);
+            Assert.Equal(new[] { "B" }, grid.CellsArea.SelectedCells.Select(c => c.RowItem.Text));
+
+            for (int i = 0; i < 40; i++)
+                grid.RowsHierarchy.Items.Add("Row " + i);
+            grid.Refresh();
+            HierarchyItem last = grid.RowsHierarchy.Items[grid.RowsHierarchy.Items.Count - 1];
+            grid.EnsureVisible(last);
+            grid.Refresh();
+            Assert.True(grid.VerticalScroll > 0);
+        }
+
+        [Fact]
+        public void CtrlCCopiesTheSelectedCellsAndCtrlVPastesThemWhereAllowed()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.ColumnsHierarchy.Items.Add("Note");
+            grid.AllowCopy = grid.AllowPaste = true;
+            grid.Refresh();
+            Plugin.Click(CellShowing("3"));
+            Plugin.KeyDown(System.Windows.Input.Key.Ctrl);
+            Plugin.KeyDown(System.Windows.Input.Key.C);
+            Plugin.KeyUp(System.Windows.Input.Key.C);
+            Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
+            Assert.Equal("3", System.Windows.Clipboard.GetText().Trim());
+
+            Plugin.Click(CellShowing("1"));
+            Plugin.KeyDown(System.Windows.Input.Key.Ctrl);
+            Plugin.KeyDown(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
+            Assert.Equal("3", grid.CellsArea.GetCellValue(rows[2], column).ToString());
+        }
+
+        [Fact]
+        public void TheContextMenuOffersTheSortingAndFilteringItemsWhereAllowed()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            column.SortMode = GridItemSortMode.Automatic;
+            column.AllowFiltering = true;
+            grid.AllowContextMenuSorting = grid.AllowContextMenuFiltering = true;
+            grid.Refresh();
+            HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            ContextMenu menu = Ui.Named<ContextMenu>(grid, "contextMenu");
+            Plugin.MouseMove(Plugin.CenterOf(header));
+            Plugin.RightClick(Plugin.CenterOf(header));
+            Assert.True(menu.IsOpened);
+            Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort", "", "Filter", "Clear Filter" },
+                menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.False(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
+
+            menu.Close();
+            grid.AllowContextMenuFiltering = false;
+            grid.SortBy(column, false);
+            Plugin.RightClick(Plugin.CenterOf(header));
+            Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.True(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
         }
     }
 

@@ -277,6 +277,10 @@ namespace System.Windows.Input
 
         internal static void Key(Key key, bool down)
         {
+            // Ctrl, Shift and Alt are held from their key down to their key up
+            ModifierKeys modifier = key == System.Windows.Input.Key.Ctrl ? ModifierKeys.Control : key == System.Windows.Input.Key.Shift ? ModifierKeys.Shift
+                : key == System.Windows.Input.Key.Alt ? ModifierKeys.Alt : ModifierKeys.None;
+            Keyboard.Modifiers = down ? Keyboard.Modifiers | modifier : Keyboard.Modifiers & ~modifier;
             UIElement receiver = FocusManager.Focused ?? (Application.Current == null ? null : Application.Current.RootVisual);
             if (receiver != null) { receiver.Bubble(down ? UIElement.KeyDownEvent : UIElement.KeyUpEvent, new KeyEventArgs(key)); }
         }

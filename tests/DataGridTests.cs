@@ -42,14 +42,15 @@ namespace RalleLio.Tests
         }
 
         // binds the sales with Region in the rows, Year in the columns and Amount by the function
-        void BindPivot(PivotFieldFunction function)
+        void BindPivot(PivotFieldFunction function, bool show = true)
         {
             grid.BoundPivotRows.Add(new BoundField("Region", "Region"));
             grid.BoundPivotColumns.Add(new BoundField("Year", "Year"));
             grid.BoundPivotValues.Add(new BoundValueField("Amount", "Amount", function));
             grid.PivotRowsTotalsEnabled = true;
             grid.ItemsSource = Sales();
-            PageHost.Show(grid);
+            if (show)
+                PageHost.Show(grid);
         }
 
         [Fact]
@@ -313,6 +314,50 @@ namespace RalleLio.Tests
             Plugin.RightClick(Plugin.CenterOf(header));
             Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
             Assert.True(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
+        }
+
+        static ContextMenu OpenMenu()
+        {
+            return Plugin.Roots.Select(r => r as ContextMenu ?? Ui.Find<ContextMenu>(r)).Last(m => m != null && m.IsOpened);
+        }
+
+        [Fact]
+        public void ThePivotDesignPanelsMenuMovesAFieldToAnotherAreaAndChangesAValueFunction()
+        {
+            grid.BoundFields.Add(new BoundField("Year", "Year"));
+            BindPivot(PivotFieldFunction.Sum, false);
+            var design = new DataGridPivotDesign { DataGrid = grid, Width = 250, Height = 400 };
+            var page = new System.Windows.Controls.StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            grid.Width = 500;
+            page.Children.Add(design);
+            page.Children.Add(grid);
+            PageHost.Show(page);
+            design.UpdateFields();
+            Plugin.Pump();
+
+            ListBoxItem region = Ui.Find<ListBoxItem>(design, i => "Region".Equals(i.Key));
+            Plugin.RightClick(Plugin.CenterOf(region));
+            Plugin.Click(OpenMenu().Items.Cast<MenuItem>().First(i => i.Text == "Remove Field"));
+            Assert.Empty(grid.BoundPivotRows);
+            Assert.Same(Ui.Named<ListBox>(design, "FieldsAreaListBox"), region.ListBox);
+
+            // dragged from the fields onto the column area
+            Point from = Plugin.CenterOf(region), to = Plugin.CenterOf(Ui.Named<ListBox>(design, "ColumnAreaListBox"));
+            Plugin.MouseMove(from);
+            Plugin.MouseDown(from);
+            for (int step = 1; step <= 5; step++)
+                Plugin.MouseMove(new Point(from.X + (to.X - from.X) * step / 5, from.Y + (to.Y - from.Y) * step / 5));
+            Plugin.MouseUp(to);
+            Assert.Equal(new[] { "Year", "Region" }, grid.BoundPivotColumns.Select(f => f.DataField));
+            Assert.NotNull(Item(grid.ColumnsHierarchy, "East"));
+
+            ListBoxItem amount = Ui.Find<ListBoxItem>(design, i => "Amount".Equals(i.Key));
+            Plugin.RightClick(Plugin.CenterOf(amount));
+            ContextMenu menu = OpenMenu();
+            MenuItem function = menu.Items.Cast<MenuItem>().First(i => i.Text == "Function");
+            Plugin.Click(function);
+            Plugin.Click(function.Items.Cast<MenuItem>().First(i => i.Text == "Count"));
+            Assert.Equal(PivotFieldFunction.Count, grid.BoundPivotValues.Single().Function);
         }
     }
 

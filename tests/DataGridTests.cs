@@ -133,21 +133,28 @@ namespace RalleLio.Tests
             Assert.Null(grid.SortColumnItem);
         }
 
-        [Fact]
-        public void TheFilterWindowHidesTheRowsOfTheValuesUncheckedInItsList()
+        // hovers the column's header and clicks its filter button
+        HierarchyItemElement OpenFilterWindow(HierarchyItem column)
         {
-            HierarchyItem[] rows;
-            HierarchyItem column = ThreeRows(out rows);
             column.AllowFiltering = true;
             column.Render();
-            FilterValuesLoadedEventArgs loaded = null;
-            grid.FilterValuesLoaded += (s, e) => loaded = e;
             grid.Refresh();
             Plugin.Pump();
             HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             Plugin.MouseMove(Plugin.CenterOf(header));
             header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             Plugin.Click(Ui.Named<ToggleButton>(header, "FilterButton"));
+            return header;
+        }
+
+        [Fact]
+        public void TheFilterWindowHidesTheRowsOfTheValuesUncheckedInItsList()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            FilterValuesLoadedEventArgs loaded = null;
+            grid.FilterValuesLoaded += (s, e) => loaded = e;
+            HierarchyItemElement header = OpenFilterWindow(column);
 
             Assert.NotNull(loaded);
             Assert.Equal(Visibility.Visible, Ui.Named<Window>(grid, "filteringWindow").Visibility);
@@ -358,6 +365,26 @@ namespace RalleLio.Tests
             Plugin.Click(function);
             Plugin.Click(function.Items.Cast<MenuItem>().First(i => i.Text == "Count"));
             Assert.Equal(PivotFieldFunction.Count, grid.BoundPivotValues.Single().Function);
+        }
+
+        [Fact]
+        public void ACustomFilterJoinsTwoNumericConditionsWithAnd()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            column.ContentType = typeof(double);
+            OpenFilterWindow(column);
+
+            Plugin.Click(Ui.Named<ToggleButton>(grid, "buttonCustomFilter"));
+            Assert.Equal(Visibility.Visible, Ui.Named<System.Windows.Controls.StackPanel>(grid, "customFilter").Visibility);
+            // the lists start with "(Select)", then the operators in their enum's order
+            Ui.Named<ComboBox>(grid, "comboBoxFilters1").SelectedIndex = 1 + (int)NumericComparisonOperator.GREATER_THAN;
+            Ui.Named<TextBox>(grid, "textBoxValue1").Text = "1";
+            Ui.Named<ComboBox>(grid, "comboBoxFilters2").SelectedIndex = 1 + (int)NumericComparisonOperator.LESS_THAN;
+            Ui.Named<TextBox>(grid, "textBoxValue2").Text = "3";
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
+            grid.Refresh();
+            Assert.Equal(new[] { false, true, true }, rows.Select(r => r.Filtered));
         }
     }
 

@@ -386,6 +386,33 @@ namespace RalleLio.Tests
             grid.Refresh();
             Assert.Equal(new[] { false, true, true }, rows.Select(r => r.Filtered));
         }
+
+        [Fact]
+        public void GroupingByAColumnNestsTheRowsUnderItsValuesBesideTheGroupsHeader()
+        {
+            BoundField region = new BoundField("Region", "Region");
+            grid.BoundFields.Add(region);
+            grid.BoundFields.Add(new BoundField("Amount", "Amount"));
+            grid.ItemsSource = Sales();
+            grid.GroupingEnabled = true;
+            var header = new DataGridGroupsHeader { DataGrid = grid };
+            var item = new DataGridGroupsHeaderItem { Content = "Region" };
+            header.Items.Add(item);
+            grid.GroupingColumns.Add(region);
+            var page = new System.Windows.Controls.StackPanel();
+            page.Children.Add(header);
+            page.Children.Add(grid);
+            PageHost.Show(page);
+            grid.Refresh();
+
+            Assert.Equal(new[] { "East", "West" }, grid.RowsHierarchy.Items.Select(i => i.Text));
+            Assert.Equal(3, grid.RowsHierarchy.Items[0].Items.Count);
+            Assert.True(grid.ColumnsHierarchy.IsGroupingColumn(grid.ColumnsHierarchy.Items[0]));
+            Assert.Same(grid.ColumnsHierarchy.Items[0], header.GetAssociatedItem(item));
+
+            grid.GroupingColumns.Remove(region);
+            Assert.Equal(4, grid.RowsHierarchy.Items.Count);
+        }
     }
 
     public class DataGridDesignTests

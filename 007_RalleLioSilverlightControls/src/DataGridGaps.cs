@@ -240,7 +240,8 @@ namespace RalleLio.Silverlight.Controls
         /// Builds the grid from ItemsSource: a pivot table when pivot rows, columns or values are
         /// bound (items from the distinct values, cells aggregating the records they share), else
         /// one column per bound field (per property when none is given and AutoGenerateColumns is
-        /// set) and one row per record. Records that a bound field filter rejects are left out.
+        /// set) and one row per record, under a group row per value of each grouping column while
+        /// grouping is enabled. Records that a bound field filter rejects are left out.
         /// </summary>
         public void DataBind()
         {
@@ -263,6 +264,13 @@ namespace RalleLio.Silverlight.Controls
                 }
                 PropertyInfo[] properties = DataConnection.DataProperties;
                 bool pivot = pivotRows.Count > 0 || pivotColumns.Count > 0 || pivotValueFields.Count > 0;
+                bool grouped = !pivot && isGroupingEnabled && groupingColumns.Count > 0;
+                if (grouped)
+                {
+                    // the leading columns stand for the grouping levels
+                    foreach (BoundField field in groupingColumns)
+                        columnsHierarchy.Items.Add(field.Text);
+                }
                 if (!pivot)
                 {
                     if (boundFields.Count == 0 && AutoGenerateColumns)
@@ -285,7 +293,25 @@ namespace RalleLio.Silverlight.Controls
                     }
                     else
                     {
-                        HierarchyItem row = rowsHierarchy.Items.Add((i + 1).ToString());
+                        HierarchyItemsCollection rowItems = rowsHierarchy.Items;
+                        if (grouped)
+                        {
+                            // one group item per grouping level and value, the records below
+                            string prefix = "";
+                            foreach (BoundField field in groupingColumns)
+                            {
+                                object value = GetBoundFieldValue(record, properties, field);
+                                prefix += "\n" + value;
+                                HierarchyItem group;
+                                if (!rowPrefixes.TryGetValue(prefix, out group))
+                                {
+                                    group = rowItems.Add(value == null ? "" : value.ToString());
+                                    rowPrefixes.Add(prefix, group);
+                                }
+                                rowItems = group.Items;
+                            }
+                        }
+                        HierarchyItem row = rowItems.Add((i + 1).ToString());
                         row.BoundFieldIndex = i;
                     }
                 }

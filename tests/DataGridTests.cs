@@ -413,6 +413,30 @@ namespace RalleLio.Tests
             grid.GroupingColumns.Remove(region);
             Assert.Equal(4, grid.RowsHierarchy.Items.Count);
         }
+
+        // writes rows of tab-separated columns
+        class TextWriterExport : IExportWriter
+        {
+            System.IO.StreamWriter writer;
+            readonly List<string> row = new List<string>();
+            public bool Create(System.IO.Stream stream) { writer = new System.IO.StreamWriter(stream); return true; }
+            public void Close() { writer.Flush(); }
+            public void BeginRow() { row.Clear(); }
+            public void EndRow() { writer.WriteLine(string.Join("\t", row)); }
+            public void AddColumn(string text) { row.Add(text); }
+            public void AddColumn(object value) { row.Add(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)); }
+        }
+
+        [Fact]
+        public void ExportWritesTheHeadersAndTheCellsAsCellDataExportFormatLeavesThem()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.CellDataExportFormat += (s, e) => { if (e.Cell.RowItem.Text == "B") e.Value = "three"; };
+            var stream = new System.IO.MemoryStream();
+            grid.Export(new TextWriterExport(), stream);
+            Assert.Equal("\tAmount\nA\t2\nB\tthree\nC\t1\n", System.Text.Encoding.UTF8.GetString(stream.ToArray()).Replace("\r\n", "\n"));
+        }
     }
 
     public class DataGridDesignTests

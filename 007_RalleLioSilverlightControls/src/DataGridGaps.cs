@@ -11,8 +11,8 @@ namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
     /// The DataGrid members that its other parts call and none of them holds: the handler lists
-    /// behind the events, the bound field collections, data binding, sorting by value and the
-    /// property change notification.
+    /// behind the events, the bound field collections, data binding, export through an
+    /// IExportWriter, sorting by value and the property change notification.
     /// </summary>
     public partial class DataGrid : UserControl, INotifyPropertyChanged, IDisposable
     {
@@ -370,6 +370,40 @@ namespace RalleLio.Silverlight.Controls
             if (hasNull)
                 values[DBNull.Value] = true;
             return true;
+        }
+        #endregion
+
+        #region Export
+        /// <summary>
+        /// Writes the grid through the writer into the stream: a row of the visible leaf columns'
+        /// texts, then a row per visible leaf row, its text and then its cells, each cell's value
+        /// passed through CellDataExportFormat first.
+        /// </summary>
+        public void Export(IExportWriter writer, System.IO.Stream stream)
+        {
+            if (!writer.Create(stream))
+                return;
+            List<HierarchyItem> rows, columns;
+            rowsHierarchy.GetVisibleLeafLevelItems(out rows);
+            columnsHierarchy.GetVisibleLeafLevelItems(out columns);
+            writer.BeginRow();
+            writer.AddColumn("");
+            foreach (HierarchyItem column in columns)
+                writer.AddColumn(column.Text);
+            writer.EndRow();
+            foreach (HierarchyItem row in rows)
+            {
+                writer.BeginRow();
+                writer.AddColumn(row.Text);
+                foreach (HierarchyItem column in columns)
+                {
+                    CellDataExportEventArgs args = new CellDataExportEventArgs(new GridCell(row, column, cellsArea), cellsArea.GetCellValue(row, column));
+                    OnCellDataExportFormat(args);
+                    writer.AddColumn(args.Value);
+                }
+                writer.EndRow();
+            }
+            writer.Close();
         }
         #endregion
 

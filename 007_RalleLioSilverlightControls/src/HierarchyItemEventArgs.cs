@@ -79,13 +79,17 @@ namespace RalleLio.Silverlight.Controls
     }
 
     /// <summary>
-    /// Represents event args for the CellDataExportFormat event.
+    /// Represents event args for the CellDataExportFormat event: handlers may replace the value
+    /// that is written for the cell.
     /// </summary>
     public class CellDataExportEventArgs : CellEventArgs
     {
-        public CellDataExportEventArgs(GridCell cell)
+        public CellDataExportEventArgs(GridCell cell, object value)
             : base(cell)
         {
+            Value = value;
         }
+
+        public object Value { get; set; }
     }
 }

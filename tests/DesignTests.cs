@@ -105,4 +105,35 @@ namespace RalleLio.Tests
             DesignHost.Drop<InputBase>(table);
         }
     }
+
+    public class NavigationPanesDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.NavigationPanes.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesThePanesTheirInitializersAndHidesTheirParts()
+        {
+            Assert.Equal("OutlookPaneInitializer", table.GetCustomAttributes(typeof(OutlookPane)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal("NavigationPaneInitializer", table.GetCustomAttributes(typeof(NavigationPane)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal(new[] { "LayoutPanel", "NavigationPaneItem", "OutlookPaneHeaderItem", "OutlookPaneItem", "OutlookPaneStatus", "PaneIndicatorButton" },
+                table.AttributedTypes.Where(t => table.GetCustomAttributes(t).OfType<ToolboxBrowsableAttribute>().Any(a => !a.Browsable)).Select(t => t.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void TheInitializersGiveANewPaneItsBorderSizeAndSampleItems()
+        {
+            var navigationPane = DesignHost.Drop<NavigationPane>(table);
+            Assert.Equal(new Thickness(1), navigationPane.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)navigationPane.BorderBrush).Color);
+            Assert.Equal(250, navigationPane.Height);
+
+            var pane = DesignHost.Drop<OutlookPane>(table);
+            Assert.Equal(200, pane.Width);
+            Assert.Equal(250, pane.Height);
+            Assert.Equal(200, pane.DefaultWidth);
+            Assert.Equal(25, pane.CollapseWidth);
+            Assert.Equal(new object[] { "Content 1", "Content 2" }, pane.Items.Cast<OutlookPaneItem>().Select(i => i.Content));
+            Assert.Equal("Header Item 1", pane.SelectedItem.DefaultHeader);
+        }
+    }
 }

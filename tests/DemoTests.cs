@@ -58,6 +58,20 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void TheOfficeBlackStylePageOpensOnItsFirstPaneItemAndSwitchesToAnother()
+        {
+            string output = Launch("select ExampleList OfficeBlackStyle", "select OutlookPane Laptops");
+            int switched = output.IndexOf("> select OutlookPane", StringComparison.Ordinal);
+            string opened = output.Substring(0, switched);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=0", opened);
+            Assert.Contains("\"All Hardware\"", opened);
+            string after = output.Substring(switched);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", after);
+            Assert.Contains("\"All Laptops\"", after);
+            Assert.Contains("\"Latitude: Dell\"", after);
+        }
+
+        [Fact]
         public void HardwareAndLaptopsListTheApplicationsResources()
         {
             new App();

@@ -157,4 +157,28 @@ namespace RalleLio.Tests
             Assert.Equal(new[] { "Banner Item 1", "Banner Item 2" }, banner.Items.Cast<BannerItem>().Select(i => i.Content));
         }
     }
+
+    public class TreeViewDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.TreeView.VisualStudio.Design");
+
+        [Fact]
+        public void ANewTreeGetsItsBorderSizeAndSampleItemsAndANewItemItsDefaultRotation()
+        {
+            Assert.False(table.GetCustomAttributes(typeof(IndicatorButton)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            var tree = DesignHost.Drop<RalleLio.Silverlight.Controls.TreeView>(table);
+            Assert.Equal(new Thickness(1), tree.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)tree.BorderBrush).Color);
+            Assert.Equal(new[] { 200.0, 250.0 }, new[] { tree.Width, tree.Height });
+            var first = (TreeViewItem)tree.Items[0];
+            Assert.Equal(new[] { "Tree Item 1", "Tree Item 2" }, tree.Items.Cast<TreeViewItem>().Select(i => i.Text));
+            Assert.True(first.IsExpanded);
+            Assert.Equal(new[] { "Tree Sub Item 1", "Tree Sub Item 2", "Tree Sub Item 3" }, first.Items.Cast<TreeViewItem>().Select(i => i.Text));
+
+            var item = new TreeViewItem { AllowDefaultIndicatorsRotation = false };
+            var feature = table.GetCustomAttributes(typeof(TreeViewItem)).OfType<FeatureAttribute>().Single();
+            ((DefaultInitializer)Activator.CreateInstance(feature.FeatureProviderType, true)).InitializeDefaults(new ModelItem(item));
+            Assert.True(item.AllowDefaultIndicatorsRotation);
+        }
+    }
 }

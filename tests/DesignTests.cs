@@ -12,6 +12,9 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
+    // inside the namespace: the design assembly's own namespace Menu stands at the top level
+    using Menu = RalleLio.Silverlight.Controls.Menu;
+    using MenuItem = RalleLio.Silverlight.Controls.MenuItem;
     using BannerRotator = RalleLio.Silverlight.Controls.BannerRotator;
 
     /// <summary>
@@ -136,6 +139,34 @@ namespace RalleLio.Tests
             Assert.Equal(25, pane.CollapseWidth);
             Assert.Equal(new object[] { "Content 1", "Content 2" }, pane.Items.Cast<OutlookPaneItem>().Select(i => i.Content));
             Assert.Equal("Header Item 1", pane.SelectedItem.DefaultHeader);
+        }
+    }
+
+    public class MenuDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Menu.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesMenuAndMenuItemTheirInitializersAndHidesMenuItem()
+        {
+            Assert.Equal(new[] { typeof(Menu), typeof(MenuItem) }, table.AttributedTypes.OrderBy(t => t.Name));
+            Assert.Equal("MenuControlInitializer", table.GetCustomAttributes(typeof(Menu)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal("MenuItemInitializer", table.GetCustomAttributes(typeof(MenuItem)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(MenuItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+        }
+
+        [Fact]
+        public void TheInitializersGiveANewMenuItsItemsAndANewMenuItemItsBorder()
+        {
+            var menu = DesignHost.Drop<Menu>(table);
+            Assert.Equal(new Thickness(2), menu.BorderThickness);
+            Assert.Equal(200, menu.Width);
+            Assert.Equal(VerticalAlignment.Top, menu.VerticalAlignment);
+            Assert.Equal(new[] { "Item 1", "Item 2" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.Equal(new[] { "Sub Item 1", "Sub Item 2", "Sub Item 3" }, ((MenuItem)menu.Items[0]).Items.Cast<MenuItem>().Select(i => i.Text));
+            var item = DesignHost.Drop<MenuItem>(table);
+            Assert.Equal(new Thickness(1), item.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)item.BorderBrush).Color);
         }
     }
 

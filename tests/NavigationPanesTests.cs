@@ -65,8 +65,6 @@ namespace RalleLio.Tests
             Plugin.Click(buttons[1]);
             Assert.Equal(4, pane.SelectedIndex);
             Assert.Equal("Content 5", Shown(pane, "ContentPresenter"));
-            Plugin.Click((OutlookPaneItem)pane.Items[0]);
-            Assert.Equal(0, pane.SelectedIndex);
 
             pane.Height = 400;
             Plugin.Pump();

@@ -7,7 +7,7 @@ namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
     /// Stacks its children from the top, as many whole ones as fit in its height; the others get
-    /// no room and take no clicks. It is the OutlookPane's items panel and tells the pane how many fit.
+    /// no room. It is the OutlookPane's items panel and tells the pane how many fit.
     /// </summary>
     public class LayoutPanel : Panel
     {
@@ -37,7 +37,6 @@ namespace RalleLio.Silverlight.Controls
             {
                 if (!full && top + child.DesiredSize.Height <= finalSize.Height)
                 {
-                    child.IsHitTestVisible = true;
                     child.Arrange(new Rect(0, top, finalSize.Width, child.DesiredSize.Height));
                     top += child.DesiredSize.Height;
                     count++;
@@ -45,7 +44,6 @@ namespace RalleLio.Silverlight.Controls
                 else
                 {
                     full = true;
-                    child.IsHitTestVisible = false;
                     child.Arrange(new Rect());
                 }
             }

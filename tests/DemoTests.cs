@@ -42,31 +42,20 @@ namespace RalleLio.Tests
         }
 
         [Fact]
-        public void TheOfficeBlackStylePageOpensOnItsFirstPaneItemAndSwitchesToAnother()
+        public void TheNavigationPanesPagesOpenOnTheirFirstPaneItemAndSwitchToAnother()
         {
-            string output = Launch("select ExampleList OfficeBlackStyle", "select OutlookPane Laptops");
-            int switched = output.IndexOf("> select OutlookPane", StringComparison.Ordinal);
-            string opened = output.Substring(0, switched);
-            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=0", opened);
-            Assert.Contains("\"All Hardware\"", opened);
-            string after = output.Substring(switched);
-            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", after);
-            Assert.Contains("\"All Laptops\"", after);
-            Assert.Contains("\"Latitude: Dell\"", after);
-        }
-
-        [Fact]
-        public void TheOfficeSilverStylePageShowsTheHardwareTreeAndSwitchesToTheLaptopTree()
-        {
-            string output = Launch("select ExampleList OfficeSilverStyle", "select OutlookPane Laptops");
-            int switched = output.IndexOf("> select OutlookPane", StringComparison.Ordinal);
-            string opened = output.Substring(0, switched);
-            Assert.Contains("TreeView 'HardwareTree'", opened);
-            Assert.Contains("\"Mobile\"", opened);
-            string after = output.Substring(switched);
-            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", after);
-            Assert.Contains("TreeView 'LaptopTree'", after);
-            Assert.Contains("\"Latitude\"", after);
+            string output = Launch("select ExampleList OfficeBlackStyle", "select OutlookPane Laptops", "select ExampleList OfficeSilverStyle", "select OutlookPane Laptops");
+            string[] steps = output.Split(new[] { "> select " }, StringSplitOptions.None);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=0", steps[1]);
+            Assert.Contains("\"All Hardware\"", steps[1]);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", steps[2]);
+            Assert.Contains("\"All Laptops\"", steps[2]);
+            Assert.Contains("\"Latitude: Dell\"", steps[2]);
+            Assert.Contains("TreeView 'HardwareTree'", steps[3]);
+            Assert.Contains("\"Mobile\"", steps[3]);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", steps[4]);
+            Assert.Contains("TreeView 'LaptopTree'", steps[4]);
+            Assert.Contains("\"Latitude\"", steps[4]);
         }
 
         [Fact]

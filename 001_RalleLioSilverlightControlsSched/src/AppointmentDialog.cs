@@ -563,7 +563,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 // filled.
                 if (scheduler.Resources.Count > ResourceComboBox.SelectedIndex)
                 {
-                    appointment.ResourceId = (object)scheduler.Resources[ResourceComboBox.SelectedIndex].Id;
+                    appointment.ResourceId = scheduler.Resources[ResourceComboBox.SelectedIndex].Id;
                 } 
             }
             if(recurrenceDialog != null)

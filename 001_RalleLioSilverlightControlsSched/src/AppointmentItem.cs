@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using System.Windows.Resources;
-using RalleLio.Silverlight.Editors;
 using RalleLio.Silverlight.Extensions;
 using RalleLio.Silverlight.Menu;
 namespace RalleLio.Silverlight.Controls.Scheduler

@@ -6,6 +6,7 @@ using System.ComponentModel;
 
 namespace RalleLio.Silverlight.Controls.Scheduler
 {
+    using Calendar = System.Globalization.Calendar;
     /// <summary>
     /// Represents a daily recurrence pattern.
     /// </summary>

@@ -3519,7 +3519,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
 		public double GetDefaultTableWidth()
 		{
-			IView view = this.View;
+			View view = this.View;
 			if (view == null)
 			{
 				return 0;

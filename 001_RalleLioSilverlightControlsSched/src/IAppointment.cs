@@ -1,7 +1,6 @@
 #region using
 using System;
 using System.ComponentModel;
-using RalleLio.Silverlight.Controls.Scheduler.Internal;
 #endregion
 namespace RalleLio.Silverlight.Controls.Scheduler
 {

@@ -1,4 +1,3 @@
-using RalleLio.Silverlight.Controls.Scheduler.Internal;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;

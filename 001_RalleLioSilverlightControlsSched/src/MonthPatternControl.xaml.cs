@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using RalleLio.Silverlight.Editors;
 using RalleLio.Silverlight.Controls.Scheduler;
 namespace RalleLio.Silverlight.Controls.Scheduler
 {

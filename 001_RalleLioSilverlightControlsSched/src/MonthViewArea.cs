@@ -7,8 +7,6 @@ using System.Collections.Specialized;
 using System.Windows.Media;
 using System.Windows;
 using RalleLio.Utilities;
-using RalleLio.WPF.Controls.Scheduler;
-using RalleLio.Utilities.Exceptions;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Shapes;

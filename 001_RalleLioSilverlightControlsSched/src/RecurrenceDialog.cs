@@ -563,7 +563,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 content.Margin = new Thickness(5);
                 content.HorizontalAlignment = HorizontalAlignment.Center;
                 content.VerticalAlignment = VerticalAlignment.Center;
-                window.ResizeMode = ResizeMode.None;
+                window.ResizeMode = ResizeMode.NoResize;
                 content.Text = this.Scheduler.Localization.GetString(SchedulerLocalizationNames.RecurrenceDialogValidationWindowMessage);
                 window.Content = content;
                 window.WindowMode = WindowMode.Modal;

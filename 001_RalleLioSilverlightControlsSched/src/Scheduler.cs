@@ -17,7 +17,7 @@ using System.Windows.Threading;
 using System.Windows.Browser;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
-using Controls.Scheduler;
+using ViewModes = RalleLio.Silverlight.Controls.Scheduler;
 using RalleLio.Utilities;
 using System.Globalization;
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 namespace RalleLio.Silverlight.Controls.Scheduler
 {
+    using Calendar = System.Globalization.Calendar;
     /// <summary>
     /// WeekRecurrencePattern class is a preset that represents weekly appointments
     /// </summary>

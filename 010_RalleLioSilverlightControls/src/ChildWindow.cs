@@ -189,10 +189,7 @@ namespace RalleLio.Silverlight.Controls
         private void Close()
         {
             CancelEventArgs args = new CancelEventArgs();
-            if (this.Closing != null)
-            {
-                this.Closing(this, args);
-            }
+            this.OnClosing(args);
             if (args.Cancel)
             {
                 return;
@@ -202,6 +199,17 @@ namespace RalleLio.Silverlight.Controls
             if (this.Closed != null)
             {
                 this.Closed(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Raises Closing; a handler or an override can cancel the close.
+        /// </summary>
+        protected virtual void OnClosing(CancelEventArgs e)
+        {
+            if (this.Closing != null)
+            {
+                this.Closing(this, e);
             }
         }
 

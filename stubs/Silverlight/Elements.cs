@@ -15,6 +15,8 @@ namespace System.Windows.Media
     [System.ComponentModel.TypeConverter(typeof(XamlTypeConverter))]
     public abstract class ImageSource : DependencyObject { }
 
+    public sealed class PointCollection : Collection<Point> { }
+
     [System.ComponentModel.TypeConverter(typeof(XamlTypeConverter))]
     public abstract class Geometry : DependencyObject { }
 
@@ -42,6 +44,8 @@ namespace System.Windows.Media.Imaging
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
         public Uri UriSource { get; set; }
+        /// <summary>Nothing is decoded: no image is drawn.</summary>
+        public void SetSource(System.IO.Stream streamSource) { }
     }
 }
 
@@ -72,6 +76,12 @@ namespace System.Windows.Shapes
         public double Y2 { get; set; }
     }
 
+    public sealed class Polygon : Shape
+    {
+        private PointCollection points = new PointCollection();
+        public PointCollection Points { get { return points; } set { points = value; } }
+    }
+
     public sealed class Path : Shape
     {
         public static readonly DependencyProperty DataProperty = DependencyProperty.Register("Data", typeof(Geometry), typeof(Path), null);
@@ -81,6 +91,8 @@ namespace System.Windows.Shapes
 
 namespace System.Windows.Controls.Primitives
 {
+    public enum PlacementMode { Bottom, Right, Mouse, Left, Top }
+
     public enum ScrollEventType { SmallDecrement, SmallIncrement, LargeDecrement, LargeIncrement, ThumbPosition, ThumbTrack, First, Last, EndScroll }
 
     public delegate void ScrollEventHandler(object sender, ScrollEventArgs e);
@@ -258,6 +270,11 @@ namespace System.Windows.Controls
 
         /// <summary>Without a template a button shows its content directly.</summary>
         protected override void OnClick() { base.OnClick(); }
+    }
+
+    public class HyperlinkButton : ButtonBase
+    {
+        public Uri NavigateUri { get; set; }
     }
 
     public sealed class ItemCollection : ObservableCollection<object> { }
@@ -470,7 +487,33 @@ namespace System.Windows.Controls
         }
     }
 
-    public class ToolTip : ContentControl { }
+    /// <summary>Opening a tooltip puts it in a popup of its own and raises Opened; nothing is drawn.</summary>
+    public class ToolTip : ContentControl
+    {
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(ToolTip), new PropertyMetadata(false, OnIsOpenChanged));
+        private Popup popup;
+        public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
+        public UIElement PlacementTarget { get; set; }
+        public PlacementMode Placement { get; set; }
+        public event RoutedEventHandler Opened;
+        public event RoutedEventHandler Closed;
+
+        static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var toolTip = (ToolTip)d;
+            if ((bool)e.NewValue)
+            {
+                if (toolTip.popup == null) { toolTip.popup = new Popup { Child = toolTip }; }
+                toolTip.popup.IsOpen = true;
+                if (toolTip.Opened != null) { toolTip.Opened(toolTip, new RoutedEventArgs()); }
+            }
+            else if (toolTip.popup != null)
+            {
+                toolTip.popup.IsOpen = false;
+                if (toolTip.Closed != null) { toolTip.Closed(toolTip, new RoutedEventArgs()); }
+            }
+        }
+    }
 
     public static class ToolTipService
     {

@@ -1,5 +1,7 @@
 // Stand-in for the Silverlight runtime: colours, brushes, transforms and fonts (no rendering).
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Markup;
@@ -113,6 +115,11 @@ namespace System.Windows.Media
         public static DependencyObject GetChild(DependencyObject reference, int childIndex)
         {
             return ((UIElement)reference).VisualChildren[childIndex];
+        }
+
+        public static IEnumerable<Popup> GetOpenPopups()
+        {
+            return LayoutManager.OpenPopups.Select(p => p.Key).Distinct().ToList();
         }
 
     }

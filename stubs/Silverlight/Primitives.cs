@@ -55,6 +55,10 @@ namespace System.Windows
         public static Rect Empty { get { return new Rect(double.PositiveInfinity, double.PositiveInfinity, double.NegativeInfinity, double.NegativeInfinity); } }
         public bool IsEmpty { get { return Width < 0; } }
         public bool Contains(Point point) { return point.X >= X && point.X - Width <= X && point.Y >= Y && point.Y - Height <= Y; }
+        public static bool operator ==(Rect a, Rect b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
+        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Rect && (Rect)o == this; }
+        public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode() ^ Width.GetHashCode() ^ Height.GetHashCode(); }
         public void Intersect(Rect rect)
         {
             double left = Math.Max(X, rect.X), top = Math.Max(Y, rect.Y);

@@ -54,6 +54,17 @@ namespace System.Windows.Media
 
     public sealed class LinearGradientBrush : GradientBrush
     {
+        public LinearGradientBrush() { }
+
+        /// <summary>The gradient runs from the centre's opposite side along the angle, in degrees.</summary>
+        public LinearGradientBrush(GradientStopCollection gradientStopCollection, double angle)
+        {
+            GradientStops = gradientStopCollection;
+            double radians = angle * Math.PI / 180;
+            StartPoint = new Point(0.5 - Math.Cos(radians) / 2, 0.5 - Math.Sin(radians) / 2);
+            EndPoint = new Point(0.5 + Math.Cos(radians) / 2, 0.5 + Math.Sin(radians) / 2);
+        }
+
         public Point StartPoint { get; set; }
         public Point EndPoint { get; set; } = new Point(1, 1);
     }

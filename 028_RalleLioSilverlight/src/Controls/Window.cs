@@ -18,7 +18,12 @@ namespace RalleLio.Silverlight.Controls
         /// <summary>
         /// The window is centred in the application's area.
         /// </summary>
-        CenterScreen
+        CenterScreen,
+
+        /// <summary>
+        /// The window is centred over the window that opens it.
+        /// </summary>
+        CenterOwner
     }
 
     /// <summary>

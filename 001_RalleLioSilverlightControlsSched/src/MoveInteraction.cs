@@ -1,0 +1,296 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.ComponentModel;
+
+namespace RalleLio.Silverlight.Controls.Scheduler
+{
+    /// <summary>
+    /// Drives moving of appointment items by dragging them. A press on an item and a move of the
+    /// pointer start the move; the item's copy follows the cell under the pointer and the release
+    /// drops the appointment there. Escape undoes the move.
+    /// </summary>
+    public class MoveInteraction : INotifyPropertyChanged
+    {
+        #region Properties
+
+        public event EventHandler<AppointmentItemEventArgs> MoveStarted;
+
+        public event EventHandler<AppointmentItemCancelEventArgs> MoveStarting;
+
+        public event EventHandler<AppointmentItemEventArgs> MoveEnded;
+
+        public event EventHandler<AppointmentItemCancelEventArgs> MoveEnding;
+
+        SchedulerViewElement viewElement;
+
+        AppointmentItem moveAppointment;
+
+        AppointmentItem pressedAppointment;
+
+        SchedulerCell targetCell;
+
+        TimeSpan duration;
+
+        Point startLocation;
+
+        bool isMoving;
+
+        public AppointmentItem MovedItem
+        {
+            get
+            {
+                return this.moveAppointment;
+            }
+        }
+
+        #endregion
+
+        #region Constructor
+
+        public MoveInteraction(SchedulerViewElement viewElement)
+        {
+            this.viewElement = viewElement;
+        }
+        #endregion
+
+        #region Public Methods
+
+        public bool IsMoving
+        {
+            get
+            {
+                return isMoving;
+            }
+            internal set
+            {
+                if (value != isMoving)
+                {
+                    isMoving = value;
+                    OnPropertyChanged("IsMoving");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts moving the item, when its appointment may be moved and no handler cancels.
+        /// </summary>
+        public bool BeginMove(AppointmentItem appointment)
+        {
+            if (appointment == null || IsMoving)
+                return false;
+            if ((appointment.Appointment.Interaction & Interaction.CanMove) != Interaction.CanMove)
+                return false;
+            if (appointment.Appointment.RootAppointment != null)
+                if (viewElement.Scheduler.RecurrentAppointmentEditMode == RecurrentAppointmentEditMode.CannotEdit)
+                    return false;
+            if (appointment.Scheduler.IsReadOnly)
+                return false;
+
+            AppointmentItemCancelEventArgs e = new AppointmentItemCancelEventArgs(appointment);
+            this.OnMoveStarting(e);
+            if (e.Cancel)
+                return false;
+
+            AppointmentEditCancelEventArgs editArgs = new AppointmentEditCancelEventArgs(appointment.Appointment, EditAction.Move);
+            viewElement.Scheduler.OnAppointmentEditing(editArgs);
+            if (editArgs.Cancel)
+                return false;
+
+            IsMoving = true;
+            moveAppointment = appointment;
+            targetCell = null;
+            duration = appointment.Appointment.Duration;
+            this.OnMoveStarted(new AppointmentItemEventArgs(appointment));
+            viewElement.CaptureMouse();
+            return true;
+        }
+
+        /// <summary>
+        /// Shows the moved item's copy over the given cell, where EndMove drops it.
+        /// </summary>
+        public bool Move(SchedulerCell cell)
+        {
+            if (!IsMoving || cell == null)
+                return false;
+            targetCell = cell;
+            if (viewElement is MonthViewArea)
+                ((MonthViewArea)viewElement).ShowFeedback(moveAppointment, cell, duration);
+            else if (FeedbackArea != null)
+                FeedbackArea.ShowFeedback(moveAppointment, cell, duration);
+            return true;
+        }
+
+        /// <summary>
+        /// Drops the appointment on the last cell it was moved to. A MoveEnding handler can
+        /// cancel, which undoes the move.
+        /// </summary>
+        public bool EndMove()
+        {
+            if (!IsMoving)
+                return false;
+            IsMoving = false;
+            AppointmentItem item = moveAppointment;
+            AppointmentItemCancelEventArgs e = new AppointmentItemCancelEventArgs(item);
+            this.OnMoveEnding(e);
+            if (e.Cancel || targetCell == null)
+            {
+                HideFeedback(item, true);
+                moveAppointment = null;
+                return false;
+            }
+            HideFeedback(item, false);
+            moveAppointment = null;
+            this.OnMoveEnded(new AppointmentItemEventArgs(item));
+            viewElement.Scheduler.OnAppointmentEdited(new AppointmentEditEventArgs(item.Appointment, EditAction.Move));
+            return true;
+        }
+
+        public void EndMoveAndReleaseCapture()
+        {
+            this.viewElement.ReleaseMouseCapture();
+            this.EndMove();
+        }
+
+        public void EndMoveAndUndoChanges()
+        {
+            if (!IsMoving)
+                return;
+            IsMoving = false;
+            HideFeedback(moveAppointment, true);
+            moveAppointment = null;
+            this.viewElement.ReleaseMouseCapture();
+        }
+
+        #endregion
+
+        #region Protected Methods
+
+        protected virtual void OnMoveStarted(AppointmentItemEventArgs args)
+        {
+            if (MoveStarted != null)
+            {
+                MoveStarted(this, args);
+            }
+        }
+
+        protected virtual void OnMoveStarting(AppointmentItemCancelEventArgs args)
+        {
+            if (MoveStarting != null)
+            {
+                MoveStarting(this, args);
+            }
+        }
+
+        protected virtual void OnMoveEnded(AppointmentItemEventArgs args)
+        {
+            if (MoveEnded != null)
+            {
+                MoveEnded(this, args);
+            }
+        }
+
+        protected virtual void OnMoveEnding(AppointmentItemCancelEventArgs args)
+        {
+            if (MoveEnding != null)
+            {
+                MoveEnding(this, args);
+            }
+        }
+
+        #endregion
+
+        #region Internal methods
+
+        /// <summary>
+        /// A press on an appointment is remembered; the move begins once the pointer moves away.
+        /// </summary>
+        protected internal virtual void OnMouseDown(MouseButtonEventArgs args)
+        {
+            if (viewElement.VisualAppointmentsContainer == null)
+                return;
+            startLocation = args.GetPosition(viewElement.VisualAppointmentsContainer);
+            pressedAppointment = viewElement.HitTestAppointment(startLocation);
+        }
+
+        protected internal virtual void OnMouseMove(MouseEventArgs args)
+        {
+            if (viewElement.VisualAppointmentsContainer == null)
+                return;
+            Point point = args.GetPosition(viewElement.VisualAppointmentsContainer);
+            if (!IsMoving)
+            {
+                if (pressedAppointment == null
+                    || (Math.Abs(point.X - startLocation.X) < 3 && Math.Abs(point.Y - startLocation.Y) < 3))
+                    return;
+                AppointmentItem pressed = pressedAppointment;
+                pressedAppointment = null;
+                if (!BeginMove(pressed))
+                    return;
+            }
+            Move(viewElement.HitTestCell(point));
+        }
+
+        protected internal virtual void OnMouseUp(MouseButtonEventArgs args)
+        {
+            pressedAppointment = null;
+            if (IsMoving)
+                this.EndMoveAndReleaseCapture();
+        }
+
+        protected internal virtual void OnKeyDown(KeyEventArgs args)
+        {
+            if (IsMoving && args.Key == Key.Escape)
+                this.EndMoveAndUndoChanges();
+        }
+
+        protected internal virtual void OnMouseEnter(MouseEventArgs args)
+        {
+        }
+
+        protected internal virtual void OnMouseLeave(MouseEventArgs args)
+        {
+        }
+
+        protected internal virtual void OnLostCapture(MouseEventArgs args)
+        {
+            EndMove();
+        }
+
+        #endregion
+
+        #region Private methods
+
+        /// <summary>
+        /// The day view area shows the copy for its timed cells and for its all-day band.
+        /// </summary>
+        private DayViewArea FeedbackArea
+        {
+            get
+            {
+                DayViewAllDayArea allDayArea = viewElement as DayViewAllDayArea;
+                return allDayArea != null ? allDayArea.ParentDayViewElement : viewElement as DayViewArea;
+            }
+        }
+
+        private void HideFeedback(AppointmentItem item, bool isUndo)
+        {
+            if (viewElement is MonthViewArea)
+                ((MonthViewArea)viewElement).HideFeedback(item, duration, isUndo);
+            else if (FeedbackArea != null)
+                FeedbackArea.HideFeedback(item, duration, isUndo);
+        }
+
+        #endregion
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

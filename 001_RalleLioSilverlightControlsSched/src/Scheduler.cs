@@ -473,6 +473,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             this.resources = new SchedulerResourcesCollection();
             this.statuses = new SchedulerCategoriesContainer();
             this.categories = new SchedulerCategoriesContainer();
+            this.AppointmentStatusCategoriesContainer = this.statuses;
+            this.AppointmentCategoriesContainer = this.categories;
             this.workTime = new WorkTime();
             this.workTime.PropertyChanged += new PropertyChangedEventHandler(workTime_PropertyChanged);
             this.schedulerDayView = new DayView(this);

@@ -6,6 +6,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
     public enum ViewMode
     {
         /// <summary>
+        /// The work days of a week; the zero value, as the work week is the scheduler's initial view
+        /// </summary>
+        WorkWeek,
+        /// <summary>
         /// One or more days, timeslot by timeslot
         /// </summary>
         Day,
@@ -13,10 +17,6 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// The seven days of a week
         /// </summary>
         Week,
-        /// <summary>
-        /// The work days of a week
-        /// </summary>
-        WorkWeek,
         /// <summary>
         /// The weeks of a month, a cell per day
         /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls;
 using IntegratedDemo;
@@ -15,25 +14,10 @@ namespace RalleLio.Tests
         /// <summary>Starts the demo through the launcher, as the README says, and types the commands.</summary>
         static string Launch(params string[] commands)
         {
-            var start = new ProcessStartInfo("mono", "Launcher.exe IntegratedDemo.dll")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var process = Process.Start(start))
-            {
-                foreach (string command in commands)
-                {
-                    process.StandardInput.WriteLine(command);
-                }
-                process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
+            int exitCode;
+            string output = LauncherProcess.Run("IntegratedDemo.dll", out exitCode, commands);
+            Assert.Equal(0, exitCode);
+            return output;
         }
 
         [Fact]
@@ -95,6 +79,48 @@ namespace RalleLio.Tests
                 ((System.Windows.Controls.ComboBox)page.FindName("CultureInfoBox")).SelectedItem = "de-DE";
                 Assert.All(editors.Take(4), e => Assert.Equal("de-DE", e.CultureInfo.Name));
             }
+        }
+
+        /// <summary>The part of the launcher's output after the last command.</summary>
+        static string After(string output, string command)
+        {
+            return output.Substring(output.LastIndexOf("> " + command, StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void TheCheckBoxesPageChecksChildrenAndItsToggleSwitchesTriState()
+        {
+            string output = Launch("select ExampleList CheckBoxes", "select TreeView Computers", "key Space", "click button11", "select TreeView Laptops", "key Space");
+            string afterCheck = After(output.Substring(0, output.IndexOf("> click", StringComparison.Ordinal)), "key Space");
+            Assert.Contains("TreeViewItem \"Hardware\" IsChecked=False", afterCheck);
+            Assert.Contains("TreeViewItem \"Netbooks\" IsChecked=True", afterCheck);
+            Assert.Contains("TreeViewItem \"Hardware\" IsChecked=null", After(output, "click button11"));
+            string last = After(output, "key Space");
+            Assert.Contains("TreeViewItem \"Computers\" IsChecked=null", last);
+            Assert.Contains("TreeViewItem \"Laptops\" IsChecked=False IsSelected=True", last);
+        }
+
+        [Fact]
+        public void InTheCustomStylePageChoosingAChildAlsoSelectsItsRootItem()
+        {
+            string last = After(Launch("select ExampleList CustomStyle", "select TreeView Faxes"), "select TreeView Faxes");
+            Assert.Contains("TreeViewItem \"Communication\" IsChecked=False IsSelected=True", last);
+            Assert.Contains("TreeViewItem \"Faxes\" IsChecked=False IsSelected=True", last);
+            Assert.Contains("TreeViewItem \"Computers\" IsChecked=False IsSelected=False", last);
+        }
+
+        [Fact]
+        public void TheThemePagesShowTheHardwareAndTheLaptopsAsATree()
+        {
+            string output = Launch("select ExampleList OfficeBlack", "select TreeView Office", "select TreeView Office", "select TreeView Workstations", "select TreeView Workstations",
+                "select ExampleList OfficeBlue", "select TreeView Latitude", "select TreeView Latitude", "select ExampleList OfficeSilver");
+            string black = After(output, "select TreeView Workstations");
+            Assert.Contains("\"Inspiron Mini\"", black.Substring(0, black.IndexOf("\"Printers\"", StringComparison.Ordinal)));
+            string blue = After(output, "select TreeView Latitude");
+            Assert.True(blue.IndexOf("\"Latitude E6400\"", StringComparison.Ordinal) < blue.IndexOf("\"ThinkPad\"", StringComparison.Ordinal));
+            string silver = After(output, "select ExampleList OfficeSilver");
+            Assert.Contains("\"Office\"", silver);
+            Assert.Contains("\"Mobile\"", silver);
         }
     }
 }

@@ -2,7 +2,7 @@
 // creates its App, runs Startup (or loads a loose .xaml page as the root visual), lays the root visual
 // out at a window size, pumps the dispatcher and prints the visual tree. Typed commands stand in for
 // mouse and keyboard:
-//   click NAME | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
+//   click NAME (or the TEXT an element shows) | type NAME TEXT | select NAME ITEM | key KEY | tick MS | tree | quit
 using System;
 using System.Collections;
 using System.IO;
@@ -135,6 +135,11 @@ namespace Launcher
                 return;
             }
             FrameworkElement element = Find(words[1]);
+            if (element == null && command == "click")
+            {
+                // an element without a name is clicked by the text it shows
+                element = FindText(line.Substring(command.Length + 1));
+            }
             if (element == null)
             {
                 throw new ArgumentException("no element named " + words[1]);
@@ -217,6 +222,20 @@ namespace Launcher
             foreach (UIElement child in Plugin.ChildrenOf(element))
             {
                 FrameworkElement found = Find(child, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The shown text block with the given text, in the topmost root first.</summary>
+        static FrameworkElement FindText(string text)
+        {
+            foreach (UIElement root in Plugin.Roots.Reverse())
+            {
+                FrameworkElement found = root.Visibility == Visibility.Visible ? FindText(root, t => t == text) : null;
                 if (found != null)
                 {
                     return found;

@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using RalleLio.Silverlight.Controls;
+using RalleLio.Silverlight.Controls.Scheduler;
+using Silverlight.Host;
+using Xunit;
+
+namespace RalleLio.Tests
+{
+    /// <summary>A scheduler on a page, showing the work week of Monday 14 December 2026.</summary>
+    public class SchedulerFixture
+    {
+        public static readonly DateTime Monday = new DateTime(2026, 12, 14);
+        public readonly Scheduler Scheduler = new Scheduler { Width = 800, Height = 600 };
+
+        public SchedulerFixture()
+        {
+            Scheduler.GoToDate(Monday);
+            PageHost.Show(Scheduler);
+        }
+
+        public IAppointment Add(string subject, DateTime from, TimeSpan duration)
+        {
+            IAppointment appointment = Scheduler.CreateAppointment();
+            appointment.Subject = subject;
+            appointment.From = from;
+            appointment.To = from + duration;
+            Scheduler.AddAppointment(appointment);
+            Plugin.Pump();
+            return appointment;
+        }
+
+        public static T Part<T>(DependencyObject root, string name) where T : FrameworkElement
+        {
+            return Find<T>(root, e => e.Name == name);
+        }
+
+        public static T Find<T>(DependencyObject root, Func<T, bool> match = null) where T : class
+        {
+            return All<T>(root).FirstOrDefault(e => match == null || match(e));
+        }
+
+        public static IEnumerable<T> All<T>(DependencyObject root) where T : class
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(root); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(root, i);
+                if (child is T) { yield return (T)(object)child; }
+                foreach (T found in All<T>(child)) { yield return found; }
+            }
+        }
+
+        public IEnumerable<AppointmentItem> Items(string subject)
+        {
+            return All<AppointmentItem>(Scheduler).Where(i => i.Appointment.Subject == subject);
+        }
+
+        public Point PointOf(FrameworkElement element)
+        {
+            return element.TransformToVisual(Scheduler).Transform(new Point(element.ActualWidth / 2, element.ActualHeight / 2));
+        }
+    }
+
+    public class SchedulerViewTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void EachViewShowsItsRangeAndTheMonthUsesTheMonthArea()
+        {
+            Scheduler s = f.Scheduler;
+            Assert.Equal(ViewMode.WorkWeek, s.DisplayViewMode);
+            Assert.Equal(SchedulerFixture.Monday, s.View.From);
+            Assert.IsType<DayViewArea>(s.ViewElement);
+
+            s.DisplayViewMode = ViewMode.Day;
+            Assert.IsType<DayView>(s.View);
+            Assert.Same(s.GetDayView(), s.View);
+            s.DisplayViewMode = ViewMode.Week;
+            Assert.Same(s.GetWeekView(), s.View);
+            s.DisplayViewMode = ViewMode.Month;
+            Plugin.Pump();
+            Assert.Same(s.GetMonthView(), s.View);
+            Assert.IsType<MonthViewArea>(s.ViewElement);
+            Assert.Equal(Visibility.Visible, s.ViewElement.Visibility);
+        }
+    }
+}
+namespace RalleLio.Tests
+{
+    public class SchedulerNavigationTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void NextAndPreviousButtonsAndGoToDateMoveTheVisibleRange()
+        {
+            Scheduler s = f.Scheduler;
+            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "RightNavigationButton"));
+            Assert.Equal(SchedulerFixture.Monday.AddDays(7), s.View.From);
+            Assert.Equal("December 21 - 25, 2026", SchedulerFixture.Part<TextBlock>(s, "TextBlock").Text);
+            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Assert.Equal(SchedulerFixture.Monday.AddDays(-7), s.View.From);
+            s.GoToDate(new DateTime(2027, 3, 1, 15, 0, 0));
+            Assert.Equal(new DateTime(2027, 3, 1), s.View.From);
+        }
+
+        [Fact]
+        public void GoToTimeScrollsTheTimeslotsToTheTimeAndGoToWorkTimeToTheWorkDayStart()
+        {
+            Scheduler s = f.Scheduler;
+            var area = (DayViewArea)s.ViewElement;
+            s.GoToTime(new TimeSpan(10, 0, 0));
+            Assert.Equal(20 * s.TimeslotHeight, area.VScrollBar.Value);
+            s.WorkTime.StartHour = 7;
+            s.GoToWorkTime();
+            Assert.Equal(14 * s.TimeslotHeight, area.VScrollBar.Value);
+        }
+
+        [Fact]
+        public void WorkTimeIsShadedOnTheWorkDaysOnly()
+        {
+            Scheduler s = f.Scheduler;
+            s.DisplayViewMode = ViewMode.Week;
+            Plugin.Pump();
+            Canvas workTime = SchedulerFixture.Part<Canvas>(s, "WorkTimeBorder");
+            Assert.Equal(5, workTime.Children.Count);
+            // From the start hour to the end of the end hour's slot: 9 to 18 by default.
+            Assert.All(workTime.Children.Cast<FrameworkElement>(), b => Assert.Equal(18 * s.TimeslotHeight, b.Height));
+            s.WorkTime.StartHour = 11;
+            Plugin.Pump();
+            Assert.All(workTime.Children.Cast<FrameworkElement>(), b => Assert.Equal(14 * s.TimeslotHeight, b.Height));
+        }
+    }
+
+    public class SchedulerAppointmentTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void AnAppointmentStandsInItsTimeslotsAndOverlapsStandSideBySide()
+        {
+            Scheduler s = f.Scheduler;
+            f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem meeting = f.Items("Meeting").Single();
+            Assert.Equal(20 * s.TimeslotHeight, meeting.Bounds.Top);
+            Assert.Equal(2 * s.TimeslotHeight, meeting.Bounds.Height);
+            Assert.NotNull(SchedulerFixture.Find<TextBlock>(meeting, t => t.Text == "Meeting"));
+            Assert.Same(meeting.Appointment, s.HitTestAppointment(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)));
+            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(10), s.HitTestCell(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)).Date);
+
+            f.Add("Lunch", SchedulerFixture.Monday.AddDays(1).AddHours(10.5), TimeSpan.FromHours(1));
+            meeting = f.Items("Meeting").Single();
+            AppointmentItem lunch = f.Items("Lunch").Single();
+            Assert.Equal(meeting.Bounds.Width, lunch.Bounds.Width, 1);
+            Assert.True(lunch.Bounds.Left >= meeting.Bounds.Right - 1);
+        }
+
+        [Fact]
+        public void AllDayAppointmentsStandInTheAllDayAreaAndTheMonthShowsThemInTheirCells()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment trip = s.CreateAppointment();
+            trip.Subject = "Trip";
+            trip.IsAllDay = true;
+            trip.From = SchedulerFixture.Monday.AddDays(2);
+            trip.To = SchedulerFixture.Monday.AddDays(3);
+            s.AddAppointment(trip);
+            f.Add("Call", SchedulerFixture.Monday.AddDays(3).AddHours(9), TimeSpan.FromMinutes(30));
+            DayViewAllDayArea allDay = SchedulerFixture.Find<DayViewAllDayArea>(s);
+            Assert.Single(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment == trip);
+            Assert.DoesNotContain(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment.Subject == "Call");
+
+            s.DisplayViewMode = ViewMode.Month;
+            Plugin.Pump();
+            MonthViewArea month = (MonthViewArea)s.ViewElement;
+            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment == trip);
+            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment.Subject == "Call");
+        }
+
+        [Fact]
+        public void DeleteAppointmentRemovesItUnlessAHandlerCancels()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.AppointmentDeleting += (o, e) => e.Cancel = e.Appointment.Subject == "Keep";
+            meeting.Subject = "Keep";
+            s.DeleteAppointment(meeting);
+            Assert.Contains(meeting, s.Appointments);
+            meeting.Subject = "Meeting";
+            s.DeleteAppointment(meeting);
+            Plugin.Pump();
+            Assert.DoesNotContain(meeting, s.Appointments);
+            Assert.Empty(f.Items("Meeting"));
+        }
+    }
+}
+namespace RalleLio.Tests
+{
+    public class SchedulerInteractionTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void DraggingASelectedAppointmentMovesItToTheCellItIsDroppedOn()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem item = f.Items("Meeting").Single();
+            Point start = f.PointOf(item);
+            Plugin.MouseDown(start);
+            Plugin.MouseUp(start);
+            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+            Assert.True(f.Items("Meeting").Single().IsSelected);
+            Assert.Same(meeting, s.SelectedAppointment);
+
+            item = f.Items("Meeting").Single();
+            start = f.PointOf(item);
+            var edits = new List<EditAction>();
+            s.AppointmentEdited += (o, e) => edits.Add(e.Action);
+            Plugin.MouseDown(start);
+            Plugin.MouseMove(new Point(start.X + 10, start.Y));
+            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
+            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
+            Assert.Equal(SchedulerFixture.Monday.AddDays(2).AddHours(11), meeting.From);
+            Assert.Equal(TimeSpan.FromHours(1), meeting.Duration);
+            Assert.Equal(EditAction.Move, Assert.Single(edits));
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerDialogTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void TheAppointmentDialogEditsTheAppointmentOnOkAndLeavesItOnCancel()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.ShowAppointmentDialog(meeting);
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            Assert.Equal("Meeting", Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text);
+            DateTimePicker from = Named<DateTimePicker>(dialog, "FromDateTimePicker"), to = Named<DateTimePicker>(dialog, "ToDateTimePicker");
+            Assert.Equal(meeting.To, to.SelectedDate);
+
+            // An end before the start is refused: the dialog stays open and shows the prompt.
+            to.SelectedDate = meeting.From.AddHours(-1);
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.True(dialog.IsOpen);
+            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+
+            Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
+            to.SelectedDate = meeting.From.AddHours(2);
+            Plugin.Click(Named<FrameworkElement>(dialog, "CancelButton"));
+            Assert.False(dialog.IsOpen);
+            Assert.Equal("Meeting", meeting.Subject);
+            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+
+            s.ShowAppointmentDialog(meeting);
+            Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
+            to.SelectedDate = meeting.From.AddHours(2);
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.False(dialog.IsOpen);
+            Assert.Equal("Review", meeting.Subject);
+            Assert.Equal(SchedulerFixture.Monday.AddHours(12), meeting.To);
+            Assert.Single(f.Items("Review"));
+        }
+
+        [Fact]
+        public void DoubleClickingACellOpensTheDialogForANewAppointmentThereAndOkAddsIt()
+        {
+            Scheduler s = f.Scheduler;
+            var area = (DayViewArea)s.ViewElement;
+            s.GoToTime(new TimeSpan(9, 0, 0));
+            Plugin.Pump();
+            Canvas cells = SchedulerFixture.Part<Canvas>(area, "CellsArea");
+            SchedulerCell cell = area.HitTestCell(new Point(200, 18 * s.TimeslotHeight + 5));
+            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(9), cell.Date);
+            Point click = cells.TransformToVisual(s).Transform(new Point(cell.Bounds.Left + 5, cell.Bounds.Top + 5));
+            var created = new List<IAppointment>();
+            s.AppointmentCreated += (o, e) => created.Add(e.Appointment);
+            Plugin.MouseDown(click);
+            Plugin.MouseUp(click);
+            Plugin.MouseDown(click);
+            Plugin.MouseUp(click);
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            Assert.True(dialog.IsOpen);
+            Assert.Equal(cell.Date, Named<DateTimePicker>(dialog, "FromDateTimePicker").SelectedDate);
+            Assert.Equal(cell.Date.AddMinutes(30), Named<DateTimePicker>(dialog, "ToDateTimePicker").SelectedDate);
+            Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Standup";
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            IAppointment standup = s.Appointments.Single();
+            Assert.Equal("Standup", standup.Subject);
+            Assert.Equal(cell.Date, standup.From);
+            Assert.Equal(new[] { standup }, created);
+            Assert.Single(f.Items("Standup"));
+        }
+
+        static T Named<T>(FrameworkElement page, string name) where T : class
+        {
+            return (T)page.FindName(name);
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerRecurrenceTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        static T Named<T>(FrameworkElement page, string name) where T : class
+        {
+            return (T)page.FindName(name);
+        }
+
+        static T Window<T>() where T : UIElement
+        {
+            Plugin.Pump();
+            return Plugin.Roots.SelectMany(r => SchedulerFixture.All<T>(r)).Last();
+        }
+
+        [Fact]
+        public void TheRecurrenceDialogMakesAWeeklyPatternWhoseOccurrencesTheViewShows()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.ShowAppointmentDialog(meeting);
+            AppointmentDialog dialog = Window<AppointmentDialog>();
+            Plugin.Click(Named<FrameworkElement>(dialog, "RepeatCheckBox"));
+            RecurrenceDialog recurrence = Window<RecurrenceDialog>();
+            Assert.True(recurrence.IsOpen);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "WeeklyButton"));
+            WeekPatternControl week = Named<WeekPatternControl>(recurrence, "WeekControl");
+            Plugin.Click(Named<FrameworkElement>(week, "MondayCheckbox"));
+            Plugin.Click(Named<FrameworkElement>(week, "WednesdayCheckbox"));
+            Named<SpinEditor>(week, "WeekEditor").Value = 1;
+            Plugin.Click(Named<FrameworkElement>(recurrence, "ToButton"));
+            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = SchedulerFixture.Monday.AddDays(8);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Assert.False(recurrence.IsOpen);
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Plugin.Pump();
+
+            WeekRecurrencePattern pattern = Assert.IsType<WeekRecurrencePattern>(meeting.RecurrencePattern);
+            Assert.Equal(WeekDays.Monday | WeekDays.Wednesday, pattern.WeekDays);
+            Assert.Equal(new[] { SchedulerFixture.Monday.AddHours(10), SchedulerFixture.Monday.AddDays(2).AddHours(10) },
+                f.Items("Meeting").Select(i => i.From).OrderBy(d => d).ToArray());
+            s.GoToDate(SchedulerFixture.Monday.AddDays(7));
+            Plugin.Pump();
+            Assert.Equal(new[] { SchedulerFixture.Monday.AddDays(7).AddHours(10) }, f.Items("Meeting").Select(i => i.From).ToArray());
+        }
+
+        [Fact]
+        public void OpeningAnOccurrenceAsksOccurrenceOrSeriesAndEditsTheOccurrenceAlone()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = s.CreateAppointment();
+            meeting.Subject = "Meeting";
+            meeting.From = SchedulerFixture.Monday.AddHours(10);
+            meeting.To = meeting.From.AddHours(1);
+            meeting.RecurrencePattern = new WeekRecurrencePattern(meeting.From, WeekDays.Monday | WeekDays.Wednesday, 1);
+            s.AddAppointment(meeting);
+            Plugin.Pump();
+            IAppointment wednesday = f.Items("Meeting").Single(i => i.From.Day == 16).Appointment;
+            Assert.Same(meeting, wednesday.RootAppointment);
+
+            s.ShowAppointmentDialog(wednesday);
+            OccurenceAppointmentDialog ask = Window<OccurenceAppointmentDialog>();
+            Plugin.Click(Named<FrameworkElement>(ask, "OccurenceButton"));
+            Plugin.Click(Named<FrameworkElement>(ask, "OKButton"));
+            AppointmentDialog dialog = Window<AppointmentDialog>();
+            Assert.True(dialog.IsOpen);
+            Assert.Same(wednesday, dialog.EditAppointment);
+            Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Plugin.Pump();
+            Assert.Equal(new[] { 16 }, f.Items("Review").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new[] { 14 }, f.Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal("Meeting", meeting.Subject);
+        }
+    }
+}

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using RalleLio.Silverlight.Controls;
 using RalleLio.Silverlight.Controls.Scheduler;
@@ -20,6 +21,10 @@ namespace RalleLio.Tests
 
         public SchedulerFixture()
         {
+            foreach (Popup popup in VisualTreeHelper.GetOpenPopups())
+            {
+                popup.IsOpen = false;
+            }
             Scheduler.GoToDate(Monday);
             PageHost.Show(Scheduler);
         }
@@ -387,6 +392,142 @@ namespace RalleLio.Tests
             Assert.Equal(new[] { 16 }, f.Items("Review").Select(i => i.From.Day).ToArray());
             Assert.Equal(new[] { 14 }, f.Items("Meeting").Select(i => i.From.Day).ToArray());
             Assert.Equal("Meeting", meeting.Subject);
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerResourceTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void TheResourceTabsSwitchTheResourceWhoseAppointmentsTheViewShows()
+        {
+            Scheduler s = f.Scheduler;
+            s.IsResourceGroupingEnabled = true;
+            Resource anna = new Resource("Anna", new SolidColorBrush(Colors.Blue), new SolidColorBrush(Colors.Blue), new Thickness(1)), ben = new Resource("Ben", new SolidColorBrush(Colors.Red), new SolidColorBrush(Colors.Red), new Thickness(1));
+            s.Resources.Add(anna);
+            s.Resources.Add(ben);
+            f.Add("Anna's", SchedulerFixture.Monday.AddHours(9), TimeSpan.FromHours(1)).ResourceId = anna.Id;
+            f.Add("Ben's", SchedulerFixture.Monday.AddHours(11), TimeSpan.FromHours(1)).ResourceId = ben.Id;
+            Plugin.Pump();
+
+            ResourceNavigation tabs = SchedulerFixture.Part<ResourceNavigation>(s, "ResourceNavigator");
+            Assert.Equal(Visibility.Visible, tabs.Visibility);
+            ResourceNavigationItem[] items = tabs.Items.Cast<ResourceNavigationItem>().ToArray();
+            Assert.Equal(new object[] { "Anna", "Ben" }, items.Select(i => i.Header).ToArray());
+
+            Plugin.Click(items[1]);
+            Assert.Same(ben, tabs.GetSelectedResource());
+            Assert.Same(ben, s.View.SelectedResource);
+            Assert.Empty(f.Items("Anna's"));
+            Assert.Single(f.Items("Ben's"));
+            Plugin.Click(items[0]);
+            Assert.Single(f.Items("Anna's"));
+            Assert.Empty(f.Items("Ben's"));
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerDataBindingTests
+    {
+        public class Row
+        {
+            public string Title { get; set; }
+            public DateTime Start { get; set; }
+            public DateTime End { get; set; }
+        }
+
+        public class Person
+        {
+            public string FullName { get; set; }
+        }
+
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void MappingsLoadAppointmentsAndResourcesFromTheSourceAndEditsAreWrittenBack()
+        {
+            Scheduler s = f.Scheduler;
+            var rows = new ObservableCollection<Row> { new Row { Title = "Audit", Start = SchedulerFixture.Monday.AddHours(13), End = SchedulerFixture.Monday.AddHours(15) } };
+            var people = new List<Person> { new Person { FullName = "Anna" }, new Person { FullName = "Ben" } };
+            var mapping = new AppointmentMapping();
+            mapping.Mappings.Add(new MappingProperty("Subject", "Title"));
+            mapping.Mappings.Add(new MappingProperty("From", "Start"));
+            mapping.Mappings.Add(new MappingProperty("To", "End"));
+            var resourceMapping = new ResourceMapping();
+            resourceMapping.Mappings.Add(new MappingProperty("Name", "FullName"));
+            s.AppointmentMapping = mapping;
+            s.ResourceMapping = resourceMapping;
+            s.AppointmentsSource = rows;
+            s.ResourcesSource = people;
+            s.AutoUpdateDataProvider = true;
+            s.DataBind();
+            Plugin.Pump();
+
+            Assert.Equal(SchedulerBindingState.Bound, s.BindingState);
+            IAppointment audit = s.Appointments.Single();
+            Assert.Equal("Audit", audit.Subject);
+            Assert.Equal(SchedulerFixture.Monday.AddHours(13), audit.From);
+            Assert.Single(f.Items("Audit"));
+            Assert.Equal(new[] { "Anna", "Ben" }, s.Resources.Select(r => r.Name).ToArray());
+
+            audit.Subject = "Tax audit";
+            Assert.Equal("Tax audit", rows[0].Title);
+            f.Add("Review", SchedulerFixture.Monday.AddHours(16), TimeSpan.FromHours(1));
+            Assert.Equal(2, rows.Count);
+            Assert.Equal("Review", rows[1].Title);
+            Assert.Equal(SchedulerFixture.Monday.AddHours(17), rows[1].End);
+            s.DeleteAppointment(audit);
+            Assert.Equal(new[] { "Review" }, rows.Select(r => r.Title).ToArray());
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerMenuAndCommandTests
+    {
+        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void TheContextMenuOfAnAppointmentDeletesItAndTheMenuOverTheTimesSetsTheTimeslotLength()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(1), TimeSpan.FromHours(1));
+            Plugin.RightClick(f.PointOf(f.Items("Meeting").Single()));
+            Assert.True(s.GetContextMenuItem("Edit Appointment").IsEnabled);
+            Assert.Null(s.GetContextMenuItem("15 Minutes"));
+            Plugin.Click(s.GetContextMenuItem("Delete Appointment"));
+            Assert.Empty(s.Appointments);
+
+            TimeslotsPresenter times = SchedulerFixture.Find<TimeslotsPresenter>(s);
+            Plugin.RightClick(Plugin.CenterOf(SchedulerFixture.Find<TimeslotPresenterPart>(times)));
+            Assert.Null(s.GetContextMenuItem("Edit Appointment"));
+            Plugin.Click(s.GetContextMenuItem("15 Minutes"));
+            Assert.Equal(TimeslotTypes.QuarterHour, s.TimeslotType);
+            Plugin.Pump();
+            Assert.Equal(15, s.View.TimeslotMinutes);
+            Assert.Equal(96, times.GetTimeslotsCount());
+        }
+
+        [Fact]
+        public void TheCommandsSwitchTheViewAndOpenTheAppointmentDialog()
+        {
+            Scheduler s = f.Scheduler;
+            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            SchedulerCommands.DisplayMonthViewCommand.Execute(s, null);
+            Assert.Equal(ViewMode.Month, s.DisplayViewMode);
+            SchedulerCommands.DisplayDayViewCommand.Execute(s, null);
+            Assert.Equal(ViewMode.Day, s.DisplayViewMode);
+            SchedulerCommands.ShowAppointmentDialogCommand.Execute(s, meeting);
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            Assert.True(dialog.IsOpen);
+            Assert.Same(meeting, dialog.EditAppointment);
         }
     }
 }

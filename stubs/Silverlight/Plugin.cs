@@ -77,6 +77,7 @@ namespace Silverlight.Host
         public static void MouseMove(Point point) { InputManager.Move(point); Pump(); }
         public static void MouseDown(Point point) { InputManager.Button(point, true, true); Pump(); }
         public static void MouseUp(Point point) { InputManager.Button(point, false, true); Pump(); }
+        public static void RightClick(Point point) { InputManager.Button(point, true, false); InputManager.Button(point, false, false); Pump(); }
         public static void KeyDown(Key key) { InputManager.Key(key, true); Pump(); }
         public static void KeyUp(Key key) { InputManager.Key(key, false); Pump(); }
         public static void TypeText(string text) { InputManager.Text(text); Pump(); }

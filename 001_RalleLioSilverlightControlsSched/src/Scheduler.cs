@@ -17,7 +17,7 @@ using System.Windows.Threading;
 using System.Windows.Browser;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
-using Controls.Scheduler;
+using ViewModes = RalleLio.Silverlight.Controls.Scheduler;
 using RalleLio.Utilities;
 using System.Globalization;
 
@@ -473,6 +473,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             this.resources = new SchedulerResourcesCollection();
             this.statuses = new SchedulerCategoriesContainer();
             this.categories = new SchedulerCategoriesContainer();
+            this.AppointmentStatusCategoriesContainer = this.statuses;
+            this.AppointmentCategoriesContainer = this.categories;
             this.workTime = new WorkTime();
             this.workTime.PropertyChanged += new PropertyChangedEventHandler(workTime_PropertyChanged);
             this.schedulerDayView = new DayView(this);

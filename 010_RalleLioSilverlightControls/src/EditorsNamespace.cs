@@ -7,3 +7,13 @@ namespace RalleLio.Silverlight.Controls.Editors
     {
     }
 }
+
+namespace RalleLio.Silverlight.Editors
+{
+    /// <summary>
+    /// The editors' namespace that code files import.
+    /// </summary>
+    internal static class EditorsCodeNamespace
+    {
+    }
+}

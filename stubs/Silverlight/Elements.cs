@@ -430,10 +430,10 @@ namespace System.Windows.Controls
             foreach (object item in items)
             {
                 DependencyObject container;
-                if (!old.TryGetValue(item, out container))
+                bool fresh = !old.TryGetValue(item, out container);
+                if (fresh)
                 {
                     container = IsItemItsOwnContainerOverride(item) ? (DependencyObject)item : GetContainerForItemOverride();
-                    PrepareContainerForItemOverride(container, item);
                 }
                 generator.order.Add(item);
                 if (!generator.containers.ContainsKey(item)) { generator.containers[item] = container; }
@@ -443,6 +443,11 @@ namespace System.Windows.Controls
                     var parent = element is FrameworkElement ? ((FrameworkElement)element).logicalParent : null;
                     if (parent is Panel && parent != ItemsHost) { ((Panel)parent).Children.Remove(element); }
                     ItemsHost.Children.Add(element);
+                }
+                // As in Silverlight, a new container is prepared once it stands in the items panel.
+                if (fresh)
+                {
+                    PrepareContainerForItemOverride(container, item);
                 }
             }
         }
@@ -470,11 +475,57 @@ namespace System.Windows.Controls
         }
     }
 
-    public class ToolTip : ContentControl { }
+    /// <summary>Shown in a popup under the pointer while open.</summary>
+    public class ToolTip : ContentControl
+    {
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(ToolTip), new PropertyMetadata(false, OnIsOpenChanged));
 
+        Primitives.Popup popup;
+
+        public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
+
+        public event RoutedEventHandler Opened;
+        public event RoutedEventHandler Closed;
+
+        static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var tip = (ToolTip)d;
+            if (tip.popup == null) { tip.popup = new Primitives.Popup { Child = tip }; }
+            tip.popup.HorizontalOffset = InputManager.Position.X;
+            tip.popup.VerticalOffset = InputManager.Position.Y + 20;
+            tip.popup.IsOpen = (bool)e.NewValue;
+            RoutedEventHandler handler = (bool)e.NewValue ? tip.Opened : tip.Closed;
+            if (handler != null) { handler(tip, new RoutedEventArgs { OriginalSource = tip }); }
+        }
+    }
+
+    /// <summary>An element's tool tip opens while the pointer is over the element.</summary>
     public static class ToolTipService
     {
-        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), null);
+        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), new PropertyMetadata(OnToolTipChanged));
+
+        static void OnToolTipChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var element = d as UIElement;
+            if (element == null || e.OldValue != null) { return; }
+            element.MouseEnter += (s, args) =>
+            {
+                object value = GetToolTip(element);
+                var tip = value as ToolTip;
+                if (tip == null && value != null)
+                {
+                    tip = new ToolTip { Content = value };
+                    SetToolTip(element, tip);
+                }
+                if (tip != null) { tip.IsOpen = true; }
+            };
+            element.MouseLeave += (s, args) =>
+            {
+                var tip = GetToolTip(element) as ToolTip;
+                if (tip != null) { tip.IsOpen = false; }
+            };
+        }
+
         public static object GetToolTip(DependencyObject element) { return element.GetValue(ToolTipProperty); }
         public static void SetToolTip(DependencyObject element, object value) { element.SetValue(ToolTipProperty, value); }
     }

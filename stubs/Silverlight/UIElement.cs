@@ -216,16 +216,31 @@ namespace System.Windows
             RenderSize = new Size(finalRect.Width, finalRect.Height);
         }
 
-        /// <summary>Asked while its own measure runs (by a child it is measuring), the element needs no other pass:
-        /// that measure ends with what it has now.</summary>
+        /// <summary>Asked while its own measure or an ancestor's runs (a parent invalidates the child it measures
+        /// next), the element needs no other pass: that measure ends with what it has now.</summary>
         public void InvalidateMeasure()
         {
-            if (!measureInProgress)
+            if (!InMeasure())
             {
                 LayoutManager.Invalidate();
             }
         }
-        public void InvalidateArrange() { LayoutManager.Invalidate(); }
+        public void InvalidateArrange()
+        {
+            if (!InMeasure())
+            {
+                LayoutManager.Invalidate();
+            }
+        }
+
+        bool InMeasure()
+        {
+            for (UIElement e = this; e != null; e = e.VisualParent)
+            {
+                if (e.measureInProgress) { return true; }
+            }
+            return false;
+        }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 
         static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { LayoutManager.Invalidate(); }

@@ -43,6 +43,9 @@ namespace RalleLio.Silverlight.Utilities
         public static readonly DependencyProperty HeaderTemplateProperty =
             DependencyProperty.Register("HeaderTemplate", typeof(DataTemplate), typeof(HeaderedItemsControl), null);
 
+        public static readonly DependencyProperty ItemContainerStyleProperty =
+            DependencyProperty.Register("ItemContainerStyle", typeof(Style), typeof(HeaderedItemsControl), null);
+
         public HeaderedItemsControl()
         {
             this.DefaultStyleKey = typeof(HeaderedItemsControl);
@@ -58,6 +61,15 @@ namespace RalleLio.Silverlight.Utilities
         {
             get { return (DataTemplate)GetValue(HeaderTemplateProperty); }
             set { SetValue(HeaderTemplateProperty, value); }
+        }
+
+        /// <summary>
+        /// The style of the item containers.
+        /// </summary>
+        public Style ItemContainerStyle
+        {
+            get { return (Style)GetValue(ItemContainerStyleProperty); }
+            set { SetValue(ItemContainerStyleProperty, value); }
         }
     }
 

@@ -12,6 +12,11 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
+    // inside the namespace: the design assembly's own namespace Menu stands at the top level
+    using Menu = RalleLio.Silverlight.Controls.Menu;
+    using MenuItem = RalleLio.Silverlight.Controls.MenuItem;
+    using BannerRotator = RalleLio.Silverlight.Controls.BannerRotator;
+
     /// <summary>
     /// Reads a design assembly's metadata as the designer host does: through its IProvideAttributeTable.
     /// </summary>
@@ -19,7 +24,7 @@ namespace RalleLio.Tests
     {
         public static AttributeTable Table(string designAssembly)
         {
-            Type provider = Type.GetType("BelveVik.VisualStudio.Design.RegisterMetadata, " + designAssembly, true);
+            Type provider = System.Reflection.Assembly.Load(designAssembly).GetTypes().Single(t => typeof(IProvideAttributeTable).IsAssignableFrom(t));
             return ((IProvideAttributeTable)Activator.CreateInstance(provider, true)).AttributeTable;
         }
 
@@ -103,6 +108,108 @@ namespace RalleLio.Tests
             Assert.Equal(27, toolbar.Height);
             Assert.IsType<ToolbarItem>(Assert.Single(toolbar.Items));
             DesignHost.Drop<InputBase>(table);
+        }
+    }
+
+    public class NavigationPanesDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.NavigationPanes.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesThePanesTheirInitializersAndHidesTheirParts()
+        {
+            Assert.Equal("OutlookPaneInitializer", table.GetCustomAttributes(typeof(OutlookPane)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal("NavigationPaneInitializer", table.GetCustomAttributes(typeof(NavigationPane)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal(new[] { "LayoutPanel", "NavigationPaneItem", "OutlookPaneHeaderItem", "OutlookPaneItem", "OutlookPaneStatus", "PaneIndicatorButton" },
+                table.AttributedTypes.Where(t => table.GetCustomAttributes(t).OfType<ToolboxBrowsableAttribute>().Any(a => !a.Browsable)).Select(t => t.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void TheInitializersGiveANewPaneItsBorderSizeAndSampleItems()
+        {
+            var navigationPane = DesignHost.Drop<NavigationPane>(table);
+            Assert.Equal(new Thickness(1), navigationPane.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)navigationPane.BorderBrush).Color);
+            Assert.Equal(250, navigationPane.Height);
+
+            var pane = DesignHost.Drop<OutlookPane>(table);
+            Assert.Equal(200, pane.Width);
+            Assert.Equal(250, pane.Height);
+            Assert.Equal(200, pane.DefaultWidth);
+            Assert.Equal(25, pane.CollapseWidth);
+            Assert.Equal(new object[] { "Content 1", "Content 2" }, pane.Items.Cast<OutlookPaneItem>().Select(i => i.Content));
+            Assert.Equal("Header Item 1", pane.SelectedItem.DefaultHeader);
+        }
+    }
+
+    public class MenuDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Menu.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesMenuAndMenuItemTheirInitializersAndHidesMenuItem()
+        {
+            Assert.Equal(new[] { typeof(Menu), typeof(MenuItem) }, table.AttributedTypes.OrderBy(t => t.Name));
+            Assert.Equal("MenuControlInitializer", table.GetCustomAttributes(typeof(Menu)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.Equal("MenuItemInitializer", table.GetCustomAttributes(typeof(MenuItem)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(MenuItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+        }
+
+        [Fact]
+        public void TheInitializersGiveANewMenuItsItemsAndANewMenuItemItsBorder()
+        {
+            var menu = DesignHost.Drop<Menu>(table);
+            Assert.Equal(new Thickness(2), menu.BorderThickness);
+            Assert.Equal(200, menu.Width);
+            Assert.Equal(VerticalAlignment.Top, menu.VerticalAlignment);
+            Assert.Equal(new[] { "Item 1", "Item 2" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.Equal(new[] { "Sub Item 1", "Sub Item 2", "Sub Item 3" }, ((MenuItem)menu.Items[0]).Items.Cast<MenuItem>().Select(i => i.Text));
+            var item = DesignHost.Drop<MenuItem>(table);
+            Assert.Equal(new Thickness(1), item.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)item.BorderBrush).Color);
+        }
+    }
+
+    public class BannerRotatorDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.BannerRotator.VisualStudio.Design");
+
+        [Fact]
+        public void TheRotatorGetsItsInitializerAndTheItemStaysOffTheToolbox()
+        {
+            Assert.Equal("BannerRotatorControlInitializer", table.GetCustomAttributes(typeof(BannerRotator)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            Assert.False(table.GetCustomAttributes(typeof(BannerItem)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+
+            var banner = DesignHost.Drop<BannerRotator>(table);
+            Assert.Equal(new Thickness(1), banner.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)banner.BorderBrush).Color);
+            Assert.Equal(300, banner.Width);
+            Assert.Equal(150, banner.Height);
+            Assert.Equal(new[] { "Banner Item 1", "Banner Item 2" }, banner.Items.Cast<BannerItem>().Select(i => i.Content));
+        }
+    }
+
+    public class TreeViewDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.TreeView.VisualStudio.Design");
+
+        [Fact]
+        public void ANewTreeGetsItsBorderSizeAndSampleItemsAndANewItemItsDefaultRotation()
+        {
+            Assert.False(table.GetCustomAttributes(typeof(IndicatorButton)).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            var tree = DesignHost.Drop<RalleLio.Silverlight.Controls.TreeView>(table);
+            Assert.Equal(new Thickness(1), tree.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)tree.BorderBrush).Color);
+            Assert.Equal(new[] { 200.0, 250.0 }, new[] { tree.Width, tree.Height });
+            var first = (TreeViewItem)tree.Items[0];
+            Assert.Equal(new[] { "Tree Item 1", "Tree Item 2" }, tree.Items.Cast<TreeViewItem>().Select(i => i.Text));
+            Assert.True(first.IsExpanded);
+            Assert.Equal(new[] { "Tree Sub Item 1", "Tree Sub Item 2", "Tree Sub Item 3" }, first.Items.Cast<TreeViewItem>().Select(i => i.Text));
+
+            var item = new TreeViewItem { AllowDefaultIndicatorsRotation = false };
+            var feature = table.GetCustomAttributes(typeof(TreeViewItem)).OfType<FeatureAttribute>().Single();
+            ((DefaultInitializer)Activator.CreateInstance(feature.FeatureProviderType, true)).InitializeDefaults(new ModelItem(item));
+            Assert.True(item.AllowDefaultIndicatorsRotation);
         }
     }
 }

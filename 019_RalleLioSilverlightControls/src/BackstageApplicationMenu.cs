@@ -11,6 +11,14 @@ namespace RalleLio.Silverlight.Controls
     public class BackstageApplicationMenu : TabControl
     {
         /// <summary>
+        /// Initializes a new instance of the BackstageApplicationMenu class, its items on the left.
+        /// </summary>
+        public BackstageApplicationMenu()
+        {
+            TabAlignment = TabAlignment.Left;
+        }
+
+        /// <summary>
         /// Gets the ribbon whose application button opens the menu.
         /// </summary>
         [Browsable(false)]

@@ -376,6 +376,11 @@ namespace RalleLio.Silverlight.Controls
                 }
                 tab.ItemIndex = Items.IndexOf(item);
                 tab.IsSelected = item == SelectedItem;
+                // A tab's key tip selects it, unless a command of its own is given.
+                if (KeyTipService.GetCommand(tab) == null)
+                {
+                    KeyTipService.SetCommand(tab, new RibbonCommand(p => SelectedItem = item, p => true));
+                }
             }
         }
 

@@ -88,7 +88,15 @@ namespace System.Windows
         public event RoutedEventHandler Loaded;
         public event RoutedEventHandler Unloaded;
         public event SizeChangedEventHandler SizeChanged;
-        public event EventHandler LayoutUpdated;
+        /// <summary>Raised after each layout pass on every live element that listens, as Silverlight does.</summary>
+        public event EventHandler LayoutUpdated
+        {
+            add { layoutUpdated += value; if (!LayoutListeners.Contains(this)) { LayoutListeners.Add(this); } }
+            remove { layoutUpdated -= value; if (layoutUpdated == null) { LayoutListeners.Remove(this); } }
+        }
+
+        EventHandler layoutUpdated;
+        internal static readonly List<FrameworkElement> LayoutListeners = new List<FrameworkElement>();
 
         internal void RaiseLoaded()
         {
@@ -100,9 +108,9 @@ namespace System.Windows
 
         internal void RaiseLayoutUpdated()
         {
-            if (LayoutUpdated != null)
+            if (layoutUpdated != null)
             {
-                LayoutUpdated(this, EventArgs.Empty);
+                layoutUpdated(this, EventArgs.Empty);
             }
         }
 

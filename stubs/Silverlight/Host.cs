@@ -153,7 +153,10 @@ namespace System.Windows
                     var after = afterLayout.ToArray();
                     afterLayout.Clear();
                     foreach (Action action in after) { action(); }
-                    if (root is FrameworkElement) { ((FrameworkElement)root).RaiseLayoutUpdated(); }
+                    foreach (FrameworkElement element in FrameworkElement.LayoutListeners.ToArray())
+                    {
+                        if (element.IsLive) { element.RaiseLayoutUpdated(); }
+                    }
                 }
             }
             finally

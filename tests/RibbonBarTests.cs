@@ -325,9 +325,20 @@ namespace RalleLio.Tests
         public void TheExampleRunsThroughTheLauncher()
         {
             int exitCode;
-            string output = LauncherProcess.Run("examples/RibbonBar.xaml", out exitCode, "click InsertTab", "click Bold", "key F10", "key Escape");
+            string output = LauncherProcess.Run("examples/RibbonBar.xaml", out exitCode,
+                "click InsertTab", "key F10", "key H", "click Bold", "click ApplicationButton", "click RecentItem");
             Assert.Equal(0, exitCode);
-            Assert.Contains("RibbonBar", output);
+            string[] trees = output.Split(new[] { "\n> " }, StringSplitOptions.None);
+            Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[0]);
+            Assert.Contains("TextBlock \"Document1 - Editor\"", trees[0]);
+            Assert.Contains("RibbonGroup 'TablesGroup'", trees[1]);
+            Assert.DoesNotContain("RibbonGroup 'ClipboardGroup'", trees[1]);
+            Assert.Contains("KeyTip \"H\"", trees[2]);
+            Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[3]);
+            Assert.DoesNotContain("KeyTip \"H\"", trees[3]);
+            Assert.Contains("'Bold' \"B\" IsChecked=True", trees[4]);
+            Assert.Contains("Popup 'BackstagePopup' IsOpen=True", trees[5]);
+            Assert.Contains("TextBlock \"Recent documents\"", trees[6]);
         }
     }
 

@@ -311,6 +311,62 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void ContextualTabsStandAfterTheOthersAndTheTitleBarPutsTheirGroupOverThem()
+        {
+            var page = new Page();
+            var review = new RibbonTabItem("Review");
+            page.Ribbon.Items.Insert(0, new RibbonTabItem("Layout") { ContextualTabGroupName = "PictureTools" });
+            page.Ribbon.Items.Add(review);
+            Plugin.Pump();
+            var layout = (RibbonTabItem)page.Ribbon.Items[0];
+            Assert.Equal(new[] { layout, page.Format }, page.Tools.RibbonTabItems);
+            Assert.True(layout.VisualIndex > review.VisualIndex && page.Format.VisualIndex > review.VisualIndex);
+            Assert.True(Ui.Offset(layout, page.Ribbon).X > Ui.Offset(review, page.Ribbon).X);
+            Assert.Equal(Ui.Offset(layout, page.Ribbon).X, Ui.Offset(page.Tools, page.Ribbon).X);
+            Assert.Equal(layout.ActualWidth + page.Format.ActualWidth, page.Tools.ActualWidth);
+        }
+
+        [Fact]
+        public void AFixedOrPresetGroupKeepsItsModeAndASeparatorGroupShowsOnlyItsSeparator()
+        {
+            var page = new Page();
+            page.Styles.IsFixedMode = true;
+            page.Ribbon.Width = 100;
+            Plugin.Pump();
+            Assert.Equal(RibbonGroupMode.Default, page.Styles.RibbonGroupMode);
+            Assert.Equal(RibbonGroupMode.Collapsed, page.Clipboard.RibbonGroupMode);
+
+            page.Styles.RibbonGroupMode = RibbonGroupMode.Collapsed;
+            Assert.NotNull(page.Shown("Normal"));
+            page.Styles.IsSeparator = true;
+            Assert.Equal(Visibility.Collapsed, Ui.Named<Button>(page.Styles, "Header").Visibility);
+            Assert.Equal(Visibility.Visible, Ui.Named<Border>(page.Styles, "RibbonGroupSeparatorBorder1").Visibility);
+        }
+
+        [Fact]
+        public void AltShowsKeyTipsOnlyOnAnOpenRibbonAndACommandReportsOnlyChangesOfCanExecute()
+        {
+            var page = new Page();
+            KeyTipService.SetText(page.Insert, "N");
+            page.Ribbon.IsMinimized = true;
+            Plugin.KeyUp(Key.Alt);
+            Assert.False(page.Ribbon.KeyTipService.AreKeyTipsVisible);
+            page.Ribbon.IsMinimized = false;
+            Plugin.KeyUp(Key.Alt);
+            Assert.True(page.Ribbon.KeyTipService.AreKeyTipsVisible);
+
+            bool can = false;
+            int changes = 0;
+            var command = new RibbonCommand(p => { }, p => can);
+            command.CanExecuteChanged += (s, e) => changes++;
+            Assert.False(command.CanExecute(null));
+            can = true;
+            Assert.True(command.CanExecute(null));
+            Assert.True(command.CanExecute(null));
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void TheLocalizationGivesEachMenuTextByName()
         {
             var texts = new RibbonBarLocalization();

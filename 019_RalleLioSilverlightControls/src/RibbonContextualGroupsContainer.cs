@@ -23,17 +23,22 @@ namespace RalleLio.Silverlight.Controls
             return size;
         }
 
+        /// <summary>
+        /// The title bar places this panel where the first shown group's first tab begins, so each group
+        /// stands at its own first tab's distance from there.
+        /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
         {
+            RibbonContextualTabGroup[] shown = Children.OfType<RibbonContextualTabGroup>()
+                .Where(g => g.Visibility == Visibility.Visible && g.RibbonTabItems.Count > 0).ToArray();
             foreach (RibbonContextualTabGroup group in Children.OfType<RibbonContextualTabGroup>())
             {
-                RibbonTabItem first = group.RibbonTabItems.FirstOrDefault(t => t.Visibility == Visibility.Visible);
-                if (first == null || group.Visibility != Visibility.Visible)
+                if (!shown.Contains(group))
                 {
                     group.Arrange(new Rect());
                     continue;
                 }
-                double x = first.TransformToVisual(this).Transform(new Point()).X;
+                double x = group.RibbonTabItems[0].TransformToVisual(shown[0].RibbonTabItems[0]).Transform(new Point()).X;
                 group.Arrange(new Rect(x, 0, TabsWidth(group), finalSize.Height));
             }
             return finalSize;

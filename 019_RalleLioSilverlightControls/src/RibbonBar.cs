@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using RalleLio.Silverlight.Utilities;
 
 namespace RalleLio.Silverlight.Controls
 {
@@ -387,6 +386,14 @@ namespace RalleLio.Silverlight.Controls
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
+            for (int i = 0; i < Items.Count; i++)
+            {
+                RibbonTabItem tab = Items[i] as RibbonTabItem ?? ItemContainerGenerator.ContainerFromIndex(i) as RibbonTabItem;
+                if (tab != null)
+                {
+                    tab.ItemIndex = i;
+                }
+            }
             if (SelectedIndex < 0 && Items.Count > 0)
             {
                 Dispatcher.BeginInvoke(new Action(() =>
@@ -531,12 +538,7 @@ namespace RalleLio.Silverlight.Controls
 
         private static void OnIsApplicationMenuOpenPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            RibbonBar ribbon = (RibbonBar)d;
-            if ((bool)e.NewValue)
-            {
-                Licensing.LICheck(ribbon);
-            }
-            ribbon.UpdateBackstage();
+            ((RibbonBar)d).UpdateBackstage();
         }
 
         private static void OnIsMinimizedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

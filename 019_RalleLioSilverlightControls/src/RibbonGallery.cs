@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -26,12 +25,6 @@ namespace RalleLio.Silverlight.Controls
         {
             DefaultStyleKey = typeof(RibbonGallery);
         }
-
-        /// <summary>
-        /// Occurs when another item is selected.
-        /// </summary>
-        [Category("Action")]
-        public event EventHandler SelectedItemChanged;
 
         /// <summary>
         /// Gets or sets the largest width of the drop-down of a collapsed RibbonGroup holding the gallery.
@@ -63,14 +56,7 @@ namespace RalleLio.Silverlight.Controls
                     }
                 }
             }
-            if (SelectedItem != item)
-            {
-                SelectedItem = item;
-                if (SelectedItemChanged != null)
-                {
-                    SelectedItemChanged(this, EventArgs.Empty);
-                }
-            }
+            SelectedItem = item;
         }
 
         protected override bool IsItemItsOwnContainerOverride(object item)

@@ -42,6 +42,23 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void TheNavigationPanesPagesOpenOnTheirFirstPaneItemAndSwitchToAnother()
+        {
+            string output = Launch("select ExampleList OfficeBlackStyle", "select OutlookPane Laptops", "select ExampleList OfficeSilverStyle", "select OutlookPane Laptops");
+            string[] steps = output.Split(new[] { "> select " }, StringSplitOptions.None);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=0", steps[1]);
+            Assert.Contains("\"All Hardware\"", steps[1]);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", steps[2]);
+            Assert.Contains("\"All Laptops\"", steps[2]);
+            Assert.Contains("\"Latitude: Dell\"", steps[2]);
+            Assert.Contains("TreeView 'HardwareTree'", steps[3]);
+            Assert.Contains("\"Mobile\"", steps[3]);
+            Assert.Contains("OutlookPane 'OutlookPane' IsExpanded=True SelectedIndex=1", steps[4]);
+            Assert.Contains("TreeView 'LaptopTree'", steps[4]);
+            Assert.Contains("\"Latitude\"", steps[4]);
+        }
+
+        [Fact]
         public void HardwareAndLaptopsListTheApplicationsResources()
         {
             new App();

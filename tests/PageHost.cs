@@ -23,11 +23,21 @@ namespace RalleLio.Tests
         {
             if (app == null || Application.Current != app)
             {
+                if (root != null)
+                {
+                    // The old page leaves the tree, taking the focus and the mouse capture with it.
+                    root.Children.Clear();
+                }
                 app = new Application();
                 root = new Canvas();
                 app.RootVisual = root;
             }
             root.Children.Clear();
+            // Popups that an earlier page left open (tooltips, drop-downs) close with it.
+            foreach (System.Windows.Controls.Primitives.Popup popup in System.Windows.Media.VisualTreeHelper.GetOpenPopups())
+            {
+                popup.IsOpen = false;
+            }
             Canvas.SetLeft(element, left);
             Canvas.SetTop(element, top);
             root.Children.Add(element);

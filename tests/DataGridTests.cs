@@ -314,10 +314,11 @@ namespace RalleLio.Tests
             Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort", "", "Filter", "Clear Filter" },
                 menu.Items.Cast<MenuItem>().Select(i => i.Text));
             Assert.False(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
+            Plugin.Click(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Sort Smallest to Largest"));
+            Assert.False(menu.IsOpened);
+            Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
 
-            menu.Close();
             grid.AllowContextMenuFiltering = false;
-            grid.SortBy(column, false);
             Plugin.RightClick(Plugin.CenterOf(header));
             Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
             Assert.True(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);

@@ -413,6 +413,15 @@ namespace RalleLio.Silverlight.Controls
         #region Input
 
         /// <summary>
+        /// The press belongs to the item: the elements under the menu don't take it.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            e.Handled = true;
+        }
+
+        /// <summary>
         /// A click opens or closes the sub items' drop-down; on an item without sub items it is
         /// a choice. A separator or a disabled item can't be chosen.
         /// </summary>

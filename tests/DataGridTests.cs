@@ -397,9 +397,9 @@ namespace RalleLio.Tests
             grid.ItemsSource = Sales();
             grid.GroupingEnabled = true;
             var header = new DataGridGroupsHeader { DataGrid = grid };
-            var item = new DataGridGroupsHeaderItem { Content = "Region" };
-            header.Items.Add(item);
             grid.GroupingColumns.Add(region);
+            var item = (DataGridGroupsHeaderItem)header.Items.Single();
+            Assert.Equal("Region", item.Content);
             var page = new System.Windows.Controls.StackPanel();
             page.Children.Add(header);
             page.Children.Add(grid);
@@ -411,7 +411,9 @@ namespace RalleLio.Tests
             Assert.True(grid.ColumnsHierarchy.IsGroupingColumn(grid.ColumnsHierarchy.Items[0]));
             Assert.Same(grid.ColumnsHierarchy.Items[0], header.GetAssociatedItem(item));
 
-            grid.GroupingColumns.Remove(region);
+            item.Close();
+            Assert.Empty(grid.GroupingColumns);
+            Assert.Empty(header.Items);
             Assert.Equal(4, grid.RowsHierarchy.Items.Count);
         }
 

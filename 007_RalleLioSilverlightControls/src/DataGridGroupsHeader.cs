@@ -7,10 +7,36 @@ namespace RalleLio.Silverlight.Controls
     /// </summary>
     public class DataGridGroupsHeader : ItemsControl
     {
+        private DataGrid dataGrid;
+
         /// <summary>
-        /// Gets or sets the grid whose grouping columns the header shows.
+        /// Gets or sets the grid whose grouping columns the header shows: an item per grouping
+        /// column, which follow the grid's GroupingColumns.
         /// </summary>
-        public DataGrid DataGrid { get; set; }
+        public DataGrid DataGrid
+        {
+            get { return dataGrid; }
+            set
+            {
+                if (dataGrid != null)
+                    dataGrid.GroupingColumns.CollectionChanged -= GroupingColumns_CollectionChanged;
+                dataGrid = value;
+                if (dataGrid != null)
+                    dataGrid.GroupingColumns.CollectionChanged += GroupingColumns_CollectionChanged;
+                GroupingColumns_CollectionChanged(this, System.EventArgs.Empty);
+            }
+        }
+
+        private void GroupingColumns_CollectionChanged(object sender, System.EventArgs e)
+        {
+            Items.Clear();
+            if (dataGrid == null)
+                return;
+            foreach (BoundField field in dataGrid.GroupingColumns)
+            {
+                Items.Add(new DataGridGroupsHeaderItem { Column = field, Content = field.Text });
+            }
+        }
 
         protected override DependencyObject GetContainerForItemOverride()
         {

@@ -13,20 +13,24 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
-    /// <summary>A scheduler on a page, showing the work week of Monday 14 December 2026.</summary>
-    public class SchedulerFixture
+    /// <summary>A scheduler on a page, showing the work week of Monday 14 December 2026; the windows and menus it opens close after each test.</summary>
+    public abstract class SchedulerPage : IDisposable
     {
         public static readonly DateTime Monday = new DateTime(2026, 12, 14);
         public readonly Scheduler Scheduler = new Scheduler { Width = 800, Height = 600 };
 
-        public SchedulerFixture()
+        protected SchedulerPage()
+        {
+            Scheduler.GoToDate(Monday);
+            PageHost.Show(Scheduler);
+        }
+
+        public void Dispose()
         {
             foreach (Popup popup in VisualTreeHelper.GetOpenPopups())
             {
                 popup.IsOpen = false;
             }
-            Scheduler.GoToDate(Monday);
-            PageHost.Show(Scheduler);
         }
 
         public IAppointment Add(string subject, DateTime from, TimeSpan duration)
@@ -71,16 +75,15 @@ namespace RalleLio.Tests
         }
     }
 
-    public class SchedulerViewTests
+    public class SchedulerViewTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void EachViewShowsItsRangeAndTheMonthUsesTheMonthArea()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             Assert.Equal(ViewMode.WorkWeek, s.DisplayViewMode);
-            Assert.Equal(SchedulerFixture.Monday, s.View.From);
+            Assert.Equal(Monday, s.View.From);
             Assert.IsType<DayViewArea>(s.ViewElement);
 
             s.DisplayViewMode = ViewMode.Day;
@@ -98,20 +101,19 @@ namespace RalleLio.Tests
 }
 namespace RalleLio.Tests
 {
-    public class SchedulerNavigationTests
+    public class SchedulerNavigationTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void NextAndPreviousButtonsAndGoToDateMoveTheVisibleRange()
         {
-            Scheduler s = f.Scheduler;
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "RightNavigationButton"));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(7), s.View.From);
-            Assert.Equal("December 21 - 25, 2026", SchedulerFixture.Part<TextBlock>(s, "TextBlock").Text);
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(-7), s.View.From);
+            Scheduler s = Scheduler;
+            Plugin.Click(Part<FrameworkElement>(s, "RightNavigationButton"));
+            Assert.Equal(Monday.AddDays(7), s.View.From);
+            Assert.Equal("December 21 - 25, 2026", Part<TextBlock>(s, "TextBlock").Text);
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Assert.Equal(Monday.AddDays(-7), s.View.From);
             s.GoToDate(new DateTime(2027, 3, 1, 15, 0, 0));
             Assert.Equal(new DateTime(2027, 3, 1), s.View.From);
         }
@@ -119,7 +121,7 @@ namespace RalleLio.Tests
         [Fact]
         public void GoToTimeScrollsTheTimeslotsToTheTimeAndGoToWorkTimeToTheWorkDayStart()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             var area = (DayViewArea)s.ViewElement;
             s.GoToTime(new TimeSpan(10, 0, 0));
             Assert.Equal(20 * s.TimeslotHeight, area.VScrollBar.Value);
@@ -131,10 +133,10 @@ namespace RalleLio.Tests
         [Fact]
         public void WorkTimeIsShadedOnTheWorkDaysOnly()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             s.DisplayViewMode = ViewMode.Week;
             Plugin.Pump();
-            Canvas workTime = SchedulerFixture.Part<Canvas>(s, "WorkTimeBorder");
+            Canvas workTime = Part<Canvas>(s, "WorkTimeBorder");
             Assert.Equal(5, workTime.Children.Count);
             // From the start hour to the end of the end hour's slot: 9 to 18 by default.
             Assert.All(workTime.Children.Cast<FrameworkElement>(), b => Assert.Equal(18 * s.TimeslotHeight, b.Height));
@@ -144,25 +146,24 @@ namespace RalleLio.Tests
         }
     }
 
-    public class SchedulerAppointmentTests
+    public class SchedulerAppointmentTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void AnAppointmentStandsInItsTimeslotsAndOverlapsStandSideBySide()
         {
-            Scheduler s = f.Scheduler;
-            f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
-            AppointmentItem meeting = f.Items("Meeting").Single();
+            Scheduler s = Scheduler;
+            Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem meeting = Items("Meeting").Single();
             Assert.Equal(20 * s.TimeslotHeight, meeting.Bounds.Top);
             Assert.Equal(2 * s.TimeslotHeight, meeting.Bounds.Height);
-            Assert.NotNull(SchedulerFixture.Find<TextBlock>(meeting, t => t.Text == "Meeting"));
+            Assert.NotNull(Find<TextBlock>(meeting, t => t.Text == "Meeting"));
             Assert.Same(meeting.Appointment, s.HitTestAppointment(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(10), s.HitTestCell(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)).Date);
+            Assert.Equal(Monday.AddDays(1).AddHours(10), s.HitTestCell(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)).Date);
 
-            f.Add("Lunch", SchedulerFixture.Monday.AddDays(1).AddHours(10.5), TimeSpan.FromHours(1));
-            meeting = f.Items("Meeting").Single();
-            AppointmentItem lunch = f.Items("Lunch").Single();
+            Add("Lunch", Monday.AddDays(1).AddHours(10.5), TimeSpan.FromHours(1));
+            meeting = Items("Meeting").Single();
+            AppointmentItem lunch = Items("Lunch").Single();
             Assert.Equal(meeting.Bounds.Width, lunch.Bounds.Width, 1);
             Assert.True(lunch.Bounds.Left >= meeting.Bounds.Right - 1);
         }
@@ -170,30 +171,30 @@ namespace RalleLio.Tests
         [Fact]
         public void AllDayAppointmentsStandInTheAllDayAreaAndTheMonthShowsThemInTheirCells()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             IAppointment trip = s.CreateAppointment();
             trip.Subject = "Trip";
             trip.IsAllDay = true;
-            trip.From = SchedulerFixture.Monday.AddDays(2);
-            trip.To = SchedulerFixture.Monday.AddDays(3);
+            trip.From = Monday.AddDays(2);
+            trip.To = Monday.AddDays(3);
             s.AddAppointment(trip);
-            f.Add("Call", SchedulerFixture.Monday.AddDays(3).AddHours(9), TimeSpan.FromMinutes(30));
-            DayViewAllDayArea allDay = SchedulerFixture.Find<DayViewAllDayArea>(s);
-            Assert.Single(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment == trip);
-            Assert.DoesNotContain(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment.Subject == "Call");
+            Add("Call", Monday.AddDays(3).AddHours(9), TimeSpan.FromMinutes(30));
+            DayViewAllDayArea allDay = Find<DayViewAllDayArea>(s);
+            Assert.Single(All<AppointmentItem>(allDay), i => i.Appointment == trip);
+            Assert.DoesNotContain(All<AppointmentItem>(allDay), i => i.Appointment.Subject == "Call");
 
             s.DisplayViewMode = ViewMode.Month;
             Plugin.Pump();
             MonthViewArea month = (MonthViewArea)s.ViewElement;
-            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment == trip);
-            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment.Subject == "Call");
+            Assert.Contains(All<AppointmentItem>(month), i => i.Appointment == trip);
+            Assert.Contains(All<AppointmentItem>(month), i => i.Appointment.Subject == "Call");
         }
 
         [Fact]
         public void DeleteAppointmentRemovesItUnlessAHandlerCancels()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.AppointmentDeleting += (o, e) => e.Cancel = e.Appointment.Subject == "Keep";
             meeting.Subject = "Keep";
             s.DeleteAppointment(meeting);
@@ -202,38 +203,37 @@ namespace RalleLio.Tests
             s.DeleteAppointment(meeting);
             Plugin.Pump();
             Assert.DoesNotContain(meeting, s.Appointments);
-            Assert.Empty(f.Items("Meeting"));
+            Assert.Empty(Items("Meeting"));
         }
     }
 }
 namespace RalleLio.Tests
 {
-    public class SchedulerInteractionTests
+    public class SchedulerInteractionTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void DraggingASelectedAppointmentMovesItToTheCellItIsDroppedOn()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
-            AppointmentItem item = f.Items("Meeting").Single();
-            Point start = f.PointOf(item);
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem item = Items("Meeting").Single();
+            Point start = PointOf(item);
             Plugin.MouseDown(start);
             Plugin.MouseUp(start);
             System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
-            Assert.True(f.Items("Meeting").Single().IsSelected);
+            Assert.True(Items("Meeting").Single().IsSelected);
             Assert.Same(meeting, s.SelectedAppointment);
 
-            item = f.Items("Meeting").Single();
-            start = f.PointOf(item);
+            item = Items("Meeting").Single();
+            start = PointOf(item);
             var edits = new List<EditAction>();
             s.AppointmentEdited += (o, e) => edits.Add(e.Action);
             Plugin.MouseDown(start);
             Plugin.MouseMove(new Point(start.X + 10, start.Y));
             Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
             Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(2).AddHours(11), meeting.From);
+            Assert.Equal(Monday.AddDays(2).AddHours(11), meeting.From);
             Assert.Equal(TimeSpan.FromHours(1), meeting.Duration);
             Assert.Equal(EditAction.Move, Assert.Single(edits));
         }
@@ -242,17 +242,16 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerDialogTests
+    public class SchedulerDialogTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheAppointmentDialogEditsTheAppointmentOnOkAndLeavesItOnCancel()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.ShowAppointmentDialog(meeting);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.Equal("Meeting", Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text);
             DateTimePicker from = Named<DateTimePicker>(dialog, "FromDateTimePicker"), to = Named<DateTimePicker>(dialog, "ToDateTimePicker");
             Assert.Equal(meeting.To, to.SelectedDate);
@@ -261,14 +260,14 @@ namespace RalleLio.Tests
             to.SelectedDate = meeting.From.AddHours(-1);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.True(dialog.IsOpen);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+            Assert.Equal(Monday.AddHours(11), meeting.To);
 
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             to.SelectedDate = meeting.From.AddHours(2);
             Plugin.Click(Named<FrameworkElement>(dialog, "CancelButton"));
             Assert.False(dialog.IsOpen);
             Assert.Equal("Meeting", meeting.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+            Assert.Equal(Monday.AddHours(11), meeting.To);
 
             s.ShowAppointmentDialog(meeting);
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
@@ -276,20 +275,20 @@ namespace RalleLio.Tests
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.False(dialog.IsOpen);
             Assert.Equal("Review", meeting.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(12), meeting.To);
-            Assert.Single(f.Items("Review"));
+            Assert.Equal(Monday.AddHours(12), meeting.To);
+            Assert.Single(Items("Review"));
         }
 
         [Fact]
         public void DoubleClickingACellOpensTheDialogForANewAppointmentThereAndOkAddsIt()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             var area = (DayViewArea)s.ViewElement;
             s.GoToTime(new TimeSpan(9, 0, 0));
             Plugin.Pump();
-            Canvas cells = SchedulerFixture.Part<Canvas>(area, "CellsArea");
+            Canvas cells = Part<Canvas>(area, "CellsArea");
             SchedulerCell cell = area.HitTestCell(new Point(200, 18 * s.TimeslotHeight + 5));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(9), cell.Date);
+            Assert.Equal(Monday.AddDays(1).AddHours(9), cell.Date);
             Point click = cells.TransformToVisual(s).Transform(new Point(cell.Bounds.Left + 5, cell.Bounds.Top + 5));
             var created = new List<IAppointment>();
             s.AppointmentCreated += (o, e) => created.Add(e.Appointment);
@@ -297,7 +296,7 @@ namespace RalleLio.Tests
             Plugin.MouseUp(click);
             Plugin.MouseDown(click);
             Plugin.MouseUp(click);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.True(dialog.IsOpen);
             Assert.Equal(cell.Date, Named<DateTimePicker>(dialog, "FromDateTimePicker").SelectedDate);
             Assert.Equal(cell.Date.AddMinutes(30), Named<DateTimePicker>(dialog, "ToDateTimePicker").SelectedDate);
@@ -307,7 +306,7 @@ namespace RalleLio.Tests
             Assert.Equal("Standup", standup.Subject);
             Assert.Equal(cell.Date, standup.From);
             Assert.Equal(new[] { standup }, created);
-            Assert.Single(f.Items("Standup"));
+            Assert.Single(Items("Standup"));
         }
 
         static T Named<T>(FrameworkElement page, string name) where T : class
@@ -319,9 +318,8 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerRecurrenceTests
+    public class SchedulerRecurrenceTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         static T Named<T>(FrameworkElement page, string name) where T : class
         {
@@ -331,14 +329,14 @@ namespace RalleLio.Tests
         static T Window<T>() where T : UIElement
         {
             Plugin.Pump();
-            return Plugin.Roots.SelectMany(r => SchedulerFixture.All<T>(r)).Last();
+            return Plugin.Roots.SelectMany(r => All<T>(r)).Last();
         }
 
         [Fact]
         public void TheRecurrenceDialogMakesAWeeklyPatternWhoseOccurrencesTheViewShows()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.ShowAppointmentDialog(meeting);
             AppointmentDialog dialog = Window<AppointmentDialog>();
             Plugin.Click(Named<FrameworkElement>(dialog, "RepeatCheckBox"));
@@ -350,7 +348,7 @@ namespace RalleLio.Tests
             Plugin.Click(Named<FrameworkElement>(week, "WednesdayCheckbox"));
             Named<SpinEditor>(week, "WeekEditor").Value = 1;
             Plugin.Click(Named<FrameworkElement>(recurrence, "ToButton"));
-            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = SchedulerFixture.Monday.AddDays(8);
+            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = Monday.AddDays(8);
             Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
             Assert.False(recurrence.IsOpen);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
@@ -358,25 +356,25 @@ namespace RalleLio.Tests
 
             WeekRecurrencePattern pattern = Assert.IsType<WeekRecurrencePattern>(meeting.RecurrencePattern);
             Assert.Equal(WeekDays.Monday | WeekDays.Wednesday, pattern.WeekDays);
-            Assert.Equal(new[] { SchedulerFixture.Monday.AddHours(10), SchedulerFixture.Monday.AddDays(2).AddHours(10) },
-                f.Items("Meeting").Select(i => i.From).OrderBy(d => d).ToArray());
-            s.GoToDate(SchedulerFixture.Monday.AddDays(7));
+            Assert.Equal(new[] { Monday.AddHours(10), Monday.AddDays(2).AddHours(10) },
+                Items("Meeting").Select(i => i.From).OrderBy(d => d).ToArray());
+            s.GoToDate(Monday.AddDays(7));
             Plugin.Pump();
-            Assert.Equal(new[] { SchedulerFixture.Monday.AddDays(7).AddHours(10) }, f.Items("Meeting").Select(i => i.From).ToArray());
+            Assert.Equal(new[] { Monday.AddDays(7).AddHours(10) }, Items("Meeting").Select(i => i.From).ToArray());
         }
 
         [Fact]
         public void OpeningAnOccurrenceAsksOccurrenceOrSeriesAndEditsTheOccurrenceAlone()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             IAppointment meeting = s.CreateAppointment();
             meeting.Subject = "Meeting";
-            meeting.From = SchedulerFixture.Monday.AddHours(10);
+            meeting.From = Monday.AddHours(10);
             meeting.To = meeting.From.AddHours(1);
             meeting.RecurrencePattern = new WeekRecurrencePattern(meeting.From, WeekDays.Monday | WeekDays.Wednesday, 1);
             s.AddAppointment(meeting);
             Plugin.Pump();
-            IAppointment wednesday = f.Items("Meeting").Single(i => i.From.Day == 16).Appointment;
+            IAppointment wednesday = Items("Meeting").Single(i => i.From.Day == 16).Appointment;
             Assert.Same(meeting, wednesday.RootAppointment);
 
             s.ShowAppointmentDialog(wednesday);
@@ -389,8 +387,8 @@ namespace RalleLio.Tests
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Plugin.Pump();
-            Assert.Equal(new[] { 16 }, f.Items("Review").Select(i => i.From.Day).ToArray());
-            Assert.Equal(new[] { 14 }, f.Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new[] { 16 }, Items("Review").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new[] { 14 }, Items("Meeting").Select(i => i.From.Day).ToArray());
             Assert.Equal("Meeting", meeting.Subject);
         }
     }
@@ -398,23 +396,22 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerResourceTests
+    public class SchedulerResourceTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheResourceTabsSwitchTheResourceWhoseAppointmentsTheViewShows()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             s.IsResourceGroupingEnabled = true;
             Resource anna = new Resource("Anna", new SolidColorBrush(Colors.Blue), new SolidColorBrush(Colors.Blue), new Thickness(1)), ben = new Resource("Ben", new SolidColorBrush(Colors.Red), new SolidColorBrush(Colors.Red), new Thickness(1));
             s.Resources.Add(anna);
             s.Resources.Add(ben);
-            f.Add("Anna's", SchedulerFixture.Monday.AddHours(9), TimeSpan.FromHours(1)).ResourceId = anna.Id;
-            f.Add("Ben's", SchedulerFixture.Monday.AddHours(11), TimeSpan.FromHours(1)).ResourceId = ben.Id;
+            Add("Anna's", Monday.AddHours(9), TimeSpan.FromHours(1)).ResourceId = anna.Id;
+            Add("Ben's", Monday.AddHours(11), TimeSpan.FromHours(1)).ResourceId = ben.Id;
             Plugin.Pump();
 
-            ResourceNavigation tabs = SchedulerFixture.Part<ResourceNavigation>(s, "ResourceNavigator");
+            ResourceNavigation tabs = Part<ResourceNavigation>(s, "ResourceNavigator");
             Assert.Equal(Visibility.Visible, tabs.Visibility);
             ResourceNavigationItem[] items = tabs.Items.Cast<ResourceNavigationItem>().ToArray();
             Assert.Equal(new object[] { "Anna", "Ben" }, items.Select(i => i.Header).ToArray());
@@ -422,18 +419,18 @@ namespace RalleLio.Tests
             Plugin.Click(items[1]);
             Assert.Same(ben, tabs.GetSelectedResource());
             Assert.Same(ben, s.View.SelectedResource);
-            Assert.Empty(f.Items("Anna's"));
-            Assert.Single(f.Items("Ben's"));
+            Assert.Empty(Items("Anna's"));
+            Assert.Single(Items("Ben's"));
             Plugin.Click(items[0]);
-            Assert.Single(f.Items("Anna's"));
-            Assert.Empty(f.Items("Ben's"));
+            Assert.Single(Items("Anna's"));
+            Assert.Empty(Items("Ben's"));
         }
     }
 }
 
 namespace RalleLio.Tests
 {
-    public class SchedulerDataBindingTests
+    public class SchedulerDataBindingTests : SchedulerPage
     {
         public class Row
         {
@@ -447,13 +444,11 @@ namespace RalleLio.Tests
             public string FullName { get; set; }
         }
 
-        readonly SchedulerFixture f = new SchedulerFixture();
-
         [Fact]
         public void MappingsLoadAppointmentsAndResourcesFromTheSourceAndEditsAreWrittenBack()
         {
-            Scheduler s = f.Scheduler;
-            var rows = new ObservableCollection<Row> { new Row { Title = "Audit", Start = SchedulerFixture.Monday.AddHours(13), End = SchedulerFixture.Monday.AddHours(15) } };
+            Scheduler s = Scheduler;
+            var rows = new ObservableCollection<Row> { new Row { Title = "Audit", Start = Monday.AddHours(13), End = Monday.AddHours(15) } };
             var people = new List<Person> { new Person { FullName = "Anna" }, new Person { FullName = "Ben" } };
             var mapping = new AppointmentMapping();
             mapping.Mappings.Add(new MappingProperty("Subject", "Title"));
@@ -472,16 +467,16 @@ namespace RalleLio.Tests
             Assert.Equal(SchedulerBindingState.Bound, s.BindingState);
             IAppointment audit = s.Appointments.Single();
             Assert.Equal("Audit", audit.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(13), audit.From);
-            Assert.Single(f.Items("Audit"));
+            Assert.Equal(Monday.AddHours(13), audit.From);
+            Assert.Single(Items("Audit"));
             Assert.Equal(new[] { "Anna", "Ben" }, s.Resources.Select(r => r.Name).ToArray());
 
             audit.Subject = "Tax audit";
             Assert.Equal("Tax audit", rows[0].Title);
-            f.Add("Review", SchedulerFixture.Monday.AddHours(16), TimeSpan.FromHours(1));
+            Add("Review", Monday.AddHours(16), TimeSpan.FromHours(1));
             Assert.Equal(2, rows.Count);
             Assert.Equal("Review", rows[1].Title);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(17), rows[1].End);
+            Assert.Equal(Monday.AddHours(17), rows[1].End);
             s.DeleteAppointment(audit);
             Assert.Equal(new[] { "Review" }, rows.Select(r => r.Title).ToArray());
         }
@@ -490,23 +485,22 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerMenuAndCommandTests
+    public class SchedulerMenuAndCommandTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheContextMenuOfAnAppointmentDeletesItAndTheMenuOverTheTimesSetsTheTimeslotLength()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(1), TimeSpan.FromHours(1));
-            Plugin.RightClick(f.PointOf(f.Items("Meeting").Single()));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(1), TimeSpan.FromHours(1));
+            Plugin.RightClick(PointOf(Items("Meeting").Single()));
             Assert.True(s.GetContextMenuItem("Edit Appointment").IsEnabled);
             Assert.Null(s.GetContextMenuItem("15 Minutes"));
             Plugin.Click(s.GetContextMenuItem("Delete Appointment"));
             Assert.Empty(s.Appointments);
 
-            TimeslotsPresenter times = SchedulerFixture.Find<TimeslotsPresenter>(s);
-            Plugin.RightClick(Plugin.CenterOf(SchedulerFixture.Find<TimeslotPresenterPart>(times)));
+            TimeslotsPresenter times = Find<TimeslotsPresenter>(s);
+            Plugin.RightClick(Plugin.CenterOf(Find<TimeslotPresenterPart>(times)));
             Assert.Null(s.GetContextMenuItem("Edit Appointment"));
             Plugin.Click(s.GetContextMenuItem("15 Minutes"));
             Assert.Equal(TimeslotTypes.QuarterHour, s.TimeslotType);
@@ -518,14 +512,14 @@ namespace RalleLio.Tests
         [Fact]
         public void TheCommandsSwitchTheViewAndOpenTheAppointmentDialog()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             SchedulerCommands.DisplayMonthViewCommand.Execute(s, null);
             Assert.Equal(ViewMode.Month, s.DisplayViewMode);
             SchedulerCommands.DisplayDayViewCommand.Execute(s, null);
             Assert.Equal(ViewMode.Day, s.DisplayViewMode);
             SchedulerCommands.ShowAppointmentDialogCommand.Execute(s, meeting);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.True(dialog.IsOpen);
             Assert.Same(meeting, dialog.EditAppointment);
         }

@@ -181,4 +181,30 @@ namespace RalleLio.Tests
             Assert.True(item.AllowDefaultIndicatorsRotation);
         }
     }
+
+    public class SchedulerDesignTests
+    {
+        readonly AttributeTable table = DesignHost.Table("RalleLio.Silverlight.Scheduler.VisualStudio.Design");
+
+        [Fact]
+        public void TheTableGivesTheSchedulerItsInitializerAndHidesItsPartsAndDialogs()
+        {
+            Assert.Equal(20, table.AttributedTypes.Count());
+            Assert.Equal("SchedulerControlInitializer", table.GetCustomAttributes(typeof(RalleLio.Silverlight.Controls.Scheduler.Scheduler)).OfType<FeatureAttribute>().Single().FeatureProviderType.Name);
+            foreach (Type hidden in new[] { typeof(RalleLio.Silverlight.Controls.Scheduler.AppointmentDialog), typeof(RalleLio.Silverlight.Controls.Scheduler.DayPatternControl), typeof(RalleLio.Silverlight.Controls.Scheduler.AppointmentItem) })
+            {
+                Assert.False(table.GetCustomAttributes(hidden).OfType<ToolboxBrowsableAttribute>().Single().Browsable);
+            }
+        }
+
+        [Fact]
+        public void TheInitializerGivesANewSchedulerItsSizeAndALightGrayBorder()
+        {
+            var scheduler = DesignHost.Drop<RalleLio.Silverlight.Controls.Scheduler.Scheduler>(table);
+            Assert.Equal(new Thickness(1), scheduler.BorderThickness);
+            Assert.Equal(Colors.LightGray, ((SolidColorBrush)scheduler.BorderBrush).Color);
+            Assert.Equal(200, scheduler.Width);
+            Assert.Equal(200, scheduler.Height);
+        }
+    }
 }

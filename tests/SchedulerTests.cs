@@ -525,3 +525,29 @@ namespace RalleLio.Tests
         }
     }
 }
+
+namespace RalleLio.Tests
+{
+    public class SchedulerExampleTests
+    {
+        [Fact]
+        public void TheExampleShowsTheWeekWithItsAppointmentsAndResourcesAndMovesAndSwitchesThemByCommands()
+        {
+            int exitCode;
+            string output = LauncherProcess.Run("examples/Scheduler.xaml", out exitCode, "click RightNavigationButton", "click LeftNavigationButton", "select ResourceNavigator Lab");
+            Assert.Equal(0, exitCode);
+            string[] steps = output.Split(new[] { "\n> " }, StringSplitOptions.None);
+            Assert.Equal(4, steps.Length);
+            Assert.Contains("ToggleButton 'WeekButton' \"\" IsChecked=True", steps[0]);
+            Assert.Contains("TextBlock 'TextBlock' \"December 13 - 19, 2026\"", steps[0]);
+            Assert.Contains("TextBlock \"Planning\"", steps[0]);
+            Assert.Contains("TextBlock \"Lab tests\"", steps[0]);
+            Assert.Contains("TextBlock \"Meeting room\"", steps[0]);
+            Assert.Contains("TextBlock 'TextBlock' \"December 20 - 26, 2026\"", steps[1]);
+            Assert.DoesNotContain("AppointmentItem", steps[1]);
+            Assert.Contains("TextBlock \"Planning\"", steps[2]);
+            Assert.Contains("IsSelected=True", steps[3].Substring(steps[3].IndexOf("ResourceNavigation", StringComparison.Ordinal)));
+            Assert.DoesNotContain("AppointmentItem", steps[3]);
+        }
+    }
+}

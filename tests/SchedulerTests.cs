@@ -231,11 +231,21 @@ namespace RalleLio.Tests
             s.AppointmentEdited += (o, e) => edits.Add(e.Action);
             Plugin.MouseDown(start);
             Plugin.MouseMove(new Point(start.X + 10, start.Y));
-            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
-            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
+            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight + 5));
+            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight + 5));
             Assert.Equal(Monday.AddDays(2).AddHours(11), meeting.From);
             Assert.Equal(TimeSpan.FromHours(1), meeting.Duration);
             Assert.Equal(EditAction.Move, Assert.Single(edits));
+
+            // AppointmentEditing can refuse the move: the drop leaves the appointment where it was.
+            s.AppointmentEditing += (o, e) => e.Cancel = e.Action == EditAction.Move;
+            start = PointOf(Items("Meeting").Single());
+            Plugin.MouseDown(start);
+            Plugin.MouseMove(new Point(start.X + 10, start.Y));
+            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 5));
+            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 5));
+            Assert.Equal(Monday.AddDays(2).AddHours(11), meeting.From);
+            Assert.Single(edits);
         }
     }
 }
@@ -548,6 +558,96 @@ namespace RalleLio.Tests
             Assert.Contains("TextBlock \"Planning\"", steps[2]);
             Assert.Contains("IsSelected=True", steps[3].Substring(steps[3].IndexOf("ResourceNavigation", StringComparison.Ordinal)));
             Assert.DoesNotContain("AppointmentItem", steps[3]);
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerMoreJobsTests : SchedulerPage
+    {
+        [Fact]
+        public void TheNavigationDialogMovesTheViewToTheChosenAppointment()
+        {
+            Scheduler s = Scheduler;
+            Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            IAppointment later = Add("Conference", Monday.AddDays(43).AddHours(9), TimeSpan.FromHours(2));
+            s.OpenNavigationDialog();
+            Plugin.Pump();
+            NavigationDialog dialog = Plugin.Roots.SelectMany(r => All<NavigationDialog>(r)).Single();
+            var appointments = (RalleLio.Silverlight.Controls.ComboBox)dialog.FindName("AppointmentComboBox");
+            Assert.Equal(2, appointments.Items.Count);
+            appointments.SelectedIndex = 1;
+            Plugin.Click((FrameworkElement)dialog.FindName("OKButton"));
+            Assert.False(dialog.IsOpen);
+            Assert.True(s.View.From <= later.From && later.From < s.View.To);
+            Assert.Single(Items("Conference"));
+        }
+
+        [Fact]
+        public void DraggingTheBottomEdgeOfASelectedAppointmentResizesItUnlessResizeStartingCancels()
+        {
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem item = Items("Meeting").Single();
+            Point center = PointOf(item);
+            Plugin.MouseDown(center);
+            Plugin.MouseUp(center);
+            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+
+            bool cancel = false;
+            s.ViewElement.ResizeInteraction.ResizeStarting += (o, e) => e.Cancel = cancel;
+            Point edge = new Point(center.X, center.Y + item.ActualHeight / 2 - 2);
+            Point lower = new Point(edge.X, edge.Y + s.TimeslotHeight + 2);
+            Plugin.MouseDown(edge);
+            Plugin.MouseMove(lower);
+            Plugin.MouseUp(lower);
+            Assert.Equal(Monday.AddDays(1).AddHours(10), meeting.From);
+            Assert.Equal(Monday.AddDays(1).AddHours(11.5), meeting.To);
+
+            cancel = true;
+            item = Items("Meeting").Single();
+            edge = new Point(center.X, PointOf(item).Y + item.ActualHeight / 2 - 2);
+            Plugin.MouseDown(edge);
+            Plugin.MouseMove(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
+            Plugin.MouseUp(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
+            Assert.Equal(TimeSpan.FromHours(1.5), meeting.Duration);
+        }
+
+        [Fact]
+        public void CategoriesColourTheirAppointmentsAndSpecialDatesAreMarked()
+        {
+            Scheduler s = Scheduler;
+            var red = new SolidColorBrush(Colors.Red);
+            var urgent = new AppointmentCategory("Urgent") { StyleNormal = new StylePart(red, red, new Thickness(1)) };
+            s.AppointmentCategoriesContainer.Categories.Add(urgent);
+            IAppointment meeting = s.CreateAppointment();
+            meeting.Subject = "Meeting";
+            meeting.From = Monday.AddHours(10);
+            meeting.To = Monday.AddHours(11);
+            meeting.Category = urgent;
+            s.AddAppointment(meeting);
+            s.SpecialDates.Add(new SpecialDateInfo(Monday.AddDays(2), new StylePart(red, red, new Thickness(1)), null));
+            s.RefreshView();
+            Plugin.Pump();
+
+            Assert.Same(red, Part<Border>(Items("Meeting").Single(), "DefaultBorder").Background);
+            Canvas special = Part<Canvas>(s.ViewElement, "SpecialDatesArea");
+            Border marked = (Border)special.Children.Single();
+            Assert.Equal(((DayViewArea)s.ViewElement).HitTestCell(new Point(Canvas.GetLeft(marked) + 2, 600)).Date.Date, Monday.AddDays(2));
+        }
+
+        [Fact]
+        public void TheLocalizationGivesTheTextsAndASetStringReplacesOne()
+        {
+            Scheduler s = Scheduler;
+            var german = new SchedulerLocalization();
+            german.SetString(SchedulerLocalizationNames.NavigatorWeekButtonName, "Woche");
+            Assert.Equal("Woche", german.GetString(SchedulerLocalizationNames.NavigatorWeekButtonName));
+            Assert.Equal("Delete Appointment", german.GetString(SchedulerLocalizationNames.ContextMenuDeleteAppointmentName));
+            s.Localization = german;
+            Plugin.Pump();
+            Assert.Equal("Woche", ((ContentControl)Part<FrameworkElement>(s, "WeekButton")).Content);
         }
     }
 }

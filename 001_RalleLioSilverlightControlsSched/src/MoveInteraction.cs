@@ -34,6 +34,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
         Point startLocation;
 
+        double grabOffset;
+
         bool isMoving;
 
         public AppointmentItem MovedItem
@@ -204,6 +206,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
         /// <summary>
         /// A press on an appointment is remembered; the move begins once the pointer moves away.
+        /// The item keeps the height at which it was taken, so its top decides the target cell.
         /// </summary>
         protected internal virtual void OnMouseDown(MouseButtonEventArgs args)
         {
@@ -211,6 +214,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 return;
             startLocation = args.GetPosition(viewElement.VisualAppointmentsContainer);
             pressedAppointment = viewElement.HitTestAppointment(startLocation);
+            if (pressedAppointment != null)
+                grabOffset = startLocation.Y - pressedAppointment.Bounds.Top;
         }
 
         protected internal virtual void OnMouseMove(MouseEventArgs args)
@@ -228,7 +233,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 if (!BeginMove(pressed))
                     return;
             }
-            Move(viewElement.HitTestCell(point));
+            Move(viewElement.HitTestCell(new Point(point.X, point.Y - grabOffset)));
         }
 
         protected internal virtual void OnMouseUp(MouseButtonEventArgs args)

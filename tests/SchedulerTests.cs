@@ -213,6 +213,29 @@ namespace RalleLio.Tests
     {
 
         [Fact]
+        public void DraggingOverTheCellsSelectsThemAndTheContextMenuMakesANewAppointmentThere()
+        {
+            Scheduler s = Scheduler;
+            var area = (DayViewArea)s.ViewElement;
+            Canvas cells = Part<Canvas>(area, "CellsArea");
+            SchedulerCell first = area.HitTestCell(new Point(200, 16 * s.TimeslotHeight + 5));
+            Point from = cells.TransformToVisual(s).Transform(new Point(first.Bounds.Left + 5, first.Bounds.Top + 5));
+            Point to = new Point(from.X, from.Y + 2 * s.TimeslotHeight);
+            Plugin.MouseDown(from);
+            Plugin.MouseMove(to);
+            Plugin.MouseUp(to);
+            Assert.Equal(new[] { 8, 8.5, 9 }, s.SelectedCells.Select(c => c.Date.TimeOfDay.TotalHours).OrderBy(h => h).ToArray());
+            Assert.All(s.SelectedCells, c => Assert.Equal(Monday.AddDays(1), c.Date.Date));
+
+            Plugin.RightClick(new Point(from.X, from.Y + s.TimeslotHeight));
+            Assert.Equal(3, s.SelectedCells.Length);
+            Plugin.Click(s.GetContextMenuItem("New Appointment"));
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
+            Assert.Equal(Monday.AddDays(1).AddHours(8), ((DateTimePicker)dialog.FindName("FromDateTimePicker")).SelectedDate);
+            Assert.Equal(Monday.AddDays(1).AddHours(9.5), ((DateTimePicker)dialog.FindName("ToDateTimePicker")).SelectedDate);
+        }
+
+        [Fact]
         public void DraggingASelectedAppointmentMovesItToTheCellItIsDroppedOn()
         {
             Scheduler s = Scheduler;
@@ -371,6 +394,53 @@ namespace RalleLio.Tests
             s.GoToDate(Monday.AddDays(7));
             Plugin.Pump();
             Assert.Equal(new[] { Monday.AddDays(7).AddHours(10) }, Items("Meeting").Select(i => i.From).ToArray());
+        }
+
+        [Fact]
+        public void TheDayMonthAndYearPatternControlsMakeTheirPatterns()
+        {
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.ShowAppointmentDialog(meeting);
+            AppointmentDialog dialog = Window<AppointmentDialog>();
+            Plugin.Click(Named<FrameworkElement>(dialog, "RepeatCheckBox"));
+            RecurrenceDialog recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "DailyButton"));
+            Plugin.Click(Named<FrameworkElement>(Named<DayPatternControl>(recurrence, "DayControl"), "EveryWeekDayButton"));
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Plugin.Pump();
+            Assert.True(Assert.IsType<DayRecurrencePattern>(meeting.RecurrencePattern).IsEveryWeekDay);
+            Assert.Equal(5, Items("Meeting").Count());
+
+            s.ShowAppointmentDialog(meeting);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "MonthlyButton"));
+            MonthPatternControl month = Named<MonthPatternControl>(recurrence, "MonthControl");
+            Named<SpinEditor>(month, "DayEditor").Value = 16;
+            Named<SpinEditor>(month, "MonthEditor").Value = 1;
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Plugin.Pump();
+            Assert.Equal(16, Assert.IsType<MonthRecurrencePattern>(meeting.RecurrencePattern).DayNumber);
+            Assert.Equal(new[] { 16 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+
+            s.ShowAppointmentDialog(meeting);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "YearlyButton"));
+            YearPatternControl year = Named<YearPatternControl>(recurrence, "YearControl");
+            Named<SpinEditor>(year, "YearEditor").Value = 1;
+            Named<DateTimePicker>(year, "YearDateTimePicker").SelectedDate = Monday.AddDays(3);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Plugin.Pump();
+            YearRecurrencePattern yearly = Assert.IsType<YearRecurrencePattern>(meeting.RecurrencePattern);
+            Assert.Equal(new[] { 12, 17 }, new[] { yearly.MonthNumber, yearly.DayNumber });
+            Assert.Equal(new[] { 17 }, Items("Meeting").Select(i => i.From.Day).ToArray());
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// </summary>
         public static DateTime GetEndOfDay(DateTime date)
         {
-            return date.Date.AddDays(1).AddTicks(-1);
+            return date.Date.AddTicks(TimeSpan.TicksPerDay - 1);
         }
 
         /// <summary>

@@ -620,6 +620,7 @@ namespace RalleLio.Tests
             Assert.Equal(4, steps.Length);
             Assert.Contains("ToggleButton 'WeekButton' \"\" IsChecked=True", steps[0]);
             Assert.Contains("TextBlock 'TextBlock' \"December 13 - 19, 2026\"", steps[0]);
+            Assert.Contains("TextBlock \"Mon 14\"", steps[0]);
             Assert.Contains("TextBlock \"Planning\"", steps[0]);
             Assert.Contains("TextBlock \"Lab tests\"", steps[0]);
             Assert.Contains("TextBlock \"Meeting room\"", steps[0]);
@@ -685,7 +686,7 @@ namespace RalleLio.Tests
         }
 
         [Fact]
-        public void CategoriesColourTheirAppointmentsAndSpecialDatesAreMarked()
+        public void CategoriesColourTheirAppointmentsAndSpecialDatesAndTimeslotsAreMarked()
         {
             Scheduler s = Scheduler;
             var red = new SolidColorBrush(Colors.Red);
@@ -698,6 +699,7 @@ namespace RalleLio.Tests
             meeting.Category = urgent;
             s.AddAppointment(meeting);
             s.SpecialDates.Add(new SpecialDateInfo(Monday.AddDays(2), new StylePart(red, red, new Thickness(1)), null));
+            s.SpecialTimeslots.Add(new SpecialTimeslotInfo(Monday.AddDays(1).AddHours(12), new StylePart(red, red, new Thickness(1)), null));
             s.RefreshView();
             Plugin.Pump();
 
@@ -705,6 +707,8 @@ namespace RalleLio.Tests
             Canvas special = Part<Canvas>(s.ViewElement, "SpecialDatesArea");
             Border marked = (Border)special.Children.Single();
             Assert.Equal(((DayViewArea)s.ViewElement).HitTestCell(new Point(Canvas.GetLeft(marked) + 2, 600)).Date.Date, Monday.AddDays(2));
+            Border slot = (Border)Part<Canvas>(s.ViewElement, "CellsTemplatesArea").Children.Single();
+            Assert.Equal(Monday.AddDays(1).AddHours(12), ((DayViewArea)s.ViewElement).HitTestCell(new Point(Canvas.GetLeft(slot) + 2, Canvas.GetTop(slot) + 2)).Date);
         }
 
         [Fact]

@@ -623,7 +623,7 @@ namespace System.Windows
                     case "Mode": binding.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), value); break;
                     case "ElementName": binding.ElementName = value; break;
                     case "Converter": binding.Converter = (IValueConverter)Extension(value, element, null, null); break;
-                    case "ConverterParameter": binding.ConverterParameter = value.StartsWith("{") ? Extension(value, element, null, null) : value; break;
+                    case "ConverterParameter": binding.ConverterParameter = value.StartsWith("{") ? Extension(value, element, null, null) : value.Trim('\''); break;
                     case "RelativeSource": binding.RelativeSource = (RelativeSource)Extension(value, element, null, null); break;
                     case "Source": binding.Source = Extension(value, element, null, null); break;
                     case "StringFormat": binding.StringFormat = value.Trim('\''); break;

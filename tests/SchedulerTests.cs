@@ -302,13 +302,23 @@ namespace RalleLio.Tests
             Assert.Equal("Meeting", meeting.Subject);
             Assert.Equal(Monday.AddHours(11), meeting.To);
 
+            var room = new Resource("Room", new SolidColorBrush(Colors.Blue), new SolidColorBrush(Colors.Blue), new Thickness(1));
+            s.Resources.Add(new Resource("Desk", new SolidColorBrush(Colors.Gray), new SolidColorBrush(Colors.Gray), new Thickness(1)));
+            s.Resources.Add(room);
+            var urgent = new AppointmentCategory("Urgent");
+            s.AppointmentCategoriesContainer.Categories.Add(new AppointmentCategory("Routine"));
+            s.AppointmentCategoriesContainer.Categories.Add(urgent);
             s.ShowAppointmentDialog(meeting);
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             to.SelectedDate = meeting.From.AddHours(2);
+            Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "CategoryComboBox").SelectedIndex = 1;
+            Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedIndex = 1;
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.False(dialog.IsOpen);
             Assert.Equal("Review", meeting.Subject);
             Assert.Equal(Monday.AddHours(12), meeting.To);
+            Assert.Same(urgent, meeting.Category);
+            Assert.Equal(room.Id, meeting.ResourceId);
             Assert.Single(Items("Review"));
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using System.ComponentModel;
 
 namespace RalleLio.Silverlight.Controls.Scheduler
 {
@@ -10,17 +9,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler
     /// pointer start the move; the item's copy follows the cell under the pointer and the release
     /// drops the appointment there. Escape undoes the move.
     /// </summary>
-    public class MoveInteraction : INotifyPropertyChanged
+    public class MoveInteraction
     {
         #region Properties
-
-        public event EventHandler<AppointmentItemEventArgs> MoveStarted;
-
-        public event EventHandler<AppointmentItemCancelEventArgs> MoveStarting;
-
-        public event EventHandler<AppointmentItemEventArgs> MoveEnded;
-
-        public event EventHandler<AppointmentItemCancelEventArgs> MoveEnding;
 
         SchedulerViewElement viewElement;
 
@@ -38,14 +29,6 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
         bool isMoving;
 
-        public AppointmentItem MovedItem
-        {
-            get
-            {
-                return this.moveAppointment;
-            }
-        }
-
         #endregion
 
         #region Constructor
@@ -56,7 +39,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         }
         #endregion
 
-        #region Public Methods
+        #region Methods
 
         public bool IsMoving
         {
@@ -64,20 +47,16 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             {
                 return isMoving;
             }
-            internal set
+            private set
             {
-                if (value != isMoving)
-                {
-                    isMoving = value;
-                    OnPropertyChanged("IsMoving");
-                }
+                isMoving = value;
             }
         }
 
         /// <summary>
-        /// Starts moving the item, when its appointment may be moved and no handler cancels.
+        /// Starts moving the item, when its appointment may be moved and AppointmentEditing does not cancel.
         /// </summary>
-        public bool BeginMove(AppointmentItem appointment)
+        private bool BeginMove(AppointmentItem appointment)
         {
             if (appointment == null || IsMoving)
                 return false;
@@ -89,11 +68,6 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             if (appointment.Scheduler.IsReadOnly)
                 return false;
 
-            AppointmentItemCancelEventArgs e = new AppointmentItemCancelEventArgs(appointment);
-            this.OnMoveStarting(e);
-            if (e.Cancel)
-                return false;
-
             AppointmentEditCancelEventArgs editArgs = new AppointmentEditCancelEventArgs(appointment.Appointment, EditAction.Move);
             viewElement.Scheduler.OnAppointmentEditing(editArgs);
             if (editArgs.Cancel)
@@ -103,7 +77,6 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             moveAppointment = appointment;
             targetCell = null;
             duration = appointment.Appointment.Duration;
-            this.OnMoveStarted(new AppointmentItemEventArgs(appointment));
             viewElement.CaptureMouse();
             return true;
         }
@@ -111,7 +84,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// <summary>
         /// Shows the moved item's copy over the given cell, where EndMove drops it.
         /// </summary>
-        public bool Move(SchedulerCell cell)
+        private bool Move(SchedulerCell cell)
         {
             if (!IsMoving || cell == null)
                 return false;
@@ -124,18 +97,15 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         }
 
         /// <summary>
-        /// Drops the appointment on the last cell it was moved to. A MoveEnding handler can
-        /// cancel, which undoes the move.
+        /// Drops the appointment on the last cell it was moved to; without one the move is undone.
         /// </summary>
-        public bool EndMove()
+        private bool EndMove()
         {
             if (!IsMoving)
                 return false;
             IsMoving = false;
             AppointmentItem item = moveAppointment;
-            AppointmentItemCancelEventArgs e = new AppointmentItemCancelEventArgs(item);
-            this.OnMoveEnding(e);
-            if (e.Cancel || targetCell == null)
+            if (targetCell == null)
             {
                 HideFeedback(item, true);
                 moveAppointment = null;
@@ -143,12 +113,11 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             }
             HideFeedback(item, false);
             moveAppointment = null;
-            this.OnMoveEnded(new AppointmentItemEventArgs(item));
             viewElement.Scheduler.OnAppointmentEdited(new AppointmentEditEventArgs(item.Appointment, EditAction.Move));
             return true;
         }
 
-        public void EndMoveAndReleaseCapture()
+        private void EndMoveAndReleaseCapture()
         {
             this.viewElement.ReleaseMouseCapture();
             this.EndMove();
@@ -162,42 +131,6 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             HideFeedback(moveAppointment, true);
             moveAppointment = null;
             this.viewElement.ReleaseMouseCapture();
-        }
-
-        #endregion
-
-        #region Protected Methods
-
-        protected virtual void OnMoveStarted(AppointmentItemEventArgs args)
-        {
-            if (MoveStarted != null)
-            {
-                MoveStarted(this, args);
-            }
-        }
-
-        protected virtual void OnMoveStarting(AppointmentItemCancelEventArgs args)
-        {
-            if (MoveStarting != null)
-            {
-                MoveStarting(this, args);
-            }
-        }
-
-        protected virtual void OnMoveEnded(AppointmentItemEventArgs args)
-        {
-            if (MoveEnded != null)
-            {
-                MoveEnded(this, args);
-            }
-        }
-
-        protected virtual void OnMoveEnding(AppointmentItemCancelEventArgs args)
-        {
-            if (MoveEnding != null)
-            {
-                MoveEnding(this, args);
-            }
         }
 
         #endregion
@@ -288,14 +221,5 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
         #endregion
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected virtual void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
     }
 }

@@ -273,10 +273,7 @@ namespace System.Windows.Controls
         protected override void OnClick() { base.OnClick(); }
     }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-    }
+    public class HyperlinkButton : ButtonBase { }
 
     public sealed class ItemCollection : ObservableCollection<object> { }
 
@@ -497,7 +494,6 @@ namespace System.Windows.Controls
         public UIElement PlacementTarget { get; set; }
         public PlacementMode Placement { get; set; }
         public event RoutedEventHandler Opened;
-        public event RoutedEventHandler Closed;
 
         static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -511,7 +507,6 @@ namespace System.Windows.Controls
             else if (toolTip.popup != null)
             {
                 toolTip.popup.IsOpen = false;
-                if (toolTip.Closed != null) { toolTip.Closed(toolTip, new RoutedEventArgs()); }
             }
         }
     }

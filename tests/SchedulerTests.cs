@@ -13,20 +13,24 @@ using Xunit;
 
 namespace RalleLio.Tests
 {
-    /// <summary>A scheduler on a page, showing the work week of Monday 14 December 2026.</summary>
-    public class SchedulerFixture
+    /// <summary>A scheduler on a page, showing the work week of Monday 14 December 2026; the windows and menus it opens close after each test.</summary>
+    public abstract class SchedulerPage : IDisposable
     {
         public static readonly DateTime Monday = new DateTime(2026, 12, 14);
         public readonly Scheduler Scheduler = new Scheduler { Width = 800, Height = 600 };
 
-        public SchedulerFixture()
+        protected SchedulerPage()
+        {
+            Scheduler.GoToDate(Monday);
+            PageHost.Show(Scheduler);
+        }
+
+        public void Dispose()
         {
             foreach (Popup popup in VisualTreeHelper.GetOpenPopups())
             {
                 popup.IsOpen = false;
             }
-            Scheduler.GoToDate(Monday);
-            PageHost.Show(Scheduler);
         }
 
         public IAppointment Add(string subject, DateTime from, TimeSpan duration)
@@ -71,16 +75,15 @@ namespace RalleLio.Tests
         }
     }
 
-    public class SchedulerViewTests
+    public class SchedulerViewTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void EachViewShowsItsRangeAndTheMonthUsesTheMonthArea()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             Assert.Equal(ViewMode.WorkWeek, s.DisplayViewMode);
-            Assert.Equal(SchedulerFixture.Monday, s.View.From);
+            Assert.Equal(Monday, s.View.From);
             Assert.IsType<DayViewArea>(s.ViewElement);
 
             s.DisplayViewMode = ViewMode.Day;
@@ -98,20 +101,19 @@ namespace RalleLio.Tests
 }
 namespace RalleLio.Tests
 {
-    public class SchedulerNavigationTests
+    public class SchedulerNavigationTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void NextAndPreviousButtonsAndGoToDateMoveTheVisibleRange()
         {
-            Scheduler s = f.Scheduler;
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "RightNavigationButton"));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(7), s.View.From);
-            Assert.Equal("December 21 - 25, 2026", SchedulerFixture.Part<TextBlock>(s, "TextBlock").Text);
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
-            Plugin.Click(SchedulerFixture.Part<FrameworkElement>(s, "LeftNavigationButton"));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(-7), s.View.From);
+            Scheduler s = Scheduler;
+            Plugin.Click(Part<FrameworkElement>(s, "RightNavigationButton"));
+            Assert.Equal(Monday.AddDays(7), s.View.From);
+            Assert.Equal("December 21 - 25, 2026", Part<TextBlock>(s, "TextBlock").Text);
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Assert.Equal(Monday.AddDays(-7), s.View.From);
             s.GoToDate(new DateTime(2027, 3, 1, 15, 0, 0));
             Assert.Equal(new DateTime(2027, 3, 1), s.View.From);
         }
@@ -119,7 +121,7 @@ namespace RalleLio.Tests
         [Fact]
         public void GoToTimeScrollsTheTimeslotsToTheTimeAndGoToWorkTimeToTheWorkDayStart()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             var area = (DayViewArea)s.ViewElement;
             s.GoToTime(new TimeSpan(10, 0, 0));
             Assert.Equal(20 * s.TimeslotHeight, area.VScrollBar.Value);
@@ -131,10 +133,10 @@ namespace RalleLio.Tests
         [Fact]
         public void WorkTimeIsShadedOnTheWorkDaysOnly()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             s.DisplayViewMode = ViewMode.Week;
             Plugin.Pump();
-            Canvas workTime = SchedulerFixture.Part<Canvas>(s, "WorkTimeBorder");
+            Canvas workTime = Part<Canvas>(s, "WorkTimeBorder");
             Assert.Equal(5, workTime.Children.Count);
             // From the start hour to the end of the end hour's slot: 9 to 18 by default.
             Assert.All(workTime.Children.Cast<FrameworkElement>(), b => Assert.Equal(18 * s.TimeslotHeight, b.Height));
@@ -144,25 +146,24 @@ namespace RalleLio.Tests
         }
     }
 
-    public class SchedulerAppointmentTests
+    public class SchedulerAppointmentTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void AnAppointmentStandsInItsTimeslotsAndOverlapsStandSideBySide()
         {
-            Scheduler s = f.Scheduler;
-            f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
-            AppointmentItem meeting = f.Items("Meeting").Single();
+            Scheduler s = Scheduler;
+            Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem meeting = Items("Meeting").Single();
             Assert.Equal(20 * s.TimeslotHeight, meeting.Bounds.Top);
             Assert.Equal(2 * s.TimeslotHeight, meeting.Bounds.Height);
-            Assert.NotNull(SchedulerFixture.Find<TextBlock>(meeting, t => t.Text == "Meeting"));
+            Assert.NotNull(Find<TextBlock>(meeting, t => t.Text == "Meeting"));
             Assert.Same(meeting.Appointment, s.HitTestAppointment(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(10), s.HitTestCell(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)).Date);
+            Assert.Equal(Monday.AddDays(1).AddHours(10), s.HitTestCell(new Point(meeting.Bounds.Left + 2, meeting.Bounds.Top + 2)).Date);
 
-            f.Add("Lunch", SchedulerFixture.Monday.AddDays(1).AddHours(10.5), TimeSpan.FromHours(1));
-            meeting = f.Items("Meeting").Single();
-            AppointmentItem lunch = f.Items("Lunch").Single();
+            Add("Lunch", Monday.AddDays(1).AddHours(10.5), TimeSpan.FromHours(1));
+            meeting = Items("Meeting").Single();
+            AppointmentItem lunch = Items("Lunch").Single();
             Assert.Equal(meeting.Bounds.Width, lunch.Bounds.Width, 1);
             Assert.True(lunch.Bounds.Left >= meeting.Bounds.Right - 1);
         }
@@ -170,30 +171,30 @@ namespace RalleLio.Tests
         [Fact]
         public void AllDayAppointmentsStandInTheAllDayAreaAndTheMonthShowsThemInTheirCells()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             IAppointment trip = s.CreateAppointment();
             trip.Subject = "Trip";
             trip.IsAllDay = true;
-            trip.From = SchedulerFixture.Monday.AddDays(2);
-            trip.To = SchedulerFixture.Monday.AddDays(3);
+            trip.From = Monday.AddDays(2);
+            trip.To = Monday.AddDays(3);
             s.AddAppointment(trip);
-            f.Add("Call", SchedulerFixture.Monday.AddDays(3).AddHours(9), TimeSpan.FromMinutes(30));
-            DayViewAllDayArea allDay = SchedulerFixture.Find<DayViewAllDayArea>(s);
-            Assert.Single(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment == trip);
-            Assert.DoesNotContain(SchedulerFixture.All<AppointmentItem>(allDay), i => i.Appointment.Subject == "Call");
+            Add("Call", Monday.AddDays(3).AddHours(9), TimeSpan.FromMinutes(30));
+            DayViewAllDayArea allDay = Find<DayViewAllDayArea>(s);
+            Assert.Single(All<AppointmentItem>(allDay), i => i.Appointment == trip);
+            Assert.DoesNotContain(All<AppointmentItem>(allDay), i => i.Appointment.Subject == "Call");
 
             s.DisplayViewMode = ViewMode.Month;
             Plugin.Pump();
             MonthViewArea month = (MonthViewArea)s.ViewElement;
-            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment == trip);
-            Assert.Contains(SchedulerFixture.All<AppointmentItem>(month), i => i.Appointment.Subject == "Call");
+            Assert.Contains(All<AppointmentItem>(month), i => i.Appointment == trip);
+            Assert.Contains(All<AppointmentItem>(month), i => i.Appointment.Subject == "Call");
         }
 
         [Fact]
         public void DeleteAppointmentRemovesItUnlessAHandlerCancels()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.AppointmentDeleting += (o, e) => e.Cancel = e.Appointment.Subject == "Keep";
             meeting.Subject = "Keep";
             s.DeleteAppointment(meeting);
@@ -202,57 +203,88 @@ namespace RalleLio.Tests
             s.DeleteAppointment(meeting);
             Plugin.Pump();
             Assert.DoesNotContain(meeting, s.Appointments);
-            Assert.Empty(f.Items("Meeting"));
+            Assert.Empty(Items("Meeting"));
         }
     }
 }
 namespace RalleLio.Tests
 {
-    public class SchedulerInteractionTests
+    public class SchedulerInteractionTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
+
+        [Fact]
+        public void DraggingOverTheCellsSelectsThemAndTheContextMenuMakesANewAppointmentThere()
+        {
+            Scheduler s = Scheduler;
+            var area = (DayViewArea)s.ViewElement;
+            Canvas cells = Part<Canvas>(area, "CellsArea");
+            SchedulerCell first = area.HitTestCell(new Point(200, 16 * s.TimeslotHeight + 5));
+            Point from = cells.TransformToVisual(s).Transform(new Point(first.Bounds.Left + 5, first.Bounds.Top + 5));
+            Point to = new Point(from.X, from.Y + 2 * s.TimeslotHeight);
+            Plugin.MouseDown(from);
+            Plugin.MouseMove(to);
+            Plugin.MouseUp(to);
+            Assert.Equal(new[] { 8, 8.5, 9 }, s.SelectedCells.Select(c => c.Date.TimeOfDay.TotalHours).OrderBy(h => h).ToArray());
+            Assert.All(s.SelectedCells, c => Assert.Equal(Monday.AddDays(1), c.Date.Date));
+
+            Plugin.RightClick(new Point(from.X, from.Y + s.TimeslotHeight));
+            Assert.Equal(3, s.SelectedCells.Length);
+            Plugin.Click(s.GetContextMenuItem("New Appointment"));
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
+            Assert.Equal(Monday.AddDays(1).AddHours(8), ((DateTimePicker)dialog.FindName("FromDateTimePicker")).SelectedDate);
+            Assert.Equal(Monday.AddDays(1).AddHours(9.5), ((DateTimePicker)dialog.FindName("ToDateTimePicker")).SelectedDate);
+        }
 
         [Fact]
         public void DraggingASelectedAppointmentMovesItToTheCellItIsDroppedOn()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
-            AppointmentItem item = f.Items("Meeting").Single();
-            Point start = f.PointOf(item);
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem item = Items("Meeting").Single();
+            Point start = PointOf(item);
             Plugin.MouseDown(start);
             Plugin.MouseUp(start);
             System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
-            Assert.True(f.Items("Meeting").Single().IsSelected);
+            Assert.True(Items("Meeting").Single().IsSelected);
             Assert.Same(meeting, s.SelectedAppointment);
 
-            item = f.Items("Meeting").Single();
-            start = f.PointOf(item);
+            item = Items("Meeting").Single();
+            start = PointOf(item);
             var edits = new List<EditAction>();
             s.AppointmentEdited += (o, e) => edits.Add(e.Action);
             Plugin.MouseDown(start);
             Plugin.MouseMove(new Point(start.X + 10, start.Y));
-            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
-            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(2).AddHours(11), meeting.From);
+            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight + 5));
+            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 2 * s.TimeslotHeight + 5));
+            Assert.Equal(Monday.AddDays(2).AddHours(11), meeting.From);
             Assert.Equal(TimeSpan.FromHours(1), meeting.Duration);
             Assert.Equal(EditAction.Move, Assert.Single(edits));
+
+            // AppointmentEditing can refuse the move: the drop leaves the appointment where it was.
+            s.AppointmentEditing += (o, e) => e.Cancel = e.Action == EditAction.Move;
+            start = PointOf(Items("Meeting").Single());
+            Plugin.MouseDown(start);
+            Plugin.MouseMove(new Point(start.X + 10, start.Y));
+            Plugin.MouseMove(new Point(start.X + item.ActualWidth, start.Y + 5));
+            Plugin.MouseUp(new Point(start.X + item.ActualWidth, start.Y + 5));
+            Assert.Equal(Monday.AddDays(2).AddHours(11), meeting.From);
+            Assert.Single(edits);
         }
     }
 }
 
 namespace RalleLio.Tests
 {
-    public class SchedulerDialogTests
+    public class SchedulerDialogTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheAppointmentDialogEditsTheAppointmentOnOkAndLeavesItOnCancel()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.ShowAppointmentDialog(meeting);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.Equal("Meeting", Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text);
             DateTimePicker from = Named<DateTimePicker>(dialog, "FromDateTimePicker"), to = Named<DateTimePicker>(dialog, "ToDateTimePicker");
             Assert.Equal(meeting.To, to.SelectedDate);
@@ -261,35 +293,45 @@ namespace RalleLio.Tests
             to.SelectedDate = meeting.From.AddHours(-1);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.True(dialog.IsOpen);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+            Assert.Equal(Monday.AddHours(11), meeting.To);
 
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             to.SelectedDate = meeting.From.AddHours(2);
             Plugin.Click(Named<FrameworkElement>(dialog, "CancelButton"));
             Assert.False(dialog.IsOpen);
             Assert.Equal("Meeting", meeting.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(11), meeting.To);
+            Assert.Equal(Monday.AddHours(11), meeting.To);
 
+            var room = new Resource("Room", new SolidColorBrush(Colors.Blue), new SolidColorBrush(Colors.Blue), new Thickness(1));
+            s.Resources.Add(new Resource("Desk", new SolidColorBrush(Colors.Gray), new SolidColorBrush(Colors.Gray), new Thickness(1)));
+            s.Resources.Add(room);
+            var urgent = new AppointmentCategory("Urgent");
+            s.AppointmentCategoriesContainer.Categories.Add(new AppointmentCategory("Routine"));
+            s.AppointmentCategoriesContainer.Categories.Add(urgent);
             s.ShowAppointmentDialog(meeting);
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             to.SelectedDate = meeting.From.AddHours(2);
+            Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "CategoryComboBox").SelectedIndex = 1;
+            Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedIndex = 1;
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.False(dialog.IsOpen);
             Assert.Equal("Review", meeting.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(12), meeting.To);
-            Assert.Single(f.Items("Review"));
+            Assert.Equal(Monday.AddHours(12), meeting.To);
+            Assert.Same(urgent, meeting.Category);
+            Assert.Equal(room.Id, meeting.ResourceId);
+            Assert.Single(Items("Review"));
         }
 
         [Fact]
         public void DoubleClickingACellOpensTheDialogForANewAppointmentThereAndOkAddsIt()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             var area = (DayViewArea)s.ViewElement;
             s.GoToTime(new TimeSpan(9, 0, 0));
             Plugin.Pump();
-            Canvas cells = SchedulerFixture.Part<Canvas>(area, "CellsArea");
+            Canvas cells = Part<Canvas>(area, "CellsArea");
             SchedulerCell cell = area.HitTestCell(new Point(200, 18 * s.TimeslotHeight + 5));
-            Assert.Equal(SchedulerFixture.Monday.AddDays(1).AddHours(9), cell.Date);
+            Assert.Equal(Monday.AddDays(1).AddHours(9), cell.Date);
             Point click = cells.TransformToVisual(s).Transform(new Point(cell.Bounds.Left + 5, cell.Bounds.Top + 5));
             var created = new List<IAppointment>();
             s.AppointmentCreated += (o, e) => created.Add(e.Appointment);
@@ -297,7 +339,7 @@ namespace RalleLio.Tests
             Plugin.MouseUp(click);
             Plugin.MouseDown(click);
             Plugin.MouseUp(click);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.True(dialog.IsOpen);
             Assert.Equal(cell.Date, Named<DateTimePicker>(dialog, "FromDateTimePicker").SelectedDate);
             Assert.Equal(cell.Date.AddMinutes(30), Named<DateTimePicker>(dialog, "ToDateTimePicker").SelectedDate);
@@ -307,7 +349,7 @@ namespace RalleLio.Tests
             Assert.Equal("Standup", standup.Subject);
             Assert.Equal(cell.Date, standup.From);
             Assert.Equal(new[] { standup }, created);
-            Assert.Single(f.Items("Standup"));
+            Assert.Single(Items("Standup"));
         }
 
         static T Named<T>(FrameworkElement page, string name) where T : class
@@ -319,9 +361,8 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerRecurrenceTests
+    public class SchedulerRecurrenceTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         static T Named<T>(FrameworkElement page, string name) where T : class
         {
@@ -331,14 +372,14 @@ namespace RalleLio.Tests
         static T Window<T>() where T : UIElement
         {
             Plugin.Pump();
-            return Plugin.Roots.SelectMany(r => SchedulerFixture.All<T>(r)).Last();
+            return Plugin.Roots.SelectMany(r => All<T>(r)).Last();
         }
 
         [Fact]
         public void TheRecurrenceDialogMakesAWeeklyPatternWhoseOccurrencesTheViewShows()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             s.ShowAppointmentDialog(meeting);
             AppointmentDialog dialog = Window<AppointmentDialog>();
             Plugin.Click(Named<FrameworkElement>(dialog, "RepeatCheckBox"));
@@ -350,7 +391,7 @@ namespace RalleLio.Tests
             Plugin.Click(Named<FrameworkElement>(week, "WednesdayCheckbox"));
             Named<SpinEditor>(week, "WeekEditor").Value = 1;
             Plugin.Click(Named<FrameworkElement>(recurrence, "ToButton"));
-            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = SchedulerFixture.Monday.AddDays(8);
+            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = Monday.AddDays(8);
             Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
             Assert.False(recurrence.IsOpen);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
@@ -358,25 +399,72 @@ namespace RalleLio.Tests
 
             WeekRecurrencePattern pattern = Assert.IsType<WeekRecurrencePattern>(meeting.RecurrencePattern);
             Assert.Equal(WeekDays.Monday | WeekDays.Wednesday, pattern.WeekDays);
-            Assert.Equal(new[] { SchedulerFixture.Monday.AddHours(10), SchedulerFixture.Monday.AddDays(2).AddHours(10) },
-                f.Items("Meeting").Select(i => i.From).OrderBy(d => d).ToArray());
-            s.GoToDate(SchedulerFixture.Monday.AddDays(7));
+            Assert.Equal(new[] { Monday.AddHours(10), Monday.AddDays(2).AddHours(10) },
+                Items("Meeting").Select(i => i.From).OrderBy(d => d).ToArray());
+            s.GoToDate(Monday.AddDays(7));
             Plugin.Pump();
-            Assert.Equal(new[] { SchedulerFixture.Monday.AddDays(7).AddHours(10) }, f.Items("Meeting").Select(i => i.From).ToArray());
+            Assert.Equal(new[] { Monday.AddDays(7).AddHours(10) }, Items("Meeting").Select(i => i.From).ToArray());
+        }
+
+        [Fact]
+        public void TheDayMonthAndYearPatternControlsMakeTheirPatterns()
+        {
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.ShowAppointmentDialog(meeting);
+            AppointmentDialog dialog = Window<AppointmentDialog>();
+            Plugin.Click(Named<FrameworkElement>(dialog, "RepeatCheckBox"));
+            RecurrenceDialog recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "DailyButton"));
+            Plugin.Click(Named<FrameworkElement>(Named<DayPatternControl>(recurrence, "DayControl"), "EveryWeekDayButton"));
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Plugin.Pump();
+            Assert.True(Assert.IsType<DayRecurrencePattern>(meeting.RecurrencePattern).IsEveryWeekDay);
+            Assert.Equal(5, Items("Meeting").Count());
+
+            s.ShowAppointmentDialog(meeting);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "MonthlyButton"));
+            MonthPatternControl month = Named<MonthPatternControl>(recurrence, "MonthControl");
+            Named<SpinEditor>(month, "DayEditor").Value = 16;
+            Named<SpinEditor>(month, "MonthEditor").Value = 1;
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Plugin.Pump();
+            Assert.Equal(16, Assert.IsType<MonthRecurrencePattern>(meeting.RecurrencePattern).DayNumber);
+            Assert.Equal(new[] { 16 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+
+            s.ShowAppointmentDialog(meeting);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "YearlyButton"));
+            YearPatternControl year = Named<YearPatternControl>(recurrence, "YearControl");
+            Named<SpinEditor>(year, "YearEditor").Value = 1;
+            Named<DateTimePicker>(year, "YearDateTimePicker").SelectedDate = Monday.AddDays(3);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Plugin.Pump();
+            YearRecurrencePattern yearly = Assert.IsType<YearRecurrencePattern>(meeting.RecurrencePattern);
+            Assert.Equal(new[] { 12, 17 }, new[] { yearly.MonthNumber, yearly.DayNumber });
+            Assert.Equal(new[] { 17 }, Items("Meeting").Select(i => i.From.Day).ToArray());
         }
 
         [Fact]
         public void OpeningAnOccurrenceAsksOccurrenceOrSeriesAndEditsTheOccurrenceAlone()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             IAppointment meeting = s.CreateAppointment();
             meeting.Subject = "Meeting";
-            meeting.From = SchedulerFixture.Monday.AddHours(10);
+            meeting.From = Monday.AddHours(10);
             meeting.To = meeting.From.AddHours(1);
             meeting.RecurrencePattern = new WeekRecurrencePattern(meeting.From, WeekDays.Monday | WeekDays.Wednesday, 1);
             s.AddAppointment(meeting);
             Plugin.Pump();
-            IAppointment wednesday = f.Items("Meeting").Single(i => i.From.Day == 16).Appointment;
+            IAppointment wednesday = Items("Meeting").Single(i => i.From.Day == 16).Appointment;
             Assert.Same(meeting, wednesday.RootAppointment);
 
             s.ShowAppointmentDialog(wednesday);
@@ -389,8 +477,8 @@ namespace RalleLio.Tests
             Named<RalleLio.Silverlight.Controls.TextBox>(dialog, "SubjectTextBox").Text = "Review";
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Plugin.Pump();
-            Assert.Equal(new[] { 16 }, f.Items("Review").Select(i => i.From.Day).ToArray());
-            Assert.Equal(new[] { 14 }, f.Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new[] { 16 }, Items("Review").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new[] { 14 }, Items("Meeting").Select(i => i.From.Day).ToArray());
             Assert.Equal("Meeting", meeting.Subject);
         }
     }
@@ -398,23 +486,22 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerResourceTests
+    public class SchedulerResourceTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheResourceTabsSwitchTheResourceWhoseAppointmentsTheViewShows()
         {
-            Scheduler s = f.Scheduler;
+            Scheduler s = Scheduler;
             s.IsResourceGroupingEnabled = true;
             Resource anna = new Resource("Anna", new SolidColorBrush(Colors.Blue), new SolidColorBrush(Colors.Blue), new Thickness(1)), ben = new Resource("Ben", new SolidColorBrush(Colors.Red), new SolidColorBrush(Colors.Red), new Thickness(1));
             s.Resources.Add(anna);
             s.Resources.Add(ben);
-            f.Add("Anna's", SchedulerFixture.Monday.AddHours(9), TimeSpan.FromHours(1)).ResourceId = anna.Id;
-            f.Add("Ben's", SchedulerFixture.Monday.AddHours(11), TimeSpan.FromHours(1)).ResourceId = ben.Id;
+            Add("Anna's", Monday.AddHours(9), TimeSpan.FromHours(1)).ResourceId = anna.Id;
+            Add("Ben's", Monday.AddHours(11), TimeSpan.FromHours(1)).ResourceId = ben.Id;
             Plugin.Pump();
 
-            ResourceNavigation tabs = SchedulerFixture.Part<ResourceNavigation>(s, "ResourceNavigator");
+            ResourceNavigation tabs = Part<ResourceNavigation>(s, "ResourceNavigator");
             Assert.Equal(Visibility.Visible, tabs.Visibility);
             ResourceNavigationItem[] items = tabs.Items.Cast<ResourceNavigationItem>().ToArray();
             Assert.Equal(new object[] { "Anna", "Ben" }, items.Select(i => i.Header).ToArray());
@@ -422,18 +509,18 @@ namespace RalleLio.Tests
             Plugin.Click(items[1]);
             Assert.Same(ben, tabs.GetSelectedResource());
             Assert.Same(ben, s.View.SelectedResource);
-            Assert.Empty(f.Items("Anna's"));
-            Assert.Single(f.Items("Ben's"));
+            Assert.Empty(Items("Anna's"));
+            Assert.Single(Items("Ben's"));
             Plugin.Click(items[0]);
-            Assert.Single(f.Items("Anna's"));
-            Assert.Empty(f.Items("Ben's"));
+            Assert.Single(Items("Anna's"));
+            Assert.Empty(Items("Ben's"));
         }
     }
 }
 
 namespace RalleLio.Tests
 {
-    public class SchedulerDataBindingTests
+    public class SchedulerDataBindingTests : SchedulerPage
     {
         public class Row
         {
@@ -447,13 +534,11 @@ namespace RalleLio.Tests
             public string FullName { get; set; }
         }
 
-        readonly SchedulerFixture f = new SchedulerFixture();
-
         [Fact]
         public void MappingsLoadAppointmentsAndResourcesFromTheSourceAndEditsAreWrittenBack()
         {
-            Scheduler s = f.Scheduler;
-            var rows = new ObservableCollection<Row> { new Row { Title = "Audit", Start = SchedulerFixture.Monday.AddHours(13), End = SchedulerFixture.Monday.AddHours(15) } };
+            Scheduler s = Scheduler;
+            var rows = new ObservableCollection<Row> { new Row { Title = "Audit", Start = Monday.AddHours(13), End = Monday.AddHours(15) } };
             var people = new List<Person> { new Person { FullName = "Anna" }, new Person { FullName = "Ben" } };
             var mapping = new AppointmentMapping();
             mapping.Mappings.Add(new MappingProperty("Subject", "Title"));
@@ -472,16 +557,16 @@ namespace RalleLio.Tests
             Assert.Equal(SchedulerBindingState.Bound, s.BindingState);
             IAppointment audit = s.Appointments.Single();
             Assert.Equal("Audit", audit.Subject);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(13), audit.From);
-            Assert.Single(f.Items("Audit"));
+            Assert.Equal(Monday.AddHours(13), audit.From);
+            Assert.Single(Items("Audit"));
             Assert.Equal(new[] { "Anna", "Ben" }, s.Resources.Select(r => r.Name).ToArray());
 
             audit.Subject = "Tax audit";
             Assert.Equal("Tax audit", rows[0].Title);
-            f.Add("Review", SchedulerFixture.Monday.AddHours(16), TimeSpan.FromHours(1));
+            Add("Review", Monday.AddHours(16), TimeSpan.FromHours(1));
             Assert.Equal(2, rows.Count);
             Assert.Equal("Review", rows[1].Title);
-            Assert.Equal(SchedulerFixture.Monday.AddHours(17), rows[1].End);
+            Assert.Equal(Monday.AddHours(17), rows[1].End);
             s.DeleteAppointment(audit);
             Assert.Equal(new[] { "Review" }, rows.Select(r => r.Title).ToArray());
         }
@@ -490,23 +575,22 @@ namespace RalleLio.Tests
 
 namespace RalleLio.Tests
 {
-    public class SchedulerMenuAndCommandTests
+    public class SchedulerMenuAndCommandTests : SchedulerPage
     {
-        readonly SchedulerFixture f = new SchedulerFixture();
 
         [Fact]
         public void TheContextMenuOfAnAppointmentDeletesItAndTheMenuOverTheTimesSetsTheTimeslotLength()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(1), TimeSpan.FromHours(1));
-            Plugin.RightClick(f.PointOf(f.Items("Meeting").Single()));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(1), TimeSpan.FromHours(1));
+            Plugin.RightClick(PointOf(Items("Meeting").Single()));
             Assert.True(s.GetContextMenuItem("Edit Appointment").IsEnabled);
             Assert.Null(s.GetContextMenuItem("15 Minutes"));
             Plugin.Click(s.GetContextMenuItem("Delete Appointment"));
             Assert.Empty(s.Appointments);
 
-            TimeslotsPresenter times = SchedulerFixture.Find<TimeslotsPresenter>(s);
-            Plugin.RightClick(Plugin.CenterOf(SchedulerFixture.Find<TimeslotPresenterPart>(times)));
+            TimeslotsPresenter times = Find<TimeslotsPresenter>(s);
+            Plugin.RightClick(Plugin.CenterOf(Find<TimeslotPresenterPart>(times)));
             Assert.Null(s.GetContextMenuItem("Edit Appointment"));
             Plugin.Click(s.GetContextMenuItem("15 Minutes"));
             Assert.Equal(TimeslotTypes.QuarterHour, s.TimeslotType);
@@ -518,16 +602,136 @@ namespace RalleLio.Tests
         [Fact]
         public void TheCommandsSwitchTheViewAndOpenTheAppointmentDialog()
         {
-            Scheduler s = f.Scheduler;
-            IAppointment meeting = f.Add("Meeting", SchedulerFixture.Monday.AddHours(10), TimeSpan.FromHours(1));
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
             SchedulerCommands.DisplayMonthViewCommand.Execute(s, null);
             Assert.Equal(ViewMode.Month, s.DisplayViewMode);
             SchedulerCommands.DisplayDayViewCommand.Execute(s, null);
             Assert.Equal(ViewMode.Day, s.DisplayViewMode);
             SchedulerCommands.ShowAppointmentDialogCommand.Execute(s, meeting);
-            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => SchedulerFixture.All<AppointmentDialog>(r)).Single();
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
             Assert.True(dialog.IsOpen);
             Assert.Same(meeting, dialog.EditAppointment);
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerExampleTests
+    {
+        [Fact]
+        public void TheExampleShowsTheWeekWithItsAppointmentsAndResourcesAndMovesAndSwitchesThemByCommands()
+        {
+            int exitCode;
+            string output = LauncherProcess.Run("examples/Scheduler.xaml", out exitCode, "click RightNavigationButton", "click LeftNavigationButton", "select ResourceNavigator Lab");
+            Assert.Equal(0, exitCode);
+            string[] steps = output.Split(new[] { "\n> " }, StringSplitOptions.None);
+            Assert.Equal(4, steps.Length);
+            Assert.Contains("ToggleButton 'WeekButton' \"\" IsChecked=True", steps[0]);
+            Assert.Contains("TextBlock 'TextBlock' \"December 13 - 19, 2026\"", steps[0]);
+            Assert.Contains("TextBlock \"Mon 14\"", steps[0]);
+            Assert.Contains("TextBlock \"Planning\"", steps[0]);
+            Assert.Contains("TextBlock \"Lab tests\"", steps[0]);
+            Assert.Contains("TextBlock \"Meeting room\"", steps[0]);
+            Assert.Contains("TextBlock 'TextBlock' \"December 20 - 26, 2026\"", steps[1]);
+            Assert.DoesNotContain("AppointmentItem", steps[1]);
+            Assert.Contains("TextBlock \"Planning\"", steps[2]);
+            Assert.Contains("IsSelected=True", steps[3].Substring(steps[3].IndexOf("ResourceNavigation", StringComparison.Ordinal)));
+            Assert.DoesNotContain("AppointmentItem", steps[3]);
+        }
+    }
+}
+
+namespace RalleLio.Tests
+{
+    public class SchedulerMoreJobsTests : SchedulerPage
+    {
+        [Fact]
+        public void TheNavigationDialogMovesTheViewToTheChosenAppointment()
+        {
+            Scheduler s = Scheduler;
+            Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            IAppointment later = Add("Conference", Monday.AddDays(43).AddHours(9), TimeSpan.FromHours(2));
+            s.OpenNavigationDialog();
+            Plugin.Pump();
+            NavigationDialog dialog = Plugin.Roots.SelectMany(r => All<NavigationDialog>(r)).Single();
+            var appointments = (RalleLio.Silverlight.Controls.ComboBox)dialog.FindName("AppointmentComboBox");
+            Assert.Equal(2, appointments.Items.Count);
+            appointments.SelectedIndex = 1;
+            Plugin.Click((FrameworkElement)dialog.FindName("OKButton"));
+            Assert.False(dialog.IsOpen);
+            Assert.True(s.View.From <= later.From && later.From < s.View.To);
+            Assert.Single(Items("Conference"));
+        }
+
+        [Fact]
+        public void DraggingTheBottomEdgeOfASelectedAppointmentResizesItUnlessResizeStartingCancels()
+        {
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
+            AppointmentItem item = Items("Meeting").Single();
+            Point center = PointOf(item);
+            Plugin.MouseDown(center);
+            Plugin.MouseUp(center);
+            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+
+            bool cancel = false;
+            s.ViewElement.ResizeInteraction.ResizeStarting += (o, e) => e.Cancel = cancel;
+            Point edge = new Point(center.X, center.Y + item.ActualHeight / 2 - 2);
+            Point lower = new Point(edge.X, edge.Y + s.TimeslotHeight + 2);
+            Plugin.MouseDown(edge);
+            Plugin.MouseMove(lower);
+            Plugin.MouseUp(lower);
+            Assert.Equal(Monday.AddDays(1).AddHours(10), meeting.From);
+            Assert.Equal(Monday.AddDays(1).AddHours(11.5), meeting.To);
+
+            cancel = true;
+            item = Items("Meeting").Single();
+            edge = new Point(center.X, PointOf(item).Y + item.ActualHeight / 2 - 2);
+            Plugin.MouseDown(edge);
+            Plugin.MouseMove(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
+            Plugin.MouseUp(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
+            Assert.Equal(TimeSpan.FromHours(1.5), meeting.Duration);
+        }
+
+        [Fact]
+        public void CategoriesColourTheirAppointmentsAndSpecialDatesAndTimeslotsAreMarked()
+        {
+            Scheduler s = Scheduler;
+            var red = new SolidColorBrush(Colors.Red);
+            var urgent = new AppointmentCategory("Urgent") { StyleNormal = new StylePart(red, red, new Thickness(1)) };
+            s.AppointmentCategoriesContainer.Categories.Add(urgent);
+            IAppointment meeting = s.CreateAppointment();
+            meeting.Subject = "Meeting";
+            meeting.From = Monday.AddHours(10);
+            meeting.To = Monday.AddHours(11);
+            meeting.Category = urgent;
+            s.AddAppointment(meeting);
+            s.SpecialDates.Add(new SpecialDateInfo(Monday.AddDays(2), new StylePart(red, red, new Thickness(1)), null));
+            s.SpecialTimeslots.Add(new SpecialTimeslotInfo(Monday.AddDays(1).AddHours(12), new StylePart(red, red, new Thickness(1)), null));
+            s.RefreshView();
+            Plugin.Pump();
+
+            Assert.Same(red, Part<Border>(Items("Meeting").Single(), "DefaultBorder").Background);
+            Canvas special = Part<Canvas>(s.ViewElement, "SpecialDatesArea");
+            Border marked = (Border)special.Children.Single();
+            Assert.Equal(((DayViewArea)s.ViewElement).HitTestCell(new Point(Canvas.GetLeft(marked) + 2, 600)).Date.Date, Monday.AddDays(2));
+            Border slot = (Border)Part<Canvas>(s.ViewElement, "CellsTemplatesArea").Children.Single();
+            Assert.Equal(Monday.AddDays(1).AddHours(12), ((DayViewArea)s.ViewElement).HitTestCell(new Point(Canvas.GetLeft(slot) + 2, Canvas.GetTop(slot) + 2)).Date);
+        }
+
+        [Fact]
+        public void TheLocalizationGivesTheTextsAndASetStringReplacesOne()
+        {
+            Scheduler s = Scheduler;
+            var german = new SchedulerLocalization();
+            german.SetString(SchedulerLocalizationNames.NavigatorWeekButtonName, "Woche");
+            Assert.Equal("Woche", german.GetString(SchedulerLocalizationNames.NavigatorWeekButtonName));
+            Assert.Equal("Delete Appointment", german.GetString(SchedulerLocalizationNames.ContextMenuDeleteAppointmentName));
+            s.Localization = german;
+            Plugin.Pump();
+            Assert.Equal("Woche", ((ContentControl)Part<FrameworkElement>(s, "WeekButton")).Content);
         }
     }
 }

@@ -236,6 +236,27 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void InTheMonthADraggedAppointmentTakesTheDayItIsDroppedOnAndKeepsItsTime()
+        {
+            Scheduler s = Scheduler;
+            IAppointment meeting = Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            s.DisplayViewMode = ViewMode.Month;
+            Plugin.Pump();
+            AppointmentItem item = Items("Meeting").Single();
+            Assert.Equal(s.GetMonthView().AppointmentHeight, item.ActualHeight);
+            Point start = PointOf(item);
+            Plugin.MouseDown(start);
+            Plugin.MouseUp(start);
+            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+            Plugin.MouseDown(start);
+            Plugin.MouseMove(new Point(start.X + 10, start.Y));
+            Plugin.MouseMove(new Point(start.X + 2 * item.ActualWidth, start.Y));
+            Plugin.MouseUp(new Point(start.X + 2 * item.ActualWidth, start.Y));
+            Assert.Equal(Monday.AddDays(2).AddHours(10), meeting.From);
+            Assert.Equal(TimeSpan.FromHours(1), meeting.Duration);
+        }
+
+        [Fact]
         public void DraggingASelectedAppointmentMovesItToTheCellItIsDroppedOn()
         {
             Scheduler s = Scheduler;

@@ -144,15 +144,16 @@ namespace System.Windows
                         Point at = open.Key.ChildOffset;
                         open.Value.Arrange(new Rect(at.X, at.Y, open.Value.DesiredSize.Width, open.Value.DesiredSize.Height));
                     }
+                    // As in Silverlight, SizeChanged comes before Loaded.
+                    var after = afterLayout.ToArray();
+                    afterLayout.Clear();
+                    foreach (Action action in after) { action(); }
                     var loaded = loadedQueue.ToArray();
                     loadedQueue.Clear();
                     foreach (FrameworkElement element in loaded)
                     {
                         if (element.IsLive) { element.RaiseLoaded(); }
                     }
-                    var after = afterLayout.ToArray();
-                    afterLayout.Clear();
-                    foreach (Action action in after) { action(); }
                     if (root is FrameworkElement) { ((FrameworkElement)root).RaiseLayoutUpdated(); }
                 }
             }

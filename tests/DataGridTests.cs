@@ -42,14 +42,15 @@ namespace RalleLio.Tests
         }
 
         // binds the sales with Region in the rows, Year in the columns and Amount by the function
-        void BindPivot(PivotFieldFunction function)
+        void BindPivot(PivotFieldFunction function, bool show = true)
         {
             grid.BoundPivotRows.Add(new BoundField("Region", "Region"));
             grid.BoundPivotColumns.Add(new BoundField("Year", "Year"));
             grid.BoundPivotValues.Add(new BoundValueField("Amount", "Amount", function));
             grid.PivotRowsTotalsEnabled = true;
             grid.ItemsSource = Sales();
-            PageHost.Show(grid);
+            if (show)
+                PageHost.Show(grid);
         }
 
         [Fact]
@@ -107,6 +108,7 @@ namespace RalleLio.Tests
             for (int i = 0; i < 3; i++)
                 grid.CellsArea.SetCellValue(rows[i], column, values[i]);
             PageHost.Show(grid);
+            grid.Refresh();
             return column;
         }
 
@@ -131,20 +133,28 @@ namespace RalleLio.Tests
             Assert.Null(grid.SortColumnItem);
         }
 
-        [Fact]
-        public void TheFilterWindowHidesTheRowsOfTheValuesUncheckedInItsList()
+        // hovers the column's header and clicks its filter button
+        HierarchyItemElement OpenFilterWindow(HierarchyItem column)
         {
-            HierarchyItem[] rows;
-            HierarchyItem column = ThreeRows(out rows);
             column.AllowFiltering = true;
-            FilterValuesLoadedEventArgs loaded = null;
-            grid.FilterValuesLoaded += (s, e) => loaded = e;
+            column.Render();
             grid.Refresh();
             Plugin.Pump();
             HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             Plugin.MouseMove(Plugin.CenterOf(header));
             header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             Plugin.Click(Ui.Named<ToggleButton>(header, "FilterButton"));
+            return header;
+        }
+
+        [Fact]
+        public void TheFilterWindowHidesTheRowsOfTheValuesUncheckedInItsList()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            FilterValuesLoadedEventArgs loaded = null;
+            grid.FilterValuesLoaded += (s, e) => loaded = e;
+            HierarchyItemElement header = OpenFilterWindow(column);
 
             Assert.NotNull(loaded);
             Assert.Equal(Visibility.Visible, Ui.Named<Window>(grid, "filteringWindow").Visibility);
@@ -153,6 +163,13 @@ namespace RalleLio.Tests
             Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
             grid.Refresh();
             Assert.Equal(new[] { false, true, false }, rows.Select(r => r.Filtered));
+
+            // opened again, the list shows the value left out unchecked
+            Plugin.MouseMove(Plugin.CenterOf(header));
+            header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            Plugin.Click(Ui.Named<ToggleButton>(header, "FilterButton"));
+            Assert.Equal(new[] { "1", "2" }, Ui.Named<CheckedListBox>(grid, "filterCheckedListBox").Items.Cast<CheckedListBoxItem>()
+                .Skip(1).Where(i => i.IsChecked == true).Select(i => i.Text).OrderBy(t => t));
         }
     
         [Fact]
@@ -210,6 +227,218 @@ namespace RalleLio.Tests
                 Assert.Contains("TextBlock \"Mexico\"", shown);
                 Assert.Contains("GridCellElement", shown);
             }
+        }
+
+        GridCellElement CellShowing(string text)
+        {
+            Plugin.Pump();
+            return Ui.Find<GridCellElement>(grid, e => e.Visibility == Visibility.Visible && Ui.Find<System.Windows.Controls.TextBlock>(e, t => t.Text == text) != null);
+        }
+
+        [Fact]
+        public void CellValueNeededFillsComputedCellsAndAutoResizeFitsTheColumns()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            HierarchyItem twice = grid.ColumnsHierarchy.Items.Add("Twice the amount of this row, computed");
+            twice.CellDataSource = GridCellDataSource.Virtual;
+            grid.CellValueNeeded += (s, e) => e.CellValue = 2 * (double)grid.CellsArea.GetCellValue(e.RowItem, column);
+            Assert.Equal(6.0, grid.CellsArea.GetCellValue(rows[1], twice));
+
+            grid.ColumnsHierarchy.AutoResize(AutoResizeMode.FIT_ITEM_CONTENT);
+            grid.Refresh();
+            Assert.True(twice.Width > column.Width);
+            grid.ColumnsHierarchy.SetColumnWidth(0, 150);
+            column.Width = 150;
+            Assert.Equal(150, column.Width);
+        }
+
+        [Fact]
+        public void ClickingACellSelectsItArrowKeysMoveTheSelectionAndEnsureVisibleScrolls()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.Refresh();
+            Plugin.Click(CellShowing("2"));
+            Assert.Equal(new[] { "A" }, grid.CellsArea.SelectedCells.Select(c => c.RowItem.Text));
+            Plugin.KeyDown(System.Windows.Input.Key.Down);
+            Plugin.KeyUp(System.Windows.Input.Key.Down);
+            Assert.Equal(new[] { "B" }, grid.CellsArea.SelectedCells.Select(c => c.RowItem.Text));
+
+            for (int i = 0; i < 40; i++)
+                grid.RowsHierarchy.Items.Add("Row " + i);
+            grid.Refresh();
+            HierarchyItem last = grid.RowsHierarchy.Items[grid.RowsHierarchy.Items.Count - 1];
+            grid.EnsureVisible(last);
+            grid.Refresh();
+            Assert.True(grid.VerticalScroll > 0);
+        }
+
+        [Fact]
+        public void CtrlCCopiesTheSelectedCellsAndCtrlVPastesThemWhereAllowed()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.ColumnsHierarchy.Items.Add("Note");
+            grid.AllowCopy = grid.AllowPaste = true;
+            grid.Refresh();
+            Plugin.Click(CellShowing("3"));
+            Plugin.KeyDown(System.Windows.Input.Key.Ctrl);
+            Plugin.KeyDown(System.Windows.Input.Key.C);
+            Plugin.KeyUp(System.Windows.Input.Key.C);
+            Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
+            Assert.Equal("3", System.Windows.Clipboard.GetText().Trim());
+
+            Plugin.Click(CellShowing("1"));
+            Plugin.KeyDown(System.Windows.Input.Key.Ctrl);
+            Plugin.KeyDown(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
+            Assert.Equal("3", grid.CellsArea.GetCellValue(rows[2], column).ToString());
+        }
+
+        [Fact]
+        public void TheContextMenuOffersTheSortingAndFilteringItemsWhereAllowed()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            column.SortMode = GridItemSortMode.Automatic;
+            column.AllowFiltering = true;
+            grid.AllowContextMenuSorting = grid.AllowContextMenuFiltering = true;
+            grid.Refresh();
+            HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            ContextMenu menu = Ui.Named<ContextMenu>(grid, "contextMenu");
+            Plugin.MouseMove(Plugin.CenterOf(header));
+            Plugin.RightClick(Plugin.CenterOf(header));
+            Assert.True(menu.IsOpened);
+            Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort", "", "Filter", "Clear Filter" },
+                menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.False(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
+            Plugin.Click(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Sort Smallest to Largest"));
+            Assert.False(menu.IsOpened);
+            Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
+
+            grid.AllowContextMenuFiltering = false;
+            Plugin.RightClick(Plugin.CenterOf(header));
+            Assert.Equal(new[] { "Sort Smallest to Largest", "Sort Largest to Smallest", "Remove Sort" }, menu.Items.Cast<MenuItem>().Select(i => i.Text));
+            Assert.True(menu.Items.Cast<MenuItem>().Single(i => i.Text == "Remove Sort").IsEnabled);
+        }
+
+        static ContextMenu OpenMenu()
+        {
+            return Plugin.Roots.Select(r => r as ContextMenu ?? Ui.Find<ContextMenu>(r)).Last(m => m != null && m.IsOpened);
+        }
+
+        [Fact]
+        public void ThePivotDesignPanelsMenuMovesAFieldToAnotherAreaAndChangesAValueFunction()
+        {
+            grid.BoundFields.Add(new BoundField("Year", "Year"));
+            BindPivot(PivotFieldFunction.Sum, false);
+            var design = new DataGridPivotDesign { DataGrid = grid, Width = 250, Height = 400 };
+            var page = new System.Windows.Controls.StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            grid.Width = 500;
+            page.Children.Add(design);
+            page.Children.Add(grid);
+            PageHost.Show(page);
+            design.UpdateFields();
+            Plugin.Pump();
+
+            ListBoxItem region = Ui.Find<ListBoxItem>(design, i => "Region".Equals(i.Key));
+            Plugin.RightClick(Plugin.CenterOf(region));
+            Plugin.Click(OpenMenu().Items.Cast<MenuItem>().First(i => i.Text == "Remove Field"));
+            Assert.Empty(grid.BoundPivotRows);
+            Assert.Same(Ui.Named<ListBox>(design, "FieldsAreaListBox"), region.ListBox);
+
+            // dragged from the fields onto the column area
+            Point from = Plugin.CenterOf(region), to = Plugin.CenterOf(Ui.Named<ListBox>(design, "ColumnAreaListBox"));
+            Plugin.MouseMove(from);
+            Plugin.MouseDown(from);
+            for (int step = 1; step <= 5; step++)
+                Plugin.MouseMove(new Point(from.X + (to.X - from.X) * step / 5, from.Y + (to.Y - from.Y) * step / 5));
+            Plugin.MouseUp(to);
+            Assert.Equal(new[] { "Year", "Region" }, grid.BoundPivotColumns.Select(f => f.DataField));
+            Assert.NotNull(Item(grid.ColumnsHierarchy, "East"));
+
+            ListBoxItem amount = Ui.Find<ListBoxItem>(design, i => "Amount".Equals(i.Key));
+            Plugin.RightClick(Plugin.CenterOf(amount));
+            ContextMenu menu = OpenMenu();
+            MenuItem function = menu.Items.Cast<MenuItem>().First(i => i.Text == "Function");
+            Plugin.Click(function);
+            Plugin.Click(function.Items.Cast<MenuItem>().First(i => i.Text == "Count"));
+            Assert.Equal(PivotFieldFunction.Count, grid.BoundPivotValues.Single().Function);
+        }
+
+        [Fact]
+        public void ACustomFilterJoinsTwoNumericConditionsWithAnd()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            column.ContentType = typeof(double);
+            OpenFilterWindow(column);
+
+            Plugin.Click(Ui.Named<ToggleButton>(grid, "buttonCustomFilter"));
+            Assert.Equal(Visibility.Visible, Ui.Named<System.Windows.Controls.StackPanel>(grid, "customFilter").Visibility);
+            // the lists start with "(Select)", then the operators in their enum's order
+            Ui.Named<ComboBox>(grid, "comboBoxFilters1").SelectedIndex = 1 + (int)NumericComparisonOperator.GREATER_THAN;
+            Ui.Named<TextBox>(grid, "textBoxValue1").Text = "1";
+            Ui.Named<ComboBox>(grid, "comboBoxFilters2").SelectedIndex = 1 + (int)NumericComparisonOperator.LESS_THAN;
+            Ui.Named<TextBox>(grid, "textBoxValue2").Text = "3";
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
+            grid.Refresh();
+            Assert.Equal(new[] { false, true, true }, rows.Select(r => r.Filtered));
+        }
+
+        [Fact]
+        public void GroupingByAColumnNestsTheRowsUnderItsValuesBesideTheGroupsHeader()
+        {
+            BoundField region = new BoundField("Region", "Region");
+            grid.BoundFields.Add(region);
+            grid.BoundFields.Add(new BoundField("Amount", "Amount"));
+            grid.ItemsSource = Sales();
+            grid.GroupingEnabled = true;
+            var header = new DataGridGroupsHeader { DataGrid = grid };
+            grid.GroupingColumns.Add(region);
+            var item = (DataGridGroupsHeaderItem)header.Items.Single();
+            Assert.Equal("Region", item.Content);
+            var page = new System.Windows.Controls.StackPanel();
+            page.Children.Add(header);
+            page.Children.Add(grid);
+            PageHost.Show(page);
+            grid.Refresh();
+
+            Assert.Equal(new[] { "East", "West" }, grid.RowsHierarchy.Items.Select(i => i.Text));
+            Assert.Equal(3, grid.RowsHierarchy.Items[0].Items.Count);
+            Assert.True(grid.ColumnsHierarchy.IsGroupingColumn(grid.ColumnsHierarchy.Items[0]));
+            Assert.Same(grid.ColumnsHierarchy.Items[0], header.GetAssociatedItem(item));
+
+            item.Close();
+            Assert.Empty(grid.GroupingColumns);
+            Assert.Empty(header.Items);
+            Assert.Equal(4, grid.RowsHierarchy.Items.Count);
+        }
+
+        // writes rows of tab-separated columns
+        class TextWriterExport : IExportWriter
+        {
+            System.IO.StreamWriter writer;
+            readonly List<string> row = new List<string>();
+            public bool Create(System.IO.Stream stream) { writer = new System.IO.StreamWriter(stream); return true; }
+            public void Close() { writer.Flush(); }
+            public void BeginRow() { row.Clear(); }
+            public void EndRow() { writer.WriteLine(string.Join("\t", row)); }
+            public void AddColumn(string text) { row.Add(text); }
+            public void AddColumn(object value) { row.Add(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)); }
+        }
+
+        [Fact]
+        public void ExportWritesTheHeadersAndTheCellsAsCellDataExportFormatLeavesThem()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.CellDataExportFormat += (s, e) => { if (e.Cell.RowItem.Text == "B") e.Value = "three"; };
+            var stream = new System.IO.MemoryStream();
+            grid.Export(new TextWriterExport(), stream);
+            Assert.Equal("\tAmount\nA\t2\nB\tthree\nC\t1\n", System.Text.Encoding.UTF8.GetString(stream.ToArray()).Replace("\r\n", "\n"));
         }
     }
 

@@ -11,8 +11,8 @@ namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
     /// The DataGrid members that its other parts call and none of them holds: the handler lists
-    /// behind the events, the bound field collections, data binding, sorting by value and the
-    /// property change notification.
+    /// behind the events, the bound field collections, data binding, export through an
+    /// IExportWriter, sorting by value and the property change notification.
     /// </summary>
     public partial class DataGrid : UserControl, INotifyPropertyChanged, IDisposable
     {
@@ -240,7 +240,8 @@ namespace RalleLio.Silverlight.Controls
         /// Builds the grid from ItemsSource: a pivot table when pivot rows, columns or values are
         /// bound (items from the distinct values, cells aggregating the records they share), else
         /// one column per bound field (per property when none is given and AutoGenerateColumns is
-        /// set) and one row per record. Records that a bound field filter rejects are left out.
+        /// set) and one row per record, under a group row per value of each grouping column while
+        /// grouping is enabled. Records that a bound field filter rejects are left out.
         /// </summary>
         public void DataBind()
         {
@@ -263,6 +264,13 @@ namespace RalleLio.Silverlight.Controls
                 }
                 PropertyInfo[] properties = DataConnection.DataProperties;
                 bool pivot = pivotRows.Count > 0 || pivotColumns.Count > 0 || pivotValueFields.Count > 0;
+                bool grouped = !pivot && isGroupingEnabled && groupingColumns.Count > 0;
+                if (grouped)
+                {
+                    // the leading columns stand for the grouping levels
+                    foreach (BoundField field in groupingColumns)
+                        columnsHierarchy.Items.Add(field.Text);
+                }
                 if (!pivot)
                 {
                     if (boundFields.Count == 0 && AutoGenerateColumns)
@@ -285,7 +293,25 @@ namespace RalleLio.Silverlight.Controls
                     }
                     else
                     {
-                        HierarchyItem row = rowsHierarchy.Items.Add((i + 1).ToString());
+                        HierarchyItemsCollection rowItems = rowsHierarchy.Items;
+                        if (grouped)
+                        {
+                            // one group item per grouping level and value, the records below
+                            string prefix = "";
+                            foreach (BoundField field in groupingColumns)
+                            {
+                                object value = GetBoundFieldValue(record, properties, field);
+                                prefix += "\n" + value;
+                                HierarchyItem group;
+                                if (!rowPrefixes.TryGetValue(prefix, out group))
+                                {
+                                    group = rowItems.Add(value == null ? "" : value.ToString());
+                                    rowPrefixes.Add(prefix, group);
+                                }
+                                rowItems = group.Items;
+                            }
+                        }
+                        HierarchyItem row = rowItems.Add((i + 1).ToString());
                         row.BoundFieldIndex = i;
                     }
                 }
@@ -344,6 +370,40 @@ namespace RalleLio.Silverlight.Controls
             if (hasNull)
                 values[DBNull.Value] = true;
             return true;
+        }
+        #endregion
+
+        #region Export
+        /// <summary>
+        /// Writes the grid through the writer into the stream: a row of the visible leaf columns'
+        /// texts, then a row per visible leaf row, its text and then its cells, each cell's value
+        /// passed through CellDataExportFormat first.
+        /// </summary>
+        public void Export(IExportWriter writer, System.IO.Stream stream)
+        {
+            if (!writer.Create(stream))
+                return;
+            List<HierarchyItem> rows, columns;
+            rowsHierarchy.GetVisibleLeafLevelItems(out rows);
+            columnsHierarchy.GetVisibleLeafLevelItems(out columns);
+            writer.BeginRow();
+            writer.AddColumn("");
+            foreach (HierarchyItem column in columns)
+                writer.AddColumn(column.Text);
+            writer.EndRow();
+            foreach (HierarchyItem row in rows)
+            {
+                writer.BeginRow();
+                writer.AddColumn(row.Text);
+                foreach (HierarchyItem column in columns)
+                {
+                    CellDataExportEventArgs args = new CellDataExportEventArgs(new GridCell(row, column, cellsArea), cellsArea.GetCellValue(row, column));
+                    OnCellDataExportFormat(args);
+                    writer.AddColumn(args.Value);
+                }
+                writer.EndRow();
+            }
+            writer.Close();
         }
         #endregion
 

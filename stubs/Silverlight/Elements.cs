@@ -273,10 +273,7 @@ namespace System.Windows.Controls
         protected override void OnClick() { base.OnClick(); }
     }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-    }
+    public class HyperlinkButton : ButtonBase { }
 
     public sealed class ItemCollection : ObservableCollection<object> { }
 

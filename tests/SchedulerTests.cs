@@ -73,6 +73,14 @@ namespace RalleLio.Tests
         {
             return element.TransformToVisual(Scheduler).Transform(new Point(element.ActualWidth / 2, element.ActualHeight / 2));
         }
+
+        /// <summary>Clicks at the point, then waits so that the next press is no double click (300 ms).</summary>
+        public void ClickOnce(Point point)
+        {
+            Plugin.MouseDown(point);
+            Plugin.MouseUp(point);
+            System.Threading.Thread.Sleep(350);
+        }
     }
 
     public class SchedulerViewTests : SchedulerPage
@@ -245,9 +253,7 @@ namespace RalleLio.Tests
             AppointmentItem item = Items("Meeting").Single();
             Assert.Equal(s.GetMonthView().AppointmentHeight, item.ActualHeight);
             Point start = PointOf(item);
-            Plugin.MouseDown(start);
-            Plugin.MouseUp(start);
-            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+            ClickOnce(start);
             Plugin.MouseDown(start);
             Plugin.MouseMove(new Point(start.X + 10, start.Y));
             Plugin.MouseMove(new Point(start.X + 2 * item.ActualWidth, start.Y));
@@ -263,9 +269,7 @@ namespace RalleLio.Tests
             IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
             AppointmentItem item = Items("Meeting").Single();
             Point start = PointOf(item);
-            Plugin.MouseDown(start);
-            Plugin.MouseUp(start);
-            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+            ClickOnce(start);
             Assert.True(Items("Meeting").Single().IsSelected);
             Assert.Same(meeting, s.SelectedAppointment);
 
@@ -693,9 +697,7 @@ namespace RalleLio.Tests
             IAppointment meeting = Add("Meeting", Monday.AddDays(1).AddHours(10), TimeSpan.FromHours(1));
             AppointmentItem item = Items("Meeting").Single();
             Point center = PointOf(item);
-            Plugin.MouseDown(center);
-            Plugin.MouseUp(center);
-            System.Threading.Thread.Sleep(350); // a second press within 300 ms is a double click
+            ClickOnce(center);
 
             bool cancel = false;
             s.ViewElement.ResizeInteraction.ResizeStarting += (o, e) => e.Cancel = cancel;

@@ -118,6 +118,14 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void TurningTriStateOffKeepsTheChildrensChecks()
+        {
+            string last = After(Launch("select ExampleList CheckBoxes", "click button11", "select TreeView Laptops", "key Space", "click button11"), "click button11");
+            Assert.Contains("TreeViewItem \"Computers\" IsChecked=False", last);
+            Assert.Contains("TreeViewItem \"Laptops\" IsChecked=True", last);
+        }
+
+        [Fact]
         public void InTheCustomStylePageChoosingAChildAlsoSelectsItsRootItem()
         {
             string last = After(Launch("select ExampleList CustomStyle", "select TreeView Faxes"), "select TreeView Faxes");

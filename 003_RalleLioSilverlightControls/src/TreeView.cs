@@ -289,7 +289,7 @@ namespace RalleLio.Silverlight.Controls
 
         /// <summary>
         /// Turned on, each parent shows its children's state (the deepest first); turned off, a
-        /// partly checked parent is unchecked.
+        /// partly checked parent is unchecked and its children keep their checks.
         /// </summary>
         private static void OnEnableTriStateCheckBoxesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -302,7 +302,9 @@ namespace RalleLio.Silverlight.Controls
                 }
                 else if (item.IsChecked == null)
                 {
+                    item.pushingCheckDown = true;
                     item.IsChecked = false;
+                    item.pushingCheckDown = false;
                 }
             }
         }

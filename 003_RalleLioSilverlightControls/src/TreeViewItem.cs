@@ -58,7 +58,11 @@ namespace RalleLio.Silverlight.Controls
         private TextBox editBox;
         private ItemsPresenter itemsHost;
         private Grid defaultHeader;
-        private bool pushingCheckDown;
+        /// <summary>
+        /// Set while the item pushes its check down to its children (they leave its check alone),
+        /// and while it drops its third state (its children keep theirs).
+        /// </summary>
+        internal bool pushingCheckDown;
 
         #endregion
 
@@ -478,7 +482,7 @@ namespace RalleLio.Silverlight.Controls
             }
             else if (tree.ListItemType == ListItemType.CheckBox)
             {
-                if (value.HasValue)
+                if (value.HasValue && !this.pushingCheckDown)
                 {
                     this.pushingCheckDown = true;
                     foreach (TreeViewItem child in this.ChildItems)

@@ -88,6 +88,37 @@ namespace RalleLio.Tests
             Assert.Equal(200, pane.ActualWidth);
             Assert.Equal("Content 1", Shown(pane, "ContentPresenter"));
         }
+
+        [Fact]
+        public void TheChosenItemStaysChosenWhenOthersAreAddedOrRemoved()
+        {
+            OutlookPane pane = Pane(3, 400);
+            pane.SelectedIndex = 1;
+            object chosen = pane.Items[1];
+            var removed = new List<object>();
+            pane.SelectionChanged += (s, e) => removed.AddRange(e.RemovedItems.Cast<object>());
+            pane.Items.Insert(0, new OutlookPaneItem { Content = "New" });
+            Assert.Equal(2, pane.SelectedIndex);
+            Assert.Equal("Content 2", Shown(pane, "ContentPresenter"));
+            pane.Items.RemoveAt(0);
+            Assert.Equal(1, pane.SelectedIndex);
+            Assert.Empty(removed);
+
+            pane.Items.Remove(chosen);
+            Assert.Equal(-1, pane.SelectedIndex);
+            Assert.Equal(new[] { chosen }, removed);
+        }
+
+        [Fact]
+        public void WithoutDefaultWidthThePaneExpandsBackToItsWidth()
+        {
+            OutlookPane pane = Pane(2, 250);
+            pane.DefaultWidth = double.NaN;
+            pane.IsExpanded = false;
+            pane.IsExpanded = true;
+            Plugin.Pump();
+            Assert.Equal(200, pane.ActualWidth);
+        }
     }
 
     public class NavigationPaneTests

@@ -9,7 +9,7 @@ namespace RalleLio.Silverlight.Controls
     /// Represents an Outlook-style pane: a header, the chosen item's content, and the items'
     /// buttons below, as many as fit; the others move into a bottom strip, where they can still be
     /// chosen. The pane collapses to CollapseWidth, showing the chosen item's status, and expands
-    /// back to DefaultWidth.
+    /// back to DefaultWidth, or without one to the width it had before.
     /// </summary>
     [TemplatePart(Name = OutlookPane.HeaderItemName, Type = typeof(OutlookPaneHeaderItem))]
     [TemplatePart(Name = OutlookPane.IndicatorButtonName, Type = typeof(PaneIndicatorButton))]
@@ -43,6 +43,16 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         private int fittingCount = -1;
 
+        /// <summary>
+        /// The chosen item of Items, which the selection follows when other items are added or removed.
+        /// </summary>
+        private object selectedItem;
+
+        /// <summary>
+        /// The pane's Width before it collapsed, which it expands back to when no DefaultWidth is given.
+        /// </summary>
+        private double savedWidth = double.NaN;
+
         #endregion Fields
 
         /// <summary>
@@ -67,7 +77,7 @@ namespace RalleLio.Silverlight.Controls
         #region Properties
 
         /// <summary>
-        /// Gets or sets the width of the expanded pane.
+        /// Gets or sets the width of the expanded pane (NaN: the width it had before it collapsed).
         /// </summary>
         public double DefaultWidth { get; set; }
 
@@ -94,7 +104,7 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
-        /// Gets or sets whether the pane is expanded (DefaultWidth wide) or collapsed (CollapseWidth wide).
+        /// Gets or sets whether the pane is expanded (DefaultWidth wide, or as wide as before) or collapsed (CollapseWidth wide).
         /// </summary>
         public bool IsExpanded
         {
@@ -138,9 +148,18 @@ namespace RalleLio.Silverlight.Controls
             return new OutlookPaneItem();
         }
 
+        /// <summary>
+        /// As in a Selector, the chosen item stays chosen wherever it moves; once it is removed,
+        /// none is chosen.
+        /// </summary>
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
+            if (this.selectedItem != null)
+            {
+                SelectedIndex = Items.IndexOf(this.selectedItem);
+            }
+            this.selectedItem = SelectedIndex >= 0 && SelectedIndex < Items.Count ? Items[SelectedIndex] : null;
             UpdateView();
             FillBottomStrip();
         }
@@ -162,8 +181,10 @@ namespace RalleLio.Silverlight.Controls
         {
             OutlookPane pane = (OutlookPane)d;
             pane.UpdateView();
-            object removed = pane.ItemAt((int)e.OldValue);
-            object added = pane.ItemAt((int)e.NewValue);
+            int index = (int)e.NewValue;
+            object removed = pane.selectedItem;
+            object added = index >= 0 && index < pane.Items.Count ? pane.Items[index] : null;
+            pane.selectedItem = added;
             if (removed != added && pane.SelectionChanged != null)
             {
                 pane.SelectionChanged(pane, new SelectionChangedEventArgs(removed == null ? new object[0] : new[] { removed }, added == null ? new object[0] : new[] { added }));
@@ -173,7 +194,11 @@ namespace RalleLio.Silverlight.Controls
         private static void OnIsExpandedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             OutlookPane pane = (OutlookPane)d;
-            pane.Width = pane.IsExpanded ? pane.DefaultWidth : pane.CollapseWidth;
+            if (!pane.IsExpanded)
+            {
+                pane.savedWidth = pane.Width;
+            }
+            pane.Width = !pane.IsExpanded ? pane.CollapseWidth : double.IsNaN(pane.DefaultWidth) ? pane.savedWidth : pane.DefaultWidth;
             pane.UpdateView();
         }
 

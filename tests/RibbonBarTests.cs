@@ -220,11 +220,18 @@ namespace RalleLio.Tests
             object saved = null;
             KeyTipService.SetCommand(page.Save, new RibbonCommand(p => saved = p, p => true));
             KeyTipService.SetCommandParameter(page.Save, "doc");
+            KeyTipService.SetText(page.Paste, "V");
+            KeyTipService.SetKey(page.Paste, Key.V);
+            KeyTipService.SetCommand(page.Paste, new RibbonCommand(p => saved = "pasted", p => true));
             KeyTipService service = page.Ribbon.KeyTipService;
 
             Plugin.KeyUp(Key.F10);
             Assert.True(service.AreKeyTipsVisible);
-            Assert.Equal(new[] { "1", "N" }, service.Children.Cast<KeyTip>().Select(t => t.Text).OrderBy(t => t));
+            Assert.Equal(new[] { "1", "N", "V" }, service.Children.Cast<KeyTip>().Select(t => t.Text).OrderBy(t => t));
+            Plugin.KeyUp(Key.V);
+            Assert.Equal("pasted", saved);
+
+            Plugin.KeyUp(Key.F10);
             Plugin.KeyUp(Key.N);
             Assert.Same(page.Insert, page.Ribbon.SelectedItem);
             Assert.False(service.AreKeyTipsVisible);
@@ -382,7 +389,7 @@ namespace RalleLio.Tests
         {
             int exitCode;
             string output = LauncherProcess.Run("examples/RibbonBar.xaml", out exitCode,
-                "click InsertTab", "key F10", "key H", "click Bold", "click ApplicationButton", "click RecentItem");
+                "click InsertTab", "key F10", "key H", "key F10", "key Q", "click Bold", "click ApplicationButton", "click RecentItem");
             Assert.Equal(0, exitCode);
             string[] trees = output.Split(new[] { "\n> " }, StringSplitOptions.None);
             Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[0]);
@@ -392,9 +399,11 @@ namespace RalleLio.Tests
             Assert.Contains("KeyTip \"H\"", trees[2]);
             Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[3]);
             Assert.DoesNotContain("KeyTip \"H\"", trees[3]);
-            Assert.Contains("'Bold' \"B\" IsChecked=True", trees[4]);
-            Assert.Contains("Popup 'BackstagePopup' IsOpen=True", trees[5]);
-            Assert.Contains("TextBlock \"Recent documents\"", trees[6]);
+            Assert.Contains("KeyTip \"Q\"", trees[4]);
+            Assert.Contains("'QuickAccessToolbarBelowHolder'\n            QuickAccessToolbar", trees[5]);
+            Assert.Contains("'Bold' \"B\" IsChecked=True", trees[6]);
+            Assert.Contains("Popup 'BackstagePopup' IsOpen=True", trees[7]);
+            Assert.Contains("TextBlock \"Recent documents\"", trees[8]);
         }
     }
 

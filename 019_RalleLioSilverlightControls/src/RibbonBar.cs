@@ -21,6 +21,7 @@ namespace RalleLio.Silverlight.Controls
     [TemplatePart(Name = BackstagePopupName, Type = typeof(Popup))]
     [TemplatePart(Name = KeyTipServiceName, Type = typeof(KeyTipService))]
     [TemplatePart(Name = QuickAccessToolbarBelowHolderName, Type = typeof(Panel))]
+    [TemplatePart(Name = GroupsAreaName, Type = typeof(Border))]
     public class RibbonBar : Selector
     {
         #region Dependency Properties
@@ -95,8 +96,10 @@ namespace RalleLio.Silverlight.Controls
         private const string BackstagePopupName = "BackstagePopup";
         private const string KeyTipServiceName = "KeyTipService";
         private const string QuickAccessToolbarBelowHolderName = "QuickAccessToolbarBelowHolder";
+        private const string GroupsAreaName = "GroupsArea";
 
         internal QuickAccessToolbar quickAccessToolbar;
+        internal Border groupsArea;
         private RibbonTitleBar titleBar;
         private ButtonBase applicationButton;
         private Popup backstagePopup;
@@ -341,6 +344,7 @@ namespace RalleLio.Silverlight.Controls
             }
             backstagePopup = GetTemplateChild(BackstagePopupName) as Popup;
             quickAccessToolbarBelowHolder = GetTemplateChild(QuickAccessToolbarBelowHolderName) as Panel;
+            groupsArea = GetTemplateChild(GroupsAreaName) as Border;
 
             if (keyTipService != null)
             {

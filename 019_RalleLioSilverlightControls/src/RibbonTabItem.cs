@@ -166,7 +166,7 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         public bool AreGroupsVisible
         {
-            get { return groupsPopup != null && groupsPopup.IsOpen; }
+            get { return groupsPopup != null && (groupsPopup.IsOpen || groupsPanel != null && RibbonBar != null && RibbonBar.groupsArea != null && RibbonBar.groupsArea.Child == groupsPanel); }
         }
 
         #endregion
@@ -271,7 +271,28 @@ namespace RalleLio.Silverlight.Controls
                     groupsPanel.Width = RibbonBar.ActualWidth;
                 }
             }
-            groupsPopup.IsOpen = show;
+            // While the ribbon is not minimized, the shown groups stand in the ribbon's own GroupsArea, inside
+            // its visual tree, where the key tips find their controls; otherwise they belong to the popup.
+            Border groupsArea = show && !RibbonBar.IsMinimized && groupsPanel != null ? RibbonBar.groupsArea : null;
+            if (groupsArea != null)
+            {
+                groupsPopup.IsOpen = false;
+                groupsPopup.Child = null;
+                groupsArea.Child = groupsPanel;
+            }
+            else
+            {
+                if (groupsPanel != null && groupsPanel.Parent != groupsPopup)
+                {
+                    Border area = groupsPanel.Parent as Border;
+                    if (area != null)
+                    {
+                        area.Child = null;
+                    }
+                    groupsPopup.Child = groupsPanel;
+                }
+                groupsPopup.IsOpen = show;
+            }
             if (show)
             {
                 Dispatcher.BeginInvoke(new Action(FitGroups));

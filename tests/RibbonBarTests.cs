@@ -351,6 +351,19 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void ASeparatorGroupKeepsItsFormOnANarrowRibbon()
+        {
+            var page = new Page();
+            var separator = new RibbonGroup { IsSeparator = true };
+            page.Home.Items.Add(separator);
+            page.Ribbon.Width = 200;
+            Plugin.Pump();
+            Assert.Equal(RibbonGroupMode.Collapsed, page.Styles.RibbonGroupMode);
+            Assert.Equal(RibbonGroupMode.Default, separator.RibbonGroupMode);
+            Assert.Equal(Visibility.Collapsed, Ui.Named<DropDownButton>(separator, "DropDownButton").Visibility);
+        }
+
+        [Fact]
         public void AltShowsKeyTipsOnlyOnAnOpenRibbonAndACommandReportsOnlyChangesOfCanExecute()
         {
             var page = new Page();

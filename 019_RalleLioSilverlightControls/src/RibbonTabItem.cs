@@ -302,7 +302,7 @@ namespace RalleLio.Silverlight.Controls
         /// <summary>
         /// Shrinks the groups, the rightmost first, through their RibbonGroupMode sizes (Default, Medium when
         /// the group has a RibbonButtonGroup, then Collapsed) until they fit the ribbon's width. Groups whose
-        /// mode is fixed, or was set before they loaded, keep it.
+        /// mode is fixed, or was set before they loaded, keep it; separators keep their form.
         /// </summary>
         internal void FitGroups()
         {
@@ -311,7 +311,7 @@ namespace RalleLio.Silverlight.Controls
                 return;
             }
             List<RibbonGroup> groups = Items.Select(i => ItemContainerGenerator.ContainerFromItem(i) as RibbonGroup)
-                .Where(g => g != null && g.IsLoaded && !g.IsFixedMode && !g.isDefaultRibbonGroupModeSet).ToList();
+                .Where(g => g != null && g.IsLoaded && !g.IsFixedMode && !g.isDefaultRibbonGroupModeSet && !g.IsSeparator).ToList();
             foreach (RibbonGroup group in groups)
             {
                 group.RibbonGroupMode = RibbonGroupMode.Default;

@@ -334,6 +334,24 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void AfterAContextualGroupIsHiddenOrShownEachHeaderStandsOverItsTabs()
+        {
+            var page = new Page();
+            var chart = new RibbonContextualTabGroup { Name = "ChartTools", Content = "Chart Tools" };
+            var design = new RibbonTabItem("Design") { ContextualTabGroupName = "ChartTools" };
+            page.Ribbon.ContextualTabGroups.Add(chart);
+            page.Ribbon.Items.Add(design);
+            Plugin.Pump();
+            page.Tools.Visibility = Visibility.Collapsed;
+            Plugin.Pump();
+            Assert.Equal(Ui.Offset(design, page.Ribbon).X, Ui.Offset(chart, page.Ribbon).X);
+            page.Tools.Visibility = Visibility.Visible;
+            Plugin.Pump();
+            Assert.Equal(Ui.Offset(page.Format, page.Ribbon).X, Ui.Offset(page.Tools, page.Ribbon).X);
+            Assert.Equal(Ui.Offset(design, page.Ribbon).X, Ui.Offset(chart, page.Ribbon).X);
+        }
+
+        [Fact]
         public void AFixedOrPresetGroupKeepsItsModeAndASeparatorGroupShowsOnlyItsSeparator()
         {
             var page = new Page();

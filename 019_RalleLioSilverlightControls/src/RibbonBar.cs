@@ -502,14 +502,24 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
-        /// Selects the first tab that is not contextual, when the selected tab was hidden with its group.
+        /// Selects the first tab that is not contextual, when the selected tab was hidden with its group, and lays
+        /// the title bar out again once the tabs have moved.
         /// </summary>
-        internal void OnTabHidden(RibbonTabItem tab)
+        internal void OnTabVisibilityChanged(RibbonTabItem tab)
         {
-            if (tab.IsSelected)
+            if (tab.Visibility != Visibility.Visible && tab.IsSelected)
             {
                 SelectedIndex = Items.IndexOf(Items.OfType<RibbonTabItem>().FirstOrDefault(t => !t.IsContextual));
             }
+            // The title bar places the contextual groups where their tabs stand, which the next layout pass
+            // changes: it is laid out again after that pass.
+            LayoutUpdated -= OnLayoutUpdatedAfterTabsMoved;
+            LayoutUpdated += OnLayoutUpdatedAfterTabsMoved;
+        }
+
+        private void OnLayoutUpdatedAfterTabsMoved(object sender, EventArgs e)
+        {
+            LayoutUpdated -= OnLayoutUpdatedAfterTabsMoved;
             UpdateTitleBarLayout();
         }
 

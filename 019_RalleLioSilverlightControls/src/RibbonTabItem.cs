@@ -359,9 +359,9 @@ namespace RalleLio.Silverlight.Controls
         {
             RibbonTabItem tab = (RibbonTabItem)d;
             tab.Visibility = (Visibility)e.NewValue;
-            if (tab.Visibility != Visibility.Visible && tab.RibbonBar != null)
+            if (tab.RibbonBar != null)
             {
-                tab.RibbonBar.OnTabHidden(tab);
+                tab.RibbonBar.OnTabVisibilityChanged(tab);
             }
         }
 

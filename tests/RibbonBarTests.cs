@@ -220,11 +220,18 @@ namespace RalleLio.Tests
             object saved = null;
             KeyTipService.SetCommand(page.Save, new RibbonCommand(p => saved = p, p => true));
             KeyTipService.SetCommandParameter(page.Save, "doc");
+            KeyTipService.SetText(page.Paste, "V");
+            KeyTipService.SetKey(page.Paste, Key.V);
+            KeyTipService.SetCommand(page.Paste, new RibbonCommand(p => saved = "pasted", p => true));
             KeyTipService service = page.Ribbon.KeyTipService;
 
             Plugin.KeyUp(Key.F10);
             Assert.True(service.AreKeyTipsVisible);
-            Assert.Equal(new[] { "1", "N" }, service.Children.Cast<KeyTip>().Select(t => t.Text).OrderBy(t => t));
+            Assert.Equal(new[] { "1", "N", "V" }, service.Children.Cast<KeyTip>().Select(t => t.Text).OrderBy(t => t));
+            Plugin.KeyUp(Key.V);
+            Assert.Equal("pasted", saved);
+
+            Plugin.KeyUp(Key.F10);
             Plugin.KeyUp(Key.N);
             Assert.Same(page.Insert, page.Ribbon.SelectedItem);
             Assert.False(service.AreKeyTipsVisible);
@@ -327,6 +334,24 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void AfterAContextualGroupIsHiddenOrShownEachHeaderStandsOverItsTabs()
+        {
+            var page = new Page();
+            var chart = new RibbonContextualTabGroup { Name = "ChartTools", Content = "Chart Tools" };
+            var design = new RibbonTabItem("Design") { ContextualTabGroupName = "ChartTools" };
+            page.Ribbon.ContextualTabGroups.Add(chart);
+            page.Ribbon.Items.Add(design);
+            Plugin.Pump();
+            page.Tools.Visibility = Visibility.Collapsed;
+            Plugin.Pump();
+            Assert.Equal(Ui.Offset(design, page.Ribbon).X, Ui.Offset(chart, page.Ribbon).X);
+            page.Tools.Visibility = Visibility.Visible;
+            Plugin.Pump();
+            Assert.Equal(Ui.Offset(page.Format, page.Ribbon).X, Ui.Offset(page.Tools, page.Ribbon).X);
+            Assert.Equal(Ui.Offset(design, page.Ribbon).X, Ui.Offset(chart, page.Ribbon).X);
+        }
+
+        [Fact]
         public void AFixedOrPresetGroupKeepsItsModeAndASeparatorGroupShowsOnlyItsSeparator()
         {
             var page = new Page();
@@ -341,6 +366,19 @@ namespace RalleLio.Tests
             page.Styles.IsSeparator = true;
             Assert.Equal(Visibility.Collapsed, Ui.Named<Button>(page.Styles, "Header").Visibility);
             Assert.Equal(Visibility.Visible, Ui.Named<Border>(page.Styles, "RibbonGroupSeparatorBorder1").Visibility);
+        }
+
+        [Fact]
+        public void ASeparatorGroupKeepsItsFormOnANarrowRibbon()
+        {
+            var page = new Page();
+            var separator = new RibbonGroup { IsSeparator = true };
+            page.Home.Items.Add(separator);
+            page.Ribbon.Width = 200;
+            Plugin.Pump();
+            Assert.Equal(RibbonGroupMode.Collapsed, page.Styles.RibbonGroupMode);
+            Assert.Equal(RibbonGroupMode.Default, separator.RibbonGroupMode);
+            Assert.Equal(Visibility.Collapsed, Ui.Named<DropDownButton>(separator, "DropDownButton").Visibility);
         }
 
         [Fact]
@@ -382,7 +420,7 @@ namespace RalleLio.Tests
         {
             int exitCode;
             string output = LauncherProcess.Run("examples/RibbonBar.xaml", out exitCode,
-                "click InsertTab", "key F10", "key H", "click Bold", "click ApplicationButton", "click RecentItem");
+                "click InsertTab", "key F10", "key H", "key F10", "key Q", "click Bold", "click ApplicationButton", "click RecentItem");
             Assert.Equal(0, exitCode);
             string[] trees = output.Split(new[] { "\n> " }, StringSplitOptions.None);
             Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[0]);
@@ -392,9 +430,11 @@ namespace RalleLio.Tests
             Assert.Contains("KeyTip \"H\"", trees[2]);
             Assert.Contains("RibbonGroup 'ClipboardGroup'", trees[3]);
             Assert.DoesNotContain("KeyTip \"H\"", trees[3]);
-            Assert.Contains("'Bold' \"B\" IsChecked=True", trees[4]);
-            Assert.Contains("Popup 'BackstagePopup' IsOpen=True", trees[5]);
-            Assert.Contains("TextBlock \"Recent documents\"", trees[6]);
+            Assert.Contains("KeyTip \"Q\"", trees[4]);
+            Assert.Contains("'QuickAccessToolbarBelowHolder'\n            QuickAccessToolbar", trees[5]);
+            Assert.Contains("'Bold' \"B\" IsChecked=True", trees[6]);
+            Assert.Contains("Popup 'BackstagePopup' IsOpen=True", trees[7]);
+            Assert.Contains("TextBlock \"Recent documents\"", trees[8]);
         }
     }
 

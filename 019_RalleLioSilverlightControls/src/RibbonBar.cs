@@ -21,6 +21,7 @@ namespace RalleLio.Silverlight.Controls
     [TemplatePart(Name = BackstagePopupName, Type = typeof(Popup))]
     [TemplatePart(Name = KeyTipServiceName, Type = typeof(KeyTipService))]
     [TemplatePart(Name = QuickAccessToolbarBelowHolderName, Type = typeof(Panel))]
+    [TemplatePart(Name = GroupsAreaName, Type = typeof(Border))]
     public class RibbonBar : Selector
     {
         #region Dependency Properties
@@ -95,8 +96,10 @@ namespace RalleLio.Silverlight.Controls
         private const string BackstagePopupName = "BackstagePopup";
         private const string KeyTipServiceName = "KeyTipService";
         private const string QuickAccessToolbarBelowHolderName = "QuickAccessToolbarBelowHolder";
+        private const string GroupsAreaName = "GroupsArea";
 
         internal QuickAccessToolbar quickAccessToolbar;
+        internal Border groupsArea;
         private RibbonTitleBar titleBar;
         private ButtonBase applicationButton;
         private Popup backstagePopup;
@@ -341,6 +344,7 @@ namespace RalleLio.Silverlight.Controls
             }
             backstagePopup = GetTemplateChild(BackstagePopupName) as Popup;
             quickAccessToolbarBelowHolder = GetTemplateChild(QuickAccessToolbarBelowHolderName) as Panel;
+            groupsArea = GetTemplateChild(GroupsAreaName) as Border;
 
             if (keyTipService != null)
             {
@@ -498,14 +502,24 @@ namespace RalleLio.Silverlight.Controls
         }
 
         /// <summary>
-        /// Selects the first tab that is not contextual, when the selected tab was hidden with its group.
+        /// Selects the first tab that is not contextual, when the selected tab was hidden with its group, and lays
+        /// the title bar out again once the tabs have moved.
         /// </summary>
-        internal void OnTabHidden(RibbonTabItem tab)
+        internal void OnTabVisibilityChanged(RibbonTabItem tab)
         {
-            if (tab.IsSelected)
+            if (tab.Visibility != Visibility.Visible && tab.IsSelected)
             {
                 SelectedIndex = Items.IndexOf(Items.OfType<RibbonTabItem>().FirstOrDefault(t => !t.IsContextual));
             }
+            // The title bar places the contextual groups where their tabs stand, which the next layout pass
+            // changes: it is laid out again after that pass.
+            LayoutUpdated -= OnLayoutUpdatedAfterTabsMoved;
+            LayoutUpdated += OnLayoutUpdatedAfterTabsMoved;
+        }
+
+        private void OnLayoutUpdatedAfterTabsMoved(object sender, EventArgs e)
+        {
+            LayoutUpdated -= OnLayoutUpdatedAfterTabsMoved;
             UpdateTitleBarLayout();
         }
 

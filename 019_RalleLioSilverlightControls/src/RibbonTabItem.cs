@@ -166,7 +166,7 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         public bool AreGroupsVisible
         {
-            get { return groupsPopup != null && groupsPopup.IsOpen; }
+            get { return groupsPopup != null && (groupsPopup.IsOpen || groupsPanel != null && RibbonBar != null && RibbonBar.groupsArea != null && RibbonBar.groupsArea.Child == groupsPanel); }
         }
 
         #endregion
@@ -271,7 +271,28 @@ namespace RalleLio.Silverlight.Controls
                     groupsPanel.Width = RibbonBar.ActualWidth;
                 }
             }
-            groupsPopup.IsOpen = show;
+            // While the ribbon is not minimized, the shown groups stand in the ribbon's own GroupsArea, inside
+            // its visual tree, where the key tips find their controls; otherwise they belong to the popup.
+            Border groupsArea = show && !RibbonBar.IsMinimized && groupsPanel != null ? RibbonBar.groupsArea : null;
+            if (groupsArea != null)
+            {
+                groupsPopup.IsOpen = false;
+                groupsPopup.Child = null;
+                groupsArea.Child = groupsPanel;
+            }
+            else
+            {
+                if (groupsPanel != null && groupsPanel.Parent != groupsPopup)
+                {
+                    Border area = groupsPanel.Parent as Border;
+                    if (area != null)
+                    {
+                        area.Child = null;
+                    }
+                    groupsPopup.Child = groupsPanel;
+                }
+                groupsPopup.IsOpen = show;
+            }
             if (show)
             {
                 Dispatcher.BeginInvoke(new Action(FitGroups));
@@ -281,7 +302,7 @@ namespace RalleLio.Silverlight.Controls
         /// <summary>
         /// Shrinks the groups, the rightmost first, through their RibbonGroupMode sizes (Default, Medium when
         /// the group has a RibbonButtonGroup, then Collapsed) until they fit the ribbon's width. Groups whose
-        /// mode is fixed, or was set before they loaded, keep it.
+        /// mode is fixed, or was set before they loaded, keep it; separators keep their form.
         /// </summary>
         internal void FitGroups()
         {
@@ -290,7 +311,7 @@ namespace RalleLio.Silverlight.Controls
                 return;
             }
             List<RibbonGroup> groups = Items.Select(i => ItemContainerGenerator.ContainerFromItem(i) as RibbonGroup)
-                .Where(g => g != null && g.IsLoaded && !g.IsFixedMode && !g.isDefaultRibbonGroupModeSet).ToList();
+                .Where(g => g != null && g.IsLoaded && !g.IsFixedMode && !g.isDefaultRibbonGroupModeSet && !g.IsSeparator).ToList();
             foreach (RibbonGroup group in groups)
             {
                 group.RibbonGroupMode = RibbonGroupMode.Default;
@@ -338,9 +359,9 @@ namespace RalleLio.Silverlight.Controls
         {
             RibbonTabItem tab = (RibbonTabItem)d;
             tab.Visibility = (Visibility)e.NewValue;
-            if (tab.Visibility != Visibility.Visible && tab.RibbonBar != null)
+            if (tab.RibbonBar != null)
             {
-                tab.RibbonBar.OnTabHidden(tab);
+                tab.RibbonBar.OnTabVisibilityChanged(tab);
             }
         }
 

@@ -625,6 +625,21 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void NewRecurringAppointmentOpensTheRecurrenceDialogOverTheAppointmentDialogOnly()
+        {
+            Scheduler s = Scheduler;
+            Plugin.RightClick(Plugin.CenterOf(Part<Canvas>(s.ViewElement, "CellsArea")));
+            Plugin.Click(s.GetContextMenuItem("New Recurring Appointment"));
+            AppointmentDialog dialog = Plugin.Roots.SelectMany(r => All<AppointmentDialog>(r)).Single();
+            RecurrenceDialog recurrence = Plugin.Roots.SelectMany(r => All<RecurrenceDialog>(r)).Single();
+            Assert.True(dialog.IsOpen && recurrence.IsOpen);
+            recurrence.DialogResult = dialog.DialogResult = false;
+            s.ShowAppointmentDialog(Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1)));
+            Assert.True(dialog.IsOpen);
+            Assert.False(recurrence.IsOpen);
+        }
+
+        [Fact]
         public void TheCommandsSwitchTheViewAndOpenTheAppointmentDialog()
         {
             Scheduler s = Scheduler;

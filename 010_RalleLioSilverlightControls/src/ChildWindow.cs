@@ -177,10 +177,14 @@ namespace RalleLio.Silverlight.Controls
             }
             this.popup.IsOpen = true;
             this.IsOpen = true;
-            if (this.Opened != null)
+            // As in Silverlight, Opened comes once the window has opened, after ShowDialog has returned.
+            this.Dispatcher.BeginInvoke(() =>
             {
-                this.Opened(this, EventArgs.Empty);
-            }
+                if (this.Opened != null)
+                {
+                    this.Opened(this, EventArgs.Empty);
+                }
+            });
         }
 
         /// <summary>

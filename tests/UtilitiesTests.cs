@@ -205,8 +205,10 @@ namespace RalleLio.Tests
             viewer.LineRight();
             Assert.Equal(16, viewer.HorizontalOffset);
             viewer.ScrollToVerticalOffset(5000);
+            viewer.UpdateLayout();
             Assert.Equal(900, viewer.VerticalOffset);
             viewer.ScrollToVerticalOffset(-20);
+            viewer.UpdateLayout();
             Assert.Equal(0, viewer.VerticalOffset);
 
             viewer.Focus();
@@ -214,6 +216,22 @@ namespace RalleLio.Tests
             Assert.Equal(400, viewer.HorizontalOffset);
             Plugin.KeyDown(Key.Home);
             Assert.Equal(0, viewer.HorizontalOffset);
+        }
+
+        [Fact]
+        public void TheBarsFollowTheOffsetsAndAStepOnABarGoesOnFromThere()
+        {
+            var bar = SchedulerPage.Part<ScrollBar>(viewer, "VerticalScrollBar");
+            viewer.Focus();
+            Plugin.KeyDown(Key.PageDown);
+            Plugin.KeyDown(Key.PageDown);
+            Assert.Equal(200, bar.Value);
+            // A press on the bar's last quarter steps it down by a line.
+            Plugin.MouseDown(new Point(Plugin.CenterOf(bar).X, Plugin.CenterOf(bar).Y + bar.ActualHeight * 3 / 8));
+            Assert.Equal(216, viewer.VerticalOffset);
+            Assert.Equal(216, bar.Value);
+            Plugin.KeyDown(Key.PageUp);
+            Assert.Equal(116, bar.Value);
         }
 
         [Fact]

@@ -8,7 +8,8 @@ namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
     /// Shows the content of a vScrollViewer and scrolls it: the content is measured without limit on a
-    /// scrollable axis and arranged at the negative offsets.
+    /// scrollable axis and arranged at the negative offsets. As with Silverlight's ScrollContentPresenter, a
+    /// new offset takes effect, and is reported, at the next arrange.
     /// </summary>
     public class vScrollViewerContentPresenter : ContentPresenter, IAnimatedPanelScrollInfo
     {
@@ -17,6 +18,8 @@ namespace RalleLio.Silverlight.Controls
         private Size viewport;
 
         private Point offset;
+
+        private Point computedOffset;
 
         public bool CanHorizontallyScroll { get; set; }
 
@@ -30,9 +33,9 @@ namespace RalleLio.Silverlight.Controls
 
         public double ViewportHeight { get { return viewport.Height; } }
 
-        public double HorizontalOffset { get { return offset.X; } }
+        public double HorizontalOffset { get { return computedOffset.X; } }
 
-        public double VerticalOffset { get { return offset.Y; } }
+        public double VerticalOffset { get { return computedOffset.Y; } }
 
         public vScrollViewer ScrollOwner { get; set; }
 
@@ -69,7 +72,6 @@ namespace RalleLio.Silverlight.Controls
             {
                 this.offset.X = value;
                 InvalidateArrange();
-                UpdateOwner();
             }
         }
 
@@ -80,7 +82,6 @@ namespace RalleLio.Silverlight.Controls
             {
                 this.offset.Y = value;
                 InvalidateArrange();
-                UpdateOwner();
             }
         }
 
@@ -117,6 +118,7 @@ namespace RalleLio.Silverlight.Controls
             viewport = finalSize;
             offset.X = Math.Max(0, Math.Min(offset.X, extent.Width - viewport.Width));
             offset.Y = Math.Max(0, Math.Min(offset.Y, extent.Height - viewport.Height));
+            computedOffset = offset;
             child.Arrange(new Rect(-offset.X, -offset.Y, extent.Width, extent.Height));
             UpdateOwner();
             return finalSize;

@@ -11,7 +11,9 @@ namespace RalleLio.Tests
         public void TheUtilitiesExampleScrollsItsViewerByKeys()
         {
             int exitCode;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
             string output = LauncherProcess.Run("examples/Utilities.xaml", out exitCode, "click Viewer", "key Down", "key PageDown");
+            Assert.True(watch.ElapsedMilliseconds < 10000);
             Assert.Equal(0, exitCode);
             Assert.StartsWith("UserControl", output);
             Assert.Contains("TextBlock \"Line 4\"", output);
@@ -44,6 +46,28 @@ namespace RalleLio.Tests
             {
                 File.Delete(notXaml);
                 File.Delete(unknown);
+            }
+        }
+
+        [Fact]
+        public void AFileThatIsNoApplicationIsRefused()
+        {
+            string notes = Path.Combine(Path.GetTempPath(), "notes.txt");
+            File.WriteAllText(notes, "no assembly");
+            try
+            {
+                foreach (string file in new[] { notes, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RalleLio.Silverlight.Utilities.dll") })
+                {
+                    int exitCode;
+                    string output = LauncherProcess.Run(file, out exitCode);
+                    Assert.Equal(1, exitCode);
+                    Assert.StartsWith("error: " + file + " is no Silverlight application: ", output);
+                    Assert.Single(output.Trim().Split('\n'));
+                }
+            }
+            finally
+            {
+                File.Delete(notes);
             }
         }
     }

@@ -156,5 +156,20 @@ namespace RalleLio.Tests
             Plugin.KeyDown(Key.Escape);
             Assert.Equal("Mobiles", phones.Text);
         }
+
+        [Fact]
+        public void ATreeTallerThanItsViewIsLaidOutAtOnceAndScrolls()
+        {
+            var offsets = new List<double>();
+            tree.ScrollChanged += (s, e) => offsets.Add(e.VerticalOffset);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            tree.Height = 150;
+            for (int i = 0; i < 18; i++) { tree.Items.Add(new TreeViewItem("Item " + i)); }
+            Plugin.Pump();
+            ClickHeader(phones);
+            Plugin.KeyDown(Key.PageDown);
+            Assert.True(watch.ElapsedMilliseconds < 10000);
+            Assert.True(Assert.Single(offsets) > 0);
+        }
     }
 }

@@ -45,9 +45,17 @@ namespace Launcher
             }
             else
             {
-                Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
-                Type appType = assembly.GetTypes().Single(t => typeof(Application).IsAssignableFrom(t));
-                app = (Application)Activator.CreateInstance(appType);
+                try
+                {
+                    Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
+                    Type appType = assembly.GetTypes().Single(t => typeof(Application).IsAssignableFrom(t));
+                    app = (Application)Activator.CreateInstance(appType);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("error: " + Path.GetFullPath(args[0]) + " is no Silverlight application: " + (ex is TargetInvocationException ? ex.InnerException : ex).Message);
+                    return 1;
+                }
             }
             Plugin.Start(app);
             PrintTree();

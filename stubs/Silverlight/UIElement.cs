@@ -243,7 +243,7 @@ namespace System.Windows
         }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 
-        static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { LayoutManager.Invalidate(); }
+        static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { ((UIElement)d).InvalidateMeasure(); }
 
         #endregion
 

@@ -105,6 +105,18 @@ namespace RalleLio.Tests
             Assert.IsType<MonthViewArea>(s.ViewElement);
             Assert.Equal(Visibility.Visible, s.ViewElement.Visibility);
         }
+
+        [Fact]
+        public void TheMonthButtonShowsTheMonthAgainAfterTheWeek()
+        {
+            Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            foreach (string button in new[] { "MonthButton", "WeekButton", "MonthButton", "WeekButton", "MonthButton" })
+            {
+                Plugin.Click(Part<FrameworkElement>(Scheduler, button));
+            }
+            Assert.Equal(ViewMode.Month, Scheduler.DisplayViewMode);
+            Assert.Single(Items("Meeting"));
+        }
     }
 }
 namespace RalleLio.Tests

@@ -122,13 +122,15 @@ namespace System.Windows
             dirty = true;
         }
 
-        internal static void UpdateLayout()
+        /// <summary>Runs the layout passes; Loaded is raised only when the host runs them (as in Silverlight, after
+        /// a layout pass, not from within an UpdateLayout that an element's own code calls).</summary>
+        internal static void UpdateLayout(bool raiseLoaded)
         {
             if (inLayout) { return; }
             inLayout = true;
             try
             {
-                for (int pass = 0; pass < 10 && IsDirty; pass++)
+                for (int pass = 0; pass < 10 && (raiseLoaded ? IsDirty : dirty || afterLayout.Count > 0); pass++)
                 {
                     dirty = false;
                     Size window = Silverlight.Host.Plugin.WindowSize;
@@ -148,11 +150,14 @@ namespace System.Windows
                     var after = afterLayout.ToArray();
                     afterLayout.Clear();
                     foreach (Action action in after) { action(); }
-                    var loaded = loadedQueue.ToArray();
-                    loadedQueue.Clear();
-                    foreach (FrameworkElement element in loaded)
+                    if (raiseLoaded)
                     {
-                        if (element.IsLive) { element.RaiseLoaded(); }
+                        var loaded = loadedQueue.ToArray();
+                        loadedQueue.Clear();
+                        foreach (FrameworkElement element in loaded)
+                        {
+                            if (element.IsLive) { element.RaiseLoaded(); }
+                        }
                     }
                     foreach (FrameworkElement element in FrameworkElement.LayoutListeners.ToArray())
                     {

@@ -34,7 +34,7 @@ namespace Silverlight.Host
                 {
                     queue.Dequeue()();
                 }
-                LayoutManager.UpdateLayout();
+                LayoutManager.UpdateLayout(true);
                 if (queue.Count == 0 && !LayoutManager.IsDirty)
                 {
                     return;

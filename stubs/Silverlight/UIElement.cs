@@ -241,7 +241,7 @@ namespace System.Windows
             }
             return false;
         }
-        public void UpdateLayout() { LayoutManager.UpdateLayout(); }
+        public void UpdateLayout() { LayoutManager.UpdateLayout(false); }
 
         static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { ((UIElement)d).InvalidateMeasure(); }
 

@@ -357,6 +357,16 @@ namespace RalleLio.Tests
             Assert.Same(urgent, meeting.Category);
             Assert.Equal(room.Id, meeting.ResourceId);
             Assert.Single(Items("Review"));
+
+            // the next new appointment starts with no category and no resource
+            IAppointment next = s.CreateAppointment();
+            next.From = Monday.AddHours(15);
+            next.To = Monday.AddHours(16);
+            s.ShowAppointmentDialog(next);
+            Assert.Equal(-1, Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "CategoryComboBox").SelectedIndex);
+            Assert.Null(Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedItem);
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.Null(next.Category);
         }
 
         [Fact]

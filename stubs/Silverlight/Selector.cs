@@ -1,6 +1,7 @@
 // Stand-in for the Silverlight runtime: Selector, ListBox and ListBoxItem (selection by click or by index).
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Windows.Input;
 
 namespace System.Windows.Controls
@@ -116,6 +117,16 @@ namespace System.Windows.Controls.Primitives
             if (!Equals(old, item))
             {
                 OnSelectionChanged(new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }));
+            }
+        }
+
+        /// <summary>As in Silverlight, the selection is cleared when its item leaves the items (Items.Clear() clears it).</summary>
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (SelectedIndex >= 0 && !Items.Contains(SelectedItem))
+            {
+                Select(null);
             }
         }
 

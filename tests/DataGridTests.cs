@@ -374,6 +374,7 @@ namespace RalleLio.Tests
             HierarchyItem[] rows;
             HierarchyItem column = ThreeRows(out rows);
             column.ContentType = typeof(double);
+            column.Width = 200; // its cells lie under the filter window's toggle
             OpenFilterWindow(column);
 
             Plugin.Click(Ui.Named<ToggleButton>(grid, "buttonCustomFilter"));

@@ -1,6 +1,7 @@
 // Stand-in for the Silverlight runtime: the dispatcher, the layout pass, popups, pointer and keyboard input.
 // The host (the launcher, or a test) drives it in place of the browser plug-in.
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
@@ -209,7 +210,8 @@ namespace System.Windows.Input
             Rect bounds = new Rect(at.X, at.Y, element.RenderSize.Width, element.RenderSize.Height);
             bool inside = bounds.Contains(point);
             if (inside) { found.Add(element); }
-            foreach (UIElement child in element.VisualChildren)
+            // The topmost child is hit last: by Canvas.ZIndex, then by order.
+            foreach (UIElement child in element.VisualChildren.OrderBy(c => Canvas.GetZIndex(c)))
             {
                 int before = found.Count;
                 HitTest(child, point, found);

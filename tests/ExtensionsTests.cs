@@ -144,6 +144,14 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void ADisabledPickerStaysShutWhenItsButtonIsClicked()
+        {
+            picker.IsEnabled = false;
+            Plugin.Click(Ui.Named<ButtonBase>(picker, "Button"));
+            Assert.False(Popup.IsOpen);
+        }
+
+        [Fact]
         public void ATypedDateIsReadInTheCurrentCulture()
         {
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");

@@ -71,7 +71,19 @@ namespace System.Windows.Controls
         public FontStyle FontStyle { get { return (FontStyle)GetValue(FontStyleProperty); } set { SetValue(FontStyleProperty, value); } }
         public HorizontalAlignment HorizontalContentAlignment { get { return (HorizontalAlignment)GetValue(HorizontalContentAlignmentProperty); } set { SetValue(HorizontalContentAlignmentProperty, value); } }
         public VerticalAlignment VerticalContentAlignment { get { return (VerticalAlignment)GetValue(VerticalContentAlignmentProperty); } set { SetValue(VerticalContentAlignmentProperty, value); } }
-        public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
+        /// <summary>As in Silverlight, a control is disabled while an ancestor control is.</summary>
+        public bool IsEnabled
+        {
+            get
+            {
+                for (UIElement e = this; e != null; e = e.VisualParent)
+                {
+                    if (e is Control && !(bool)e.GetValue(IsEnabledProperty)) { return false; }
+                }
+                return true;
+            }
+            set { SetValue(IsEnabledProperty, value); }
+        }
         public bool IsTabStop { get { return (bool)GetValue(IsTabStopProperty); } set { SetValue(IsTabStopProperty, value); } }
         public int TabIndex { get { return (int)GetValue(TabIndexProperty); } set { SetValue(TabIndexProperty, value); } }
         public KeyboardNavigationMode TabNavigation { get { return (KeyboardNavigationMode)GetValue(TabNavigationProperty); } set { SetValue(TabNavigationProperty, value); } }

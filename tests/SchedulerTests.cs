@@ -105,6 +105,18 @@ namespace RalleLio.Tests
             Assert.IsType<MonthViewArea>(s.ViewElement);
             Assert.Equal(Visibility.Visible, s.ViewElement.Visibility);
         }
+
+        [Fact]
+        public void TheMonthButtonShowsTheMonthAgainAfterTheWeek()
+        {
+            Add("Meeting", Monday.AddHours(10), TimeSpan.FromHours(1));
+            foreach (string button in new[] { "MonthButton", "WeekButton", "MonthButton", "WeekButton", "MonthButton" })
+            {
+                Plugin.Click(Part<FrameworkElement>(Scheduler, button));
+            }
+            Assert.Equal(ViewMode.Month, Scheduler.DisplayViewMode);
+            Assert.Single(Items("Meeting"));
+        }
     }
 }
 namespace RalleLio.Tests
@@ -345,6 +357,16 @@ namespace RalleLio.Tests
             Assert.Same(urgent, meeting.Category);
             Assert.Equal(room.Id, meeting.ResourceId);
             Assert.Single(Items("Review"));
+
+            // the next new appointment starts with no category and no resource
+            IAppointment next = s.CreateAppointment();
+            next.From = Monday.AddHours(15);
+            next.To = Monday.AddHours(16);
+            s.ShowAppointmentDialog(next);
+            Assert.Equal(-1, Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "CategoryComboBox").SelectedIndex);
+            Assert.Null(Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedItem);
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.Null(next.Category);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Silverlight runtime: the dispatcher, the layout pass, popups, pointer and keyboard input.
 // The host (the launcher, or a test) drives it in place of the browser plug-in.
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
@@ -122,13 +123,15 @@ namespace System.Windows
             dirty = true;
         }
 
-        internal static void UpdateLayout()
+        /// <summary>Runs the layout passes; Loaded is raised only when the host runs them (as in Silverlight, after
+        /// a layout pass, not from within an UpdateLayout that an element's own code calls).</summary>
+        internal static void UpdateLayout(bool raiseLoaded)
         {
             if (inLayout) { return; }
             inLayout = true;
             try
             {
-                for (int pass = 0; pass < 10 && IsDirty; pass++)
+                for (int pass = 0; pass < 10 && (raiseLoaded ? IsDirty : dirty || afterLayout.Count > 0); pass++)
                 {
                     dirty = false;
                     Size window = Silverlight.Host.Plugin.WindowSize;
@@ -148,11 +151,14 @@ namespace System.Windows
                     var after = afterLayout.ToArray();
                     afterLayout.Clear();
                     foreach (Action action in after) { action(); }
-                    var loaded = loadedQueue.ToArray();
-                    loadedQueue.Clear();
-                    foreach (FrameworkElement element in loaded)
+                    if (raiseLoaded)
                     {
-                        if (element.IsLive) { element.RaiseLoaded(); }
+                        var loaded = loadedQueue.ToArray();
+                        loadedQueue.Clear();
+                        foreach (FrameworkElement element in loaded)
+                        {
+                            if (element.IsLive) { element.RaiseLoaded(); }
+                        }
                     }
                     foreach (FrameworkElement element in FrameworkElement.LayoutListeners.ToArray())
                     {
@@ -204,7 +210,8 @@ namespace System.Windows.Input
             Rect bounds = new Rect(at.X, at.Y, element.RenderSize.Width, element.RenderSize.Height);
             bool inside = bounds.Contains(point);
             if (inside) { found.Add(element); }
-            foreach (UIElement child in element.VisualChildren)
+            // The topmost child is hit last: by Canvas.ZIndex, then by order.
+            foreach (UIElement child in element.VisualChildren.OrderBy(c => Canvas.GetZIndex(c)))
             {
                 int before = found.Count;
                 HitTest(child, point, found);

@@ -241,9 +241,9 @@ namespace System.Windows
             }
             return false;
         }
-        public void UpdateLayout() { LayoutManager.UpdateLayout(); }
+        public void UpdateLayout() { LayoutManager.UpdateLayout(false); }
 
-        static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { LayoutManager.Invalidate(); }
+        static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { ((UIElement)d).InvalidateMeasure(); }
 
         #endregion
 

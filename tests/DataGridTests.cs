@@ -75,6 +75,19 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void PivotTotalsOnTheAxisOfTheValuesCarryAnItemPerValueField()
+        {
+            grid.PivotColumnsTotalsEnabled = true;
+            BindPivot(PivotFieldFunction.Sum);
+            HierarchyItem amount = Item(grid.ColumnsHierarchy, "Grand Total").SummaryItems.Single();
+            Assert.Equal(47.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "East"), amount));
+            Assert.Equal(52.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "Grand Total"), amount));
+            grid.PivotValuesOnRows = true;
+            grid.DataBind();
+            Assert.Equal(45.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "Grand Total").SummaryItems.Single(), Item(grid.ColumnsHierarchy, "2020")));
+        }
+
+        [Fact]
         public void HierarchiesByCodeExpandCollapseAndHoldCellValues()
         {
             HierarchyItem all = grid.RowsHierarchy.Items.Add("All");

@@ -321,6 +321,7 @@ namespace RalleLio.Silverlight.Controls
                         rowsHierarchy.AddTotals(rowsHierarchy.Items, hashRefItems, pivotRowsTotalsMode);
                     if (pivotColumnsTotalsEnabled)
                         columnsHierarchy.AddTotals(columnsHierarchy.Items, hashRefItems, pivotColumnsTotalsMode);
+                    AddValueFieldsToTotals(PivotValuesOnRows ? rowsHierarchy.Items : columnsHierarchy.Items);
                 }
                 bindingState = pivot ? GridBindingState.BoundPivot : GridBindingState.Bound;
             }
@@ -331,6 +332,32 @@ namespace RalleLio.Silverlight.Controls
             }
             if (r != null)
                 r(this, EventArgs.Empty);
+        }
+
+        // under each total of the axis that carries the values: an item per value field, which
+        // totals that field's items under the items the total sums up
+        private void AddValueFieldsToTotals(HierarchyItemsCollection collection)
+        {
+            foreach (HierarchyItem item in collection)
+            {
+                if (!item.IsTotal)
+                {
+                    AddValueFieldsToTotals(item.Items);
+                    continue;
+                }
+                foreach (BoundValueField field in pivotValueFields)
+                {
+                    HierarchyItem valueItem = item.SummaryItems.Add(field.Text);
+                    valueItem.boundField = field;
+                    valueItem.IsTotal = true;
+                    List<HierarchyItem> totalled = new List<HierarchyItem>();
+                    foreach (HierarchyItem summed in hashRefItems[item])
+                        foreach (HierarchyItem summary in summed.SummaryItems)
+                            if (summary.boundField == field)
+                                totalled.Add(summary);
+                    hashRefItems.Add(valueItem, totalled);
+                }
+            }
         }
 
         // true when a bound field filter rejects the record

@@ -136,14 +136,18 @@ namespace RalleLio.Tests
         {
             HierarchyItem[] rows;
             HierarchyItem column = ThreeRows(out rows);
+            column.SortMode = GridItemSortMode.Automatic;
+            HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             grid.SortBy(column, false);
             Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
             grid.SortBy(column, true);
             Assert.Equal(new[] { "B", "A", "C" }, RowsTopDown(rows));
             Assert.True(grid.IsRowsSortOrderDESC);
+            Assert.Equal(new object[] { Visibility.Visible, false }, new object[] { header.SortButtonVisibility, header.IsSortOrderAscending });
             grid.RemoveValueSort(column);
             Assert.Equal(new[] { "A", "B", "C" }, RowsTopDown(rows));
             Assert.Null(grid.SortColumnItem);
+            Assert.Equal(Visibility.Collapsed, header.SortButtonVisibility);
         }
 
         // hovers the column's header and clicks its filter button

@@ -488,6 +488,8 @@ namespace RalleLio.Silverlight.Controls
             }
             CollectionSortInternal(sorted.Items, sortDescending, true, new DefaultValueComparer());
             CollectionSortInternal(sorted.SummaryItems, sortDescending, true, new DefaultValueComparer());
+            // the item's header shows its sort indicator
+            item.Hierarchy.IsRenderRequired = true;
         }
 
         /// <summary>
@@ -523,6 +525,8 @@ namespace RalleLio.Silverlight.Controls
             RestoreOrder(hierarchy.Items);
             RestoreOrder(hierarchy.SummaryItems);
             hierarchy.PreRenderRequired = true;
+            // the sorted header hides its sort indicator
+            (hierarchy == rowsHierarchy ? (Hierarchy)columnsHierarchy : rowsHierarchy).IsRenderRequired = true;
         }
 
         private void RestoreOrder(HierarchyItemsCollection collection)

@@ -427,8 +427,13 @@ namespace RalleLio.Tests
             Assert.Equal(3, grid.RowsHierarchy.Items[0].Items.Count);
             Assert.True(grid.ColumnsHierarchy.IsGroupingColumn(grid.ColumnsHierarchy.Items[0]));
             Assert.Same(grid.ColumnsHierarchy.Items[0], header.GetAssociatedItem(item));
+            Plugin.Pump();
+            RowGroupHeaderElement east = Ui.Find<RowGroupHeaderElement>(grid, e => e.Visibility == Visibility.Visible);
+            foreach (string text in new[] { "Region", "East", "(3)" })
+                Assert.NotNull(Ui.Find<System.Windows.Controls.TextBlock>(east, t => t.Text == text));
 
-            item.Close();
+            Plugin.MouseMove(Plugin.CenterOf(item));
+            Plugin.Click(Ui.Named<Button>(item, "CloseButton"));
             Assert.Empty(grid.GroupingColumns);
             Assert.Empty(header.Items);
             Assert.Equal(4, grid.RowsHierarchy.Items.Count);

@@ -267,9 +267,9 @@ namespace RalleLio.Silverlight.Controls
                 bool grouped = !pivot && isGroupingEnabled && groupingColumns.Count > 0;
                 if (grouped)
                 {
-                    // the leading columns stand for the grouping levels
+                    // the leading columns stand for the grouping levels, each with its field
                     foreach (BoundField field in groupingColumns)
-                        columnsHierarchy.Items.Add(field.Text);
+                        columnsHierarchy.Items.Add(field.Text).BoundField = field;
                 }
                 if (!pivot)
                 {

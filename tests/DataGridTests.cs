@@ -347,7 +347,7 @@ namespace RalleLio.Tests
         }
 
         [Fact]
-        public void ThePivotDesignPanelsMenuMovesAFieldToAnotherAreaAndChangesAValueFunction()
+        public void ThePivotDesignPanelsMenusMoveAFieldChangeAValueFunctionFilterAFieldAndSwitchTheDisplayMode()
         {
             grid.BoundFields.Add(new BoundField("Year", "Year"));
             BindPivot(PivotFieldFunction.Sum, false);
@@ -383,6 +383,14 @@ namespace RalleLio.Tests
             Plugin.Click(function);
             Plugin.Click(function.Items.Cast<MenuItem>().First(i => i.Text == "Count"));
             Assert.Equal(PivotFieldFunction.Count, grid.BoundPivotValues.Single().Function);
+
+            Plugin.RightClick(Plugin.CenterOf(Ui.Find<ListBoxItem>(Ui.Named<ListBox>(design, "ColumnAreaListBox"), i => "Year".Equals(i.Key))));
+            Plugin.Click(OpenMenu().Items.Cast<MenuItem>().First(i => i.Text == "Filter"));
+            Assert.Equal(Visibility.Visible, Ui.Named<Window>(grid, "filteringWindow").Visibility);
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowCancel"));
+            Plugin.Click(Ui.Named<DropDownButton>(design, "DropDownButton"));
+            Plugin.Click(Plugin.Roots.Select(r => Ui.Find<MenuItem>(r, i => i.Text == "Areas Section Only(2 by 2)")).Last(i => i != null));
+            Assert.Equal(PivotDesignDisplayMode.AreasSectionOnlyStacked, design.DisplayMode);
         }
 
         [Fact]

@@ -261,6 +261,12 @@ namespace RalleLio.Tests
             twice.CellDataSource = GridCellDataSource.Virtual;
             grid.CellValueNeeded += (s, e) => e.CellValue = 2 * (double)grid.CellsArea.GetCellValue(e.RowItem, column);
             Assert.Equal(6.0, grid.CellsArea.GetCellValue(rows[1], twice));
+            foreach (double amount in new[] { 4.0, 5.0 })
+            {
+                grid.CellsArea.SetCellValue(rows[1], column, amount);
+                grid.Refresh();
+                Assert.NotNull(CellShowing((2 * amount).ToString()));
+            }
 
             grid.ColumnsHierarchy.AutoResize(AutoResizeMode.FIT_ITEM_CONTENT);
             grid.Refresh();

@@ -2139,8 +2139,8 @@ namespace RalleLio.Silverlight.Controls
 
 
 
-            // Dirty flags are read before rendering and cleared at the end, so a cell stays dirty
-            // until it has actually been redrawn.
+            // Dirty flags are read before rendering and cleared before the value is read, so a
+            // virtual cell that GetCellValue marks dirty again is redrawn on the next pass too.
             bool rowItemDirty = rowItem.IsDirty;
             bool colItemDirty = columnItem.IsDirty;
             bool cellDirty = cellProperties.IsDirty(hash);
@@ -2269,6 +2269,12 @@ namespace RalleLio.Silverlight.Controls
                 && gridHost.activeEditor.RowItem == rowItem
                 && gridHost.activeEditor.ColumnItem == columnItem;
 
+            if (!isEditCell && (rowItemDirty || colItemDirty || cellDirty))
+            {
+                // Flags are cleared under the anchor's hash when the cell is merged.
+                cellProperties.ClearDirty(hash);
+            }
+
             object value = GetCellValue(rowItem, columnItem);
 
             // The edit cell returns early. Its selection flag and dirty flags are left untouched
@@ -2389,12 +2395,6 @@ namespace RalleLio.Silverlight.Controls
 
             // Selection is applied on every pass, dirty or not.
             element.IsSelected = DisplayCellSelected(rowItem, columnItem);
-
-            if (rowItemDirty || colItemDirty || cellDirty)
-            {
-                // Flags are cleared under the anchor's hash when the cell is merged.
-                cellProperties.ClearDirty(hash);
-            }
 
             return element;
 

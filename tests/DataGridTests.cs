@@ -75,6 +75,19 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void PivotTotalsOnTheAxisOfTheValuesCarryAnItemPerValueField()
+        {
+            grid.PivotColumnsTotalsEnabled = true;
+            BindPivot(PivotFieldFunction.Sum);
+            HierarchyItem amount = Item(grid.ColumnsHierarchy, "Grand Total").SummaryItems.Single();
+            Assert.Equal(47.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "East"), amount));
+            Assert.Equal(52.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "Grand Total"), amount));
+            grid.PivotValuesOnRows = true;
+            grid.DataBind();
+            Assert.Equal(45.0, grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "Grand Total").SummaryItems.Single(), Item(grid.ColumnsHierarchy, "2020")));
+        }
+
+        [Fact]
         public void HierarchiesByCodeExpandCollapseAndHoldCellValues()
         {
             HierarchyItem all = grid.RowsHierarchy.Items.Add("All");
@@ -123,14 +136,18 @@ namespace RalleLio.Tests
         {
             HierarchyItem[] rows;
             HierarchyItem column = ThreeRows(out rows);
+            column.SortMode = GridItemSortMode.Automatic;
+            HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
             grid.SortBy(column, false);
             Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
             grid.SortBy(column, true);
             Assert.Equal(new[] { "B", "A", "C" }, RowsTopDown(rows));
             Assert.True(grid.IsRowsSortOrderDESC);
+            Assert.Equal(new object[] { Visibility.Visible, false }, new object[] { header.SortButtonVisibility, header.IsSortOrderAscending });
             grid.RemoveValueSort(column);
             Assert.Equal(new[] { "A", "B", "C" }, RowsTopDown(rows));
             Assert.Null(grid.SortColumnItem);
+            Assert.Equal(Visibility.Collapsed, header.SortButtonVisibility);
         }
 
         // hovers the column's header and clicks its filter button
@@ -244,6 +261,12 @@ namespace RalleLio.Tests
             twice.CellDataSource = GridCellDataSource.Virtual;
             grid.CellValueNeeded += (s, e) => e.CellValue = 2 * (double)grid.CellsArea.GetCellValue(e.RowItem, column);
             Assert.Equal(6.0, grid.CellsArea.GetCellValue(rows[1], twice));
+            foreach (double amount in new[] { 4.0, 5.0 })
+            {
+                grid.CellsArea.SetCellValue(rows[1], column, amount);
+                grid.Refresh();
+                Assert.NotNull(CellShowing((2 * amount).ToString()));
+            }
 
             grid.ColumnsHierarchy.AutoResize(AutoResizeMode.FIT_ITEM_CONTENT);
             grid.Refresh();
@@ -330,7 +353,7 @@ namespace RalleLio.Tests
         }
 
         [Fact]
-        public void ThePivotDesignPanelsMenuMovesAFieldToAnotherAreaAndChangesAValueFunction()
+        public void ThePivotDesignPanelsMenusMoveAFieldChangeAValueFunctionFilterAFieldAndSwitchTheDisplayMode()
         {
             grid.BoundFields.Add(new BoundField("Year", "Year"));
             BindPivot(PivotFieldFunction.Sum, false);
@@ -366,6 +389,14 @@ namespace RalleLio.Tests
             Plugin.Click(function);
             Plugin.Click(function.Items.Cast<MenuItem>().First(i => i.Text == "Count"));
             Assert.Equal(PivotFieldFunction.Count, grid.BoundPivotValues.Single().Function);
+
+            Plugin.RightClick(Plugin.CenterOf(Ui.Find<ListBoxItem>(Ui.Named<ListBox>(design, "ColumnAreaListBox"), i => "Year".Equals(i.Key))));
+            Plugin.Click(OpenMenu().Items.Cast<MenuItem>().First(i => i.Text == "Filter"));
+            Assert.Equal(Visibility.Visible, Ui.Named<Window>(grid, "filteringWindow").Visibility);
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowCancel"));
+            Plugin.Click(Ui.Named<DropDownButton>(design, "DropDownButton"));
+            Plugin.Click(Plugin.Roots.Select(r => Ui.Find<MenuItem>(r, i => i.Text == "Areas Section Only(2 by 2)")).Last(i => i != null));
+            Assert.Equal(PivotDesignDisplayMode.AreasSectionOnlyStacked, design.DisplayMode);
         }
 
         [Fact]
@@ -411,8 +442,13 @@ namespace RalleLio.Tests
             Assert.Equal(3, grid.RowsHierarchy.Items[0].Items.Count);
             Assert.True(grid.ColumnsHierarchy.IsGroupingColumn(grid.ColumnsHierarchy.Items[0]));
             Assert.Same(grid.ColumnsHierarchy.Items[0], header.GetAssociatedItem(item));
+            Plugin.Pump();
+            RowGroupHeaderElement east = Ui.Find<RowGroupHeaderElement>(grid, e => e.Visibility == Visibility.Visible);
+            foreach (string text in new[] { "Region", "East", "(3)" })
+                Assert.NotNull(Ui.Find<System.Windows.Controls.TextBlock>(east, t => t.Text == text));
 
-            item.Close();
+            Plugin.MouseMove(Plugin.CenterOf(item));
+            Plugin.Click(Ui.Named<Button>(item, "CloseButton"));
             Assert.Empty(grid.GroupingColumns);
             Assert.Empty(header.Items);
             Assert.Equal(4, grid.RowsHierarchy.Items.Count);

@@ -10,9 +10,12 @@ using System.Windows.Input;
 namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
-    /// The DataGrid members that its other parts call and none of them holds: the handler lists
-    /// behind the events, the bound field collections, data binding, export through an
-    /// IExportWriter, sorting by value and the property change notification.
+    /// The DataGrid's handler lists behind its events and its property change notification; the
+    /// cells' keys, the alternate row shading and the resize tooltip; the bound field collections
+    /// and pivot settings, and DataBind, which builds the rows, columns and totals from
+    /// ItemsSource; Export, which writes the grid through an IExportWriter; and sorting the items
+    /// of one hierarchy by the cells of an item of the other, with the sort indicator on that
+    /// item's header.
     /// </summary>
     public partial class DataGrid : UserControl, INotifyPropertyChanged, IDisposable
     {
@@ -267,9 +270,9 @@ namespace RalleLio.Silverlight.Controls
                 bool grouped = !pivot && isGroupingEnabled && groupingColumns.Count > 0;
                 if (grouped)
                 {
-                    // the leading columns stand for the grouping levels
+                    // the leading columns stand for the grouping levels, each with its field
                     foreach (BoundField field in groupingColumns)
-                        columnsHierarchy.Items.Add(field.Text);
+                        columnsHierarchy.Items.Add(field.Text).BoundField = field;
                 }
                 if (!pivot)
                 {
@@ -321,6 +324,7 @@ namespace RalleLio.Silverlight.Controls
                         rowsHierarchy.AddTotals(rowsHierarchy.Items, hashRefItems, pivotRowsTotalsMode);
                     if (pivotColumnsTotalsEnabled)
                         columnsHierarchy.AddTotals(columnsHierarchy.Items, hashRefItems, pivotColumnsTotalsMode);
+                    AddValueFieldsToTotals(PivotValuesOnRows ? rowsHierarchy.Items : columnsHierarchy.Items);
                 }
                 bindingState = pivot ? GridBindingState.BoundPivot : GridBindingState.Bound;
             }
@@ -331,6 +335,32 @@ namespace RalleLio.Silverlight.Controls
             }
             if (r != null)
                 r(this, EventArgs.Empty);
+        }
+
+        // under each total of the axis that carries the values: an item per value field, which
+        // totals that field's items under the items the total sums up
+        private void AddValueFieldsToTotals(HierarchyItemsCollection collection)
+        {
+            foreach (HierarchyItem item in collection)
+            {
+                if (!item.IsTotal)
+                {
+                    AddValueFieldsToTotals(item.Items);
+                    continue;
+                }
+                foreach (BoundValueField field in pivotValueFields)
+                {
+                    HierarchyItem valueItem = item.SummaryItems.Add(field.Text);
+                    valueItem.boundField = field;
+                    valueItem.IsTotal = true;
+                    List<HierarchyItem> totalled = new List<HierarchyItem>();
+                    foreach (HierarchyItem summed in hashRefItems[item])
+                        foreach (HierarchyItem summary in summed.SummaryItems)
+                            if (summary.boundField == field)
+                                totalled.Add(summary);
+                    hashRefItems.Add(valueItem, totalled);
+                }
+            }
         }
 
         // true when a bound field filter rejects the record
@@ -461,6 +491,8 @@ namespace RalleLio.Silverlight.Controls
             }
             CollectionSortInternal(sorted.Items, sortDescending, true, new DefaultValueComparer());
             CollectionSortInternal(sorted.SummaryItems, sortDescending, true, new DefaultValueComparer());
+            // the item's header shows its sort indicator
+            item.Hierarchy.IsRenderRequired = true;
         }
 
         /// <summary>
@@ -496,6 +528,8 @@ namespace RalleLio.Silverlight.Controls
             RestoreOrder(hierarchy.Items);
             RestoreOrder(hierarchy.SummaryItems);
             hierarchy.PreRenderRequired = true;
+            // the sorted header hides its sort indicator
+            (hierarchy == rowsHierarchy ? (Hierarchy)columnsHierarchy : rowsHierarchy).IsRenderRequired = true;
         }
 
         private void RestoreOrder(HierarchyItemsCollection collection)

@@ -10,12 +10,12 @@ using System.Windows.Input;
 namespace RalleLio.Silverlight.Controls
 {
     /// <summary>
-    /// The DataGrid's handler lists behind its events and its property change notification; the
-    /// cells' keys, the alternate row shading and the resize tooltip; the bound field collections
-    /// and pivot settings, and DataBind, which builds the rows, columns and totals from
-    /// ItemsSource; Export, which writes the grid through an IExportWriter; and sorting the items
-    /// of one hierarchy by the cells of an item of the other, with the sort indicator on that
-    /// item's header.
+    /// The DataGrid's data binding: the bound field collections and pivot settings, and DataBind,
+    /// which builds the rows, columns and totals from ItemsSource; with it the handler lists behind
+    /// its events and its property change notification; the cells' keys, the alternate row shading
+    /// and the resize tooltip; Export, which writes the grid through an IExportWriter; and sorting
+    /// the items of one hierarchy by the cells of an item of the other, with the sort indicator on
+    /// that item's header.
     /// </summary>
     public partial class DataGrid : UserControl, INotifyPropertyChanged, IDisposable
     {

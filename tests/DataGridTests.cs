@@ -302,7 +302,8 @@ namespace RalleLio.Tests
         {
             HierarchyItem[] rows;
             HierarchyItem column = ThreeRows(out rows);
-            grid.ColumnsHierarchy.Items.Add("Note");
+            HierarchyItem note = grid.ColumnsHierarchy.Items.Add("Note");
+            grid.CellsArea.SetCellValue(rows[0], note, "n1");
             grid.AllowCopy = grid.AllowPaste = true;
             grid.Refresh();
             Plugin.Click(CellShowing("3"));
@@ -318,6 +319,16 @@ namespace RalleLio.Tests
             Plugin.KeyUp(System.Windows.Input.Key.V);
             Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
             Assert.Equal("3", grid.CellsArea.GetCellValue(rows[2], column).ToString());
+
+            // The last visible column takes the first value of each line; the values past it are dropped.
+            System.Windows.Clipboard.SetText("hello\textra\r\nworld");
+            Plugin.Click(CellShowing("n1"));
+            Plugin.KeyDown(System.Windows.Input.Key.Ctrl);
+            Plugin.KeyDown(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.V);
+            Plugin.KeyUp(System.Windows.Input.Key.Ctrl);
+            Assert.Equal(new[] { "hello", "world" }, new[] { rows[0], rows[1] }.Select(r => Convert.ToString(grid.CellsArea.GetCellValue(r, note))).ToArray());
+            Assert.Equal(2, grid.CellsArea.SelectedCellsCount);
         }
 
         [Fact]

@@ -630,7 +630,7 @@ namespace RalleLio.Silverlight.Controls
                         // or column are dropped, not wrapped. For example, with the first selected
                         // cell at row 3, column 2, the text "a\tb\r\nc\td" writes a to (3,2), b to
                         // (3,3), c to (4,2) and d to (4,3).
-                        if (visibleColumns.Count - 1 >= startCol + j && visibleRowItems.Count - 1 >= i + x && visibleColumns.Count-1 > -j + startCol )
+                        if (visibleColumns.Count - 1 >= startCol + j && visibleRowItems.Count - 1 >= i + x)
                         {                           
 
                             GridCell cell = new GridCell(visibleRowItems[i + x], visibleColumns[j + startCol], this.CellsArea);

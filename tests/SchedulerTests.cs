@@ -367,6 +367,13 @@ namespace RalleLio.Tests
             Assert.Null(Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedItem);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.Null(next.Category);
+
+            // A cleared start is refused too: the dialog stays open.
+            s.ShowAppointmentDialog(meeting);
+            from.SelectedDate = null;
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.True(dialog.IsOpen);
+            Assert.Equal(Monday.AddHours(10), meeting.From);
         }
 
         [Fact]

@@ -191,8 +191,11 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// <returns></returns>
         public virtual bool ValidateDialog()
         {
-            // An empty picker falls back to the appointment's stored value, so validation never
-            // fails on a null date.
+            // An empty picker fails validation, because saving needs both dates.
+            if (FromDateTimePicker.SelectedDate == null || ToDateTimePicker.SelectedDate == null)
+            {
+                return false;
+            }
             DateTime from = FromDateTimePicker.SelectedDate != null
                                 ? FromDateTimePicker.SelectedDate.Value
                                 : EditAppointment.From;

@@ -813,7 +813,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             appointment.SetValue(Canvas.TopProperty, y);
             appointment.Width = this.Width;
             appointment.Height = this.Height;
-            appointment.Bounds = this.Bounds;
+            appointment.Bounds = this.bounds;
             appointment.Category = this.Category;
             appointment.Status = this.Status;
             // These write through to the target's appointment, so it must be set.

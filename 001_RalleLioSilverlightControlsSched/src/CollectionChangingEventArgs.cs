@@ -29,7 +29,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// <param name="newItem">The new item.</param>
         public CollectionChangingEventArgs(NotifyCollectionChangedAction action, object oldItem, object newItem)
         {
-            // Only the action is stored; NewItems and OldItems stay null with this overload.
+            // Each given item is wrapped in a one-element array; a null item leaves its array null.
+            this.newItems = newItem != null ? new object[] { newItem } : null;
+            this.oldItems = oldItem != null ? new object[] { oldItem } : null;
             this.action = action;
         }
         

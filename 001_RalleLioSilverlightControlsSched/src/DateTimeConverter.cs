@@ -36,10 +36,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 else return date.ToString(culture);
             }
 
-            // Without a format parameter, a set Culture gives a string in the binding culture, and
+            // Without a format parameter, a set Culture gives a string in that Culture, and
             // no Culture returns the DateTime itself.
             if ((parameter == null) && (data.Culture != null))
-                return date.ToString(culture);
+                return date.ToString(data.Culture);
             else if ((parameter == null) && (data.Culture == null))
                 return date;
             // The format parameter is applied with data.Culture; a null culture means the current

@@ -51,7 +51,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// </returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.from.GetHashCode() ^ (this.to.GetHashCode() * 397);
         }
 
         /// <summary>

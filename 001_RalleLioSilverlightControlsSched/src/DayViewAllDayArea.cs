@@ -338,6 +338,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         public void ResumeLayout()
         {
             this.isLayoutSuspended = false;
+            foreach (AppointmentItem item in this.appointments)
+            {
+                item.Visibility = Visibility.Visible;
+            }
             UpdateVisualAppointments();
         }
 

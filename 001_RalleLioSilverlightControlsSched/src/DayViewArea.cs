@@ -148,6 +148,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         public void ResumeLayout()
         {
             this.isLayoutSuspended = false;
+            foreach (AppointmentItem item in this.appointments)
+            {
+                item.Visibility = Visibility.Visible;
+            }
             this.UpdateVisualAppointments();
         }
 
@@ -951,7 +955,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
 									if (i > 0)
 									{
-										cloned.From = appointment.From.Date.AddDays(i);
+										cloned.From = appointmentFrom.Date.AddDays(i);
 										if (cloned.From < View.From)
 										{
 											cloned.From = View.From;
@@ -970,7 +974,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 									}
 									else
 									{
-										DateTime endOfDay = SchedulerUtilities.GetEndOfDay(appointment.From.Date.AddDays(i));
+										DateTime endOfDay = SchedulerUtilities.GetEndOfDay(appointmentFrom.Date.AddDays(i));
 
 										cloned.To = endOfDay;
 									}
@@ -1411,7 +1415,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
             this.SizeChanged += DayViewUIElement_SizeChanged;
 
-            if (this.View.SelectedResource != null)
+            if (this.View != null && this.View.SelectedResource != null)
             {
                 this.UpdateResourceBackground();
             }
@@ -3393,6 +3397,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
             if (tableHeight > height)
             {
+                this.vScrollBar.Visibility = Visibility.Visible;
                 this.vScrollBar.Minimum = 0;
                 this.vScrollBar.SmallChange = this.TimeslotHeight;
                 // The range is the table overflow plus the headers' height, because the headers
@@ -3403,6 +3408,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             }
             else
             {
+                this.vScrollBar.Value = 0;
                 this.vScrollBar.Visibility = Visibility.Collapsed;
             }
             this.HScrollBar.Visibility = Visibility.Collapsed;

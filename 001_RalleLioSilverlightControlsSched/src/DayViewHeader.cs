@@ -201,7 +201,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// </summary>
         protected virtual void UpdateBackground()
         {
-            // Expects a View that is a DayView, because DrawCells casts it without a check.
+            // DrawCells draws nothing unless the View is a DayView.
             if (View == null)
             {
                 return;
@@ -337,13 +337,13 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 // no size or position.
                 if (defaultDayWidth > 0)
                 {
-                    // Each column is one left border narrower than the default width, so
+                    // Each column is one left border narrower than its day width, so
                     // neighbours share that border. With a default width of 100 and a border of 1,
                     // parts are 99 wide at lefts 0, 99, 198 and so on.
-                    headerColumnItem.Width = defaultDayWidth - ParentDayViewElement.RalleLioStyle.CellStyle.StyleNormal.BorderThickness.Left;
+                    headerColumnItem.Width = width - ParentDayViewElement.RalleLioStyle.CellStyle.StyleNormal.BorderThickness.Left;
                     headerColumnItem.Height = this.ActualHeight;
                     headerColumnItem.SetValue(Canvas.LeftProperty, xPosition);
-                    xPosition = xPosition + defaultDayWidth - ParentDayViewElement.RalleLioStyle.CellStyle.StyleNormal.BorderThickness.Left;
+                    xPosition = xPosition + width - ParentDayViewElement.RalleLioStyle.CellStyle.StyleNormal.BorderThickness.Left;
                 }
                 headerColumnItem.Date = dayDate;
                 headerItems.Add(headerColumnItem);
@@ -385,8 +385,12 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// </summary>
         private void DrawCells()
         {
-            // Expects a DayView; callers reach this only after checking the View.
+            // Returns without drawing unless the View is a DayView.
             DayView dayView = View as DayView;
+            if (dayView == null)
+            {
+                return;
+            }
             int visibleDays = dayView.VisibleDays;
             // Skips drawing until the parts match the current VisibleDays, for example after
             // VisibleDays changes and before the next UpdateElements.
@@ -555,10 +559,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             {
                 return;
             }
-            // When there are parts, there must be at least VisibleDays of them.
+            // Only existing parts are relabelled; missing ones are built by the next UpdateElements.
             if (HeaderItems.Count > 0)
             {
-                for (int i = 0; i < dayView.VisibleDays; i++)
+                for (int i = 0; i < dayView.VisibleDays && i < HeaderItems.Count; i++)
                 {
                     DateTime dayDateTime = dayView.From.AddDays(i);
                     DayViewHeaderPart headerItem =

@@ -490,6 +490,7 @@ namespace RalleLio.Tests
             Plugin.Pump();
             Assert.Equal(16, Assert.IsType<MonthRecurrencePattern>(meeting.RecurrencePattern).DayNumber);
             Assert.Equal(new[] { 16 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new DateTime(2027, 4, 30), new MonthRecurrencePattern(new DateTime(2027, 4, 1), 31).GetNewOccurenceDate(0, null));
 
             s.ShowAppointmentDialog(meeting);
             Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));

@@ -69,11 +69,12 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             try
             {
 
-                // Built in From's month, so a DayNumber that month lacks (31 in April) throws
-                // here. AddMonths then clamps to the month's last day: Jan 31 with index 1 and
+                // Months are counted from the first of From's month; DayNumber is then clamped
+                // to the target month's last day: Jan 31 with index 1 and
                 // RepeatIndex 1 gives Feb 28 or 29. Index 2 with RepeatIndex 3 adds 6 months.
-                var value = new DateTime(From.Year, From.Month, this.DayNumber, From.Hour, From.Minute, From.Second);
+                var value = new DateTime(From.Year, From.Month, 1, From.Hour, From.Minute, From.Second);
                 value = value.AddMonths(index * RepeatIndex);
+                value = value.AddDays(Math.Min(this.DayNumber, DateTime.DaysInMonth(value.Year, value.Month)) - 1);
                 return value;
             }
             catch

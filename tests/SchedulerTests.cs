@@ -136,6 +136,16 @@ namespace RalleLio.Tests
             Assert.Equal(Monday.AddDays(-7), s.View.From);
             s.GoToDate(new DateTime(2027, 3, 1, 15, 0, 0));
             Assert.Equal(new DateTime(2027, 3, 1), s.View.From);
+
+            // A month of five columns steps a week each way.
+            s.DisplayViewMode = ViewMode.Month;
+            s.GetMonthView().VisibleColumns = 5;
+            Plugin.Pump();
+            DateTime first = s.View.From;
+            Plugin.Click(Part<FrameworkElement>(s, "RightNavigationButton"));
+            Assert.Equal(first.AddDays(7), s.View.From);
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Assert.Equal(first, s.View.From);
         }
 
         [Fact]

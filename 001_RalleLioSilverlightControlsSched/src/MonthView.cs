@@ -346,7 +346,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             }
             else
             {
-                NavigateForward(this.VisibleColumns);
+                NavigateForward(7);
             }
         }
 

@@ -266,6 +266,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
 
         public void ResumeLayout() {
             isLayoutSuspended = false;
+            foreach (AppointmentItem item in appointments) {
+                item.Visibility = System.Windows.Visibility.Visible;
+            }
             UpdateVisualAppointments();
         }
 
@@ -478,7 +481,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
                     base.View = value;
                     ApplyViewToChidren();
 
-                    View.PropertyChanged += new PropertyChangedEventHandler(View_PropertyChanged);
+                    if (View != null) {
+                        View.PropertyChanged += new PropertyChangedEventHandler(View_PropertyChanged);
+                    }
                 }
             }
         }
@@ -1049,7 +1054,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
             }
             ApplyStyle();
 
-            if (View.SelectedResource != null) {
+            if (View != null && View.SelectedResource != null) {
                 UpdateResourceBackground();
             }
             ApplyVisibleDays();
@@ -1278,6 +1283,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
             Dictionary<DateTime, MonthViewCellElement> cellPresenters = new Dictionary<DateTime, MonthViewCellElement>();
             int presenterIndex = 0;
             SchedulerCell todaySchedulerCell = null;
+            if (cellsHeadersArea.Children.Count != GetMonthView().VisibleColumns * GetMonthView().VisibleRows) {
+                cellsHeadersArea.Children.Clear();
+            }
             for (int i = 0; i < visibleDays; i++) {
                 double width = 0.0;
 

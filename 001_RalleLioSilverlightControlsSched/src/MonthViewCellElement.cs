@@ -80,7 +80,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         {
             base.OnApplyTemplate();
             layoutRoot = GetTemplateChild("LayoutRoot") as Grid;
-            if (layoutRoot != null)
+            if (layoutRoot != null && HeaderPart != null)
             {
                 // Index 0 puts the header part first among the root's children, so children
                 // declared in the template draw over it where they overlap.

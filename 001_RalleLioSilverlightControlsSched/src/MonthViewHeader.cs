@@ -449,6 +449,11 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             // VisibleColumns disagree, for example after VisibleColumns changed but before
             // UpdateElements ran.
             MonthView view = this.View as MonthView;
+            if (view == null)
+            {
+                return;
+            }
+
             int columnsCount = view.VisibleColumns;
             if (columnsCount != headerItems.Count)
             {

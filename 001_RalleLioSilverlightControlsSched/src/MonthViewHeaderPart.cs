@@ -178,9 +178,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 this.initialWidth = this.ActualWidth;
                 isMouseDown = true;
             }
-            // Runs whether or not a resize began. The date is read before the view mode changes
+            // Runs only when no resize began. The date is read before the view mode changes
             // and applied afterwards.
-            if (this.ParentHeader.ParentMonthViewElement != null &&
+            if (this.Cursor != System.Windows.Input.Cursors.SizeWE &&
+                this.ParentHeader.ParentMonthViewElement != null &&
                 this.ParentHeader.ParentMonthViewElement.IsQuickNavigationToDayEnabled)
             {
                 DateTime currentDate = this.Date;

@@ -468,6 +468,27 @@ namespace RalleLio.Tests
             s.GoToDate(Monday.AddDays(7));
             Plugin.Pump();
             Assert.Equal(new[] { Monday.AddDays(7).AddHours(10) }, Items("Meeting").Select(i => i.From).ToArray());
+
+            IAppointment trip = s.CreateAppointment();
+            trip.Subject = "Trip";
+            trip.IsAllDay = true;
+            trip.From = Monday;
+            trip.To = Monday.AddDays(1);
+            s.AddAppointment(trip);
+            s.ShowAppointmentDialog(trip);
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "RepeatCheckBox"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "ToButton"));
+            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = Monday.AddDays(21);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            s.ShowAppointmentDialog(trip);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<RecurrenceDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Assert.Equal(Monday.AddDays(2), trip.To);
+            Assert.Equal(Monday.AddDays(21), trip.RecurrencePattern.To.Date);
         }
 
         [Fact]
@@ -516,6 +537,7 @@ namespace RalleLio.Tests
             YearRecurrencePattern yearly = Assert.IsType<YearRecurrencePattern>(meeting.RecurrencePattern);
             Assert.Equal(new[] { 12, 17 }, new[] { yearly.MonthNumber, yearly.DayNumber });
             Assert.Equal(new[] { 17 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new DateTime(2028, 2, 29), new YearRecurrencePattern(new DateTime(2027, 1, 1), 2, 29, 1).GetNewOccurenceDate(1, null));
         }
 
         [Fact]

@@ -165,16 +165,14 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             DateTime dateTo = this.RecurrenceRangeToDateTimePicker.SelectedDate != null ? this.RecurrenceRangeToDateTimePicker.SelectedDate.Value.Date : appointment.To.Date;
             dateTo = new DateTime(dateTo.Year, dateTo.Month, dateTo.Day, appointment.To.Hour, appointment.To.Minute, appointment.To.Second);
 
-            // For all-day appointments both ends lose their time. The end also moves back one day,
-            // the same shift InitializeDefaultDateTimePickerValues applies when it shows an
-            // all-day end.
+            // For all-day appointments both ends lose their time.
             if (appointment.IsAllDay)
             {
                 dateFrom = dateFrom.Date;
-                dateTo = dateTo.Date.AddDays(-1);
+                dateTo = dateTo.Date;
             }
 
-            // This runs after the all-day shift, so "no end date" and "end after" always store
+            // This runs after the all-day branch, so "no end date" and "end after" always store
             // exactly DateTime.MaxValue. A range end date survives only when the To radio is
             // checked.
             if (this.ToButton.IsChecked == null || this.ToButton.IsChecked.Value == false)
@@ -270,12 +268,13 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             SetStyle();
 
             this.FromDateTimePicker.SelectedDate = appointment.From;
+            this.ToDateTimePicker.SelectedDate = appointment.To;
             this.FromDateTimePicker.Culture = this.Scheduler.Culture;
             this.ToDateTimePicker.Culture = this.Scheduler.Culture;
             this.RecurrenceRangeDateTimePicker.Culture = this.Scheduler.Culture;
             this.RecurrenceRangeToDateTimePicker.Culture = this.Scheduler.Culture;
 
-            // For all-day appointments this replaces the From value set above with its date only.
+            // For all-day appointments this replaces the From and To values set above with dates only.
             InitializeDefaultDateTimePickerValues(appointment);
 
             if (appointment.RecurrencePattern != null)
@@ -334,7 +333,15 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
                         // The current year only carries the stored month and day into the picker.
                         // The yearly pattern saves only Month and Day.
-                        DateTime date = new DateTime(DateTime.Now.Year, ((YearRecurrencePattern)appointment.RecurrencePattern).MonthNumber, ((YearRecurrencePattern)appointment.RecurrencePattern).DayNumber);
+                        int year = DateTime.Now.Year;
+                        if (((YearRecurrencePattern)appointment.RecurrencePattern).MonthNumber == 2 && ((YearRecurrencePattern)appointment.RecurrencePattern).DayNumber == 29)
+                        {
+                            while (!DateTime.IsLeapYear(year))
+                            {
+                                year++;
+                            }
+                        }
+                        DateTime date = new DateTime(year, ((YearRecurrencePattern)appointment.RecurrencePattern).MonthNumber, ((YearRecurrencePattern)appointment.RecurrencePattern).DayNumber);
                         this.YearControl.YearDateTimePicker.SelectedDate = date;
                         break;
                 }

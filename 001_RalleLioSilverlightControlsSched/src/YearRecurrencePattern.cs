@@ -88,11 +88,12 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         {
             try
             {
-                // Built in From's year. A day the month lacks (Feb 30) throws and yields
-                // DateTime.MaxValue. AddYears moves Feb 29 to Feb 28 in non-leap years. Index 2
+                // Years are counted from the first of MonthNumber in From's year; DayNumber is then
+                // clamped to the month's last day, so Feb 29 gives Feb 28 in non-leap years. Index 2
                 // with RepeatIndex 2 adds 4 years.
-                var Value = new DateTime(From.Year, MonthNumber, this.DayNumber, From.Hour, From.Minute, From.Second);
+                var Value = new DateTime(From.Year, MonthNumber, 1, From.Hour, From.Minute, From.Second);
                 Value = Value.AddYears((index) * RepeatIndex);
+                Value = Value.AddDays(Math.Min(this.DayNumber, DateTime.DaysInMonth(Value.Year, Value.Month)) - 1);
                 return Value;
             }
             catch

@@ -64,7 +64,15 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = Pattern.GetHashCode();
+                hash = (hash * 397) ^ From.GetHashCode();
+                hash = (hash * 397) ^ To.GetHashCode();
+                hash = (hash * 397) ^ Limit.GetHashCode();
+                hash = (hash * 397) ^ RepeatIndex.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>

@@ -796,6 +796,29 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void EscapeRightAfterPressingTheEdgeOfAnAllDayAppointmentLeavesItAsItWas()
+        {
+            Scheduler s = Scheduler;
+            IAppointment trip = s.CreateAppointment();
+            trip.Subject = "Trip";
+            trip.IsAllDay = true;
+            trip.From = Monday;
+            trip.To = Monday.AddDays(1);
+            s.AddAppointment(trip);
+            s.DisplayViewMode = ViewMode.Month;
+            Plugin.Pump();
+            AppointmentItem item = Items("Trip").Single();
+            Point center = PointOf(item);
+            ClickOnce(center);
+            Point edge = new Point(center.X + item.ActualWidth / 2 - 2, center.Y);
+            Plugin.MouseDown(edge);
+            Plugin.KeyDown(System.Windows.Input.Key.Escape);
+            Plugin.MouseUp(edge);
+            Assert.Equal(Monday.AddDays(2), trip.To);
+            Assert.Equal(1, item.Opacity);
+        }
+
+        [Fact]
         public void CategoriesColourTheirAppointmentsAndSpecialDatesAndTimeslotsAreMarked()
         {
             Scheduler s = Scheduler;

@@ -572,6 +572,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             initialToDate = appointment.Appointment.To;
             initialItemFromDate = appointment.From;
             initialItemToDate = appointment.To;
+            opacityBeforeResize = appointment.Opacity;
 
             // Capture keeps move and up events coming while the pointer is outside the element. It
             // is released in EndResizeAndReleaseCapture.

@@ -3795,9 +3795,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 {
                     return;
                 }
-                dialogProvider.Window.ShowDialog();
+                args.SchedulerDialog.Window.ShowDialog();
                 //Subscribe to catch Navigation event
-                dialogProvider.Window.Closing += new EventHandler<CancelEventArgs>(NavigationWindow_Closing);
+                args.SchedulerDialog.Window.Closing -= new EventHandler<CancelEventArgs>(NavigationWindow_Closing);
+                args.SchedulerDialog.Window.Closing += new EventHandler<CancelEventArgs>(NavigationWindow_Closing);
             }
         }
 

@@ -106,7 +106,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             if (cancel)
                 return;
 
-            var enumerator = eventCollection.GetEnumerator();
+            var enumerator = temp.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 // Items.Add bypasses InsertItem, so wiring is done explicitly and one Add event

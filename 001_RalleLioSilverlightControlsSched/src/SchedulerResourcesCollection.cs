@@ -113,9 +113,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         #endregion Event processing
 
         /// <summary>
-        /// The source is enumerated twice, once for the copy and once for the adds, so it must
-        /// yield the same items both times. Items go into base.Items directly, which bypasses
-        /// InsertItem and its events, so WireItem is called here instead.
+        /// The source is enumerated once; the copy is what is added and reported. Items go into
+        /// base.Items directly, which bypasses InsertItem and its events, so WireItem is called
+        /// here instead.
         /// </summary>
         public virtual void AddRange(IEnumerable<IResource> eventCollection)
         {
@@ -134,7 +134,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 return;
             }
 
-            IEnumerator<IResource> enumerator = eventCollection.GetEnumerator();
+            IEnumerator<IResource> enumerator = collection.GetEnumerator();
 
             while (enumerator.MoveNext())
             {

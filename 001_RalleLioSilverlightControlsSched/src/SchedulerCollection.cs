@@ -411,10 +411,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             }
             set
             {
-                // Writes the inner list directly, bypassing SetItem, so no Changing or Changed
-                // events are raised; values that are not T are ignored.
+                // Goes through SetItem, so Changing and Changed are raised and the replace can be
+                // cancelled; values that are not T are ignored.
                 if (value is T)
-                    this.Items[index] = (T)value;
+                    this[index] = (T)value;
             }
         }
 

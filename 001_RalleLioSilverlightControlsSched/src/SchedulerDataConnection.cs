@@ -273,7 +273,10 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 
             IEnumerator enumerator = this.DataSource.GetEnumerator();
 
-            enumerator.MoveNext();
+            if (!enumerator.MoveNext())
+            {
+                return null;
+            }
 
             return enumerator.Current;
         }

@@ -542,19 +542,23 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 {
                     part.TimeslotA = hour.ToString();
                     part.TimeslotB = "00";
-                    // Only the first hour gets "am", and hour 0 is shown as 12. "am" and "pm" are
+                    // Only the first hour gets "am" or "pm", and hour 0 is shown as 12. "am" and "pm" are
                     // added only when the culture has the matching designator.
-                    if (hour == StartHour)
+                    if (i == 0)
                     {
-                        int displayHour = StartHour;
+                        int displayHour = StartHour % 12;
                         if (displayHour == 0)
                         {
                             displayHour = 12;
                         } // if
                         part.TimeslotA = displayHour.ToString();
-                        if (!string.IsNullOrEmpty(this.Scheduler.Culture.DateTimeFormat.AMDesignator))
+                        if (StartHour < 12 && !string.IsNullOrEmpty(this.Scheduler.Culture.DateTimeFormat.AMDesignator))
                         {
                             part.TimeslotB = "am";
+                        }
+                        else if (StartHour >= 12 && !string.IsNullOrEmpty(this.Scheduler.Culture.DateTimeFormat.PMDesignator))
+                        {
+                            part.TimeslotB = "pm";
                         } // if
                     }
                     else if (hour == 12 && !string.IsNullOrEmpty(this.Scheduler.Culture.DateTimeFormat.PMDesignator))

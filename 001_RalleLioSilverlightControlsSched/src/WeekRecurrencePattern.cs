@@ -273,6 +273,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 // The weekdays are copied only when the target is also a weekly pattern; the base
                 // settings are copied for any target.
                 other2.weekDays = this.weekDays;
+                other2.firstDayOfWeek = this.firstDayOfWeek;
             }
         }
 

@@ -158,6 +158,9 @@ namespace RalleLio.Tests
             s.WorkTime.StartHour = 7;
             s.GoToWorkTime();
             Assert.Equal(14 * s.TimeslotHeight, area.VScrollBar.Value);
+            s.WorkTime.StartMinute = 30;
+            s.GoToWorkTime();
+            Assert.Equal(15 * s.TimeslotHeight, area.VScrollBar.Value);
         }
 
         [Fact]

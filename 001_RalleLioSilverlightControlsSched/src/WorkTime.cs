@@ -67,13 +67,13 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         }
 
         /// <summary>
-        /// Gets or sets the start minute of the work time. This value must be smaller than EndMinute. Default value is 0.
+        /// Gets or sets the start minute of the work time. The resulting start time must be earlier than the end time. Default value is 0.
         /// </summary>
         public int StartMinute {
             get { return startMinute; }
             set {
-                // the start miunte must be smaller than end minute
-                if (value < EndMinute) {
+                // the start time must be earlier than the end time
+                if (StartHour * 60 + value < EndHour * 60 + EndMinute) {
                     startMinute = value;
                     OnPropertyChanged("StartMinute");
                 }
@@ -95,13 +95,13 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         }
 
         /// <summary>
-        /// Gets or sets the end minute of the work time. This value must be bigger than StartMinute. Default value is 0.
+        /// Gets or sets the end minute of the work time. The resulting end time must be later than the start time. Default value is 0.
         /// </summary>
         public int EndMinute {
             get { return endMinute; }
             set {
-                // the end minute must be bigger that the start minute
-                if (value > StartMinute) {
+                // the end time must be later than the start time
+                if (EndHour * 60 + value > StartHour * 60 + StartMinute) {
                     endMinute = value;
                     OnPropertyChanged("EndMinute");
                 }

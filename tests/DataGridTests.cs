@@ -277,6 +277,19 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void AMergedSpanSetBackToOneCellLeavesTheCellsSingle()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.AllowCellMerge = true;
+            grid.CellsArea.SetCellSpan(rows[0], column, 2, 1);
+            grid.CellsArea.ClearSelection(); // draws the cells again
+            Assert.True(grid.CellsArea.IsCellMerged(rows[1], column));
+            grid.CellsArea.SetCellSpan(rows[0], column, 1, 1);
+            Assert.Equal(1, grid.CellsArea.GetCellSpan(rows[1], column).RowsCount);
+        }
+
+        [Fact]
         public void ClickingACellSelectsItArrowKeysMoveTheSelectionAndEnsureVisibleScrolls()
         {
             HierarchyItem[] rows;

@@ -521,7 +521,11 @@ namespace RalleLio.Silverlight.Controls
 
             long hash = DataGrid.ComputeHash(info.ColItem, info.RowItem);
 
-            return (CellSpan)hashCellSpan[hash];
+            object storedSpan;
+            if (!hashCellSpan.TryGetValue(hash, out storedSpan))
+                return new CellSpan(rowItem, columnItem, 1, 1);
+
+            return (CellSpan)storedSpan;
         }
 
         /// <summary>
@@ -2966,7 +2970,9 @@ namespace RalleLio.Silverlight.Controls
                 // Template content binds to the cell's data context, or to the value when there is
                 // none.
                 dataContext = cellElement.DataContext == null ? value : cellElement.DataContext;
-                ((FrameworkElement)cellElement.Content).DataContext = dataContext;
+                FrameworkElement contentElement = cellElement.Content as FrameworkElement;
+                if (contentElement != null)
+                    contentElement.DataContext = dataContext;
             }
             else
             {

@@ -445,6 +445,29 @@ namespace RalleLio.Tests
         }
 
         [Fact]
+        public void ACustomTextFilterJoinedWithOrOpensAgainWithOr()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            foreach (HierarchyItem row in rows)
+                grid.CellsArea.SetCellValue(row, column, row.Text);
+            column.Width = 200;
+            OpenFilterWindow(column);
+            Plugin.Click(Ui.Named<ToggleButton>(grid, "buttonCustomFilter"));
+            Ui.Named<ComboBox>(grid, "comboBoxFilters1").SelectedIndex = 1 + (int)StringFilterComparisonOperator.CONTAINS;
+            Ui.Named<TextBox>(grid, "textBoxValue1").Text = "A";
+            Ui.Named<ComboBox>(grid, "comboBoxFilters2").SelectedIndex = 1 + (int)StringFilterComparisonOperator.CONTAINS;
+            Ui.Named<TextBox>(grid, "textBoxValue2").Text = "C";
+            Ui.Named<RadioButton>(grid, "radioButtonFilterOR").IsChecked = true;
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
+            grid.Refresh();
+            Assert.Equal(new[] { false, true, false }, rows.Select(r => r.Filtered));
+
+            OpenFilterWindow(column);
+            Assert.Equal(true, Ui.Named<RadioButton>(grid, "radioButtonFilterOR").IsChecked);
+        }
+
+        [Fact]
         public void GroupingByAColumnNestsTheRowsUnderItsValuesBesideTheGroupsHeader()
         {
             BoundField region = new BoundField("Region", "Region");

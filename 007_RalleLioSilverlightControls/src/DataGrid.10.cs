@@ -106,6 +106,7 @@ namespace RalleLio.Silverlight.Controls
                 // DateTime values. A null or any other type throws here.
                 this.dateTimeEditorValue1.Value = (DateTime)recordMinValue;
                 this.dateTimeEditorValue2.Value = (DateTime)recordMaxValue;
+                this.radioButtonFilterAND.IsChecked = filterGroupOperator;
                 this.LoadComboBoxes(typeof(DateTime));
                 if (filter1Operator != -1)
                 {
@@ -159,8 +160,8 @@ namespace RalleLio.Silverlight.Controls
             }
             else
             {
-                this.radioButtonFilterAND.IsChecked = true;
-                // Text records always start with AND selected, whatever filterGroupOperator says.
+                this.radioButtonFilterAND.IsChecked = filterGroupOperator;
+                // Text records start with the stored AND/OR choice selected.
                 this.textBoxValue1.Text = "";
                 this.textBoxValue2.Text = "";
                 this.LoadComboBoxes(typeof(string));
@@ -176,8 +177,7 @@ namespace RalleLio.Silverlight.Controls
                     this.textBoxValue2.Text = filter2Value == null ? "" : (string)filter2Value;
                 }
             }
-            // OR always mirrors AND, including the null (indeterminate) state. The date branch
-            // leaves the AND button as it already was.
+            // OR always mirrors AND, including the null (indeterminate) state.
             this.radioButtonFilterOR.IsChecked = this.radioButtonFilterAND.IsChecked == null ? (bool?)null : !this.radioButtonFilterAND.IsChecked.Value;
             // Runs last so the visibility follows the final combo selections and the record type.
             // This overrides the per-branch Visibility settings above.

@@ -138,8 +138,13 @@ namespace RalleLio.Tests
             HierarchyItem column = ThreeRows(out rows);
             column.SortMode = GridItemSortMode.Automatic;
             HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            // two rows without values tie, and their first children decide
+            HierarchyItem[] parents = { grid.RowsHierarchy.Items.Add("P"), grid.RowsHierarchy.Items.Add("Q") };
+            grid.CellsArea.SetCellValue(parents[0].Items.Add("P1"), column, 5.0);
+            grid.CellsArea.SetCellValue(parents[1].Items.Add("Q1"), column, 4.0);
             grid.SortBy(column, false);
             Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
+            Assert.Equal(new[] { "Q", "P" }, RowsTopDown(parents));
             grid.SortBy(column, true);
             Assert.Equal(new[] { "B", "A", "C" }, RowsTopDown(rows));
             Assert.True(grid.IsRowsSortOrderDESC);

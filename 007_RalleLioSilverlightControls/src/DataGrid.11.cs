@@ -492,8 +492,8 @@ namespace RalleLio.Silverlight.Controls
 							else
 								break;
 							
-							value1 = GetCellValue(c, hItem, item1);
-							value2 = GetCellValue(c, hItem, item2);									
+							value1 = hItem.IsColumnsHierarchyItem ? GetCellValue(c, item1, hItem) : GetCellValue(c, hItem, item1);
+							value2 = hItem.IsColumnsHierarchyItem ? GetCellValue(c, item2, hItem) : GetCellValue(c, hItem, item2);
 						}
 						else
 							break;

@@ -661,14 +661,23 @@ namespace RalleLio.Silverlight.Controls
         {
             // Copy has to run before delete, because delete blanks the values that copy reads.
             this.CopySelectedDataToClipBoard();
-            this.DeleteSelectedData(); 
+            if (this.copySucceeded)
+            {
+                this.DeleteSelectedData();
+            }
         }
+
+        /// <summary>
+        /// Whether the last copy to the clipboard completed.
+        /// </summary>
+        private bool copySucceeded;
 
         /// <summary>
         /// Copy the selected cells to clipboard.
         /// </summary>
         private void CopySelectedDataToClipBoard()
         {
+            this.copySucceeded = false;
             try
             {
                 // This must run before the loops below, because they use the distinct row and
@@ -715,6 +724,7 @@ namespace RalleLio.Silverlight.Controls
                 }
 
                 Clipboard.SetText(str.ToString());
+                this.copySucceeded = true;
             }
             catch (Exception)
             {

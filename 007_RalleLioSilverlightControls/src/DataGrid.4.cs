@@ -617,9 +617,9 @@ namespace RalleLio.Silverlight.Controls
                 offsetX = visibleRect.Right - itemBounds.Right;
 
             double offsetY = 0;
-            if (itemBounds.Y < visibleRect.Top)
+            if (!item.IsColumnsHierarchyItem && itemBounds.Y < visibleRect.Top)
                 offsetY = visibleRect.Top - itemBounds.Y;
-            else if (itemBounds.Bottom > visibleRect.Bottom)
+            else if (!item.IsColumnsHierarchyItem && itemBounds.Bottom > visibleRect.Bottom)
                 offsetY = visibleRect.Bottom - itemBounds.Bottom;
 
             ScrollAnimationModes previousMode = ScrollAnimationMode;

@@ -535,6 +535,11 @@ namespace RalleLio.Silverlight.Controls
                 else
                     HorizontalScroll = start;
                 this.ignoreScroll = false;
+                // The other axis is moved straight to its target, so its content matches its bar.
+                if (isVertical)
+                    HorizontalScroll = TargetHorizontalOffset;
+                else
+                    VerticalScroll = TargetVerticalOffset;
                 if (ScrollAnimationMode == ScrollAnimationModes.DEFAULT)
                 {
 

@@ -211,7 +211,7 @@ namespace RalleLio.Silverlight.Controls
             else if (e.Key == System.Windows.Input.Key.Home || e.Key == System.Windows.Input.Key.End)
 			{
                 List<HierarchyItem> visibleItems = null;
-                rowsHierarchy.GetVisibleLeafLevelItems(out visibleItems);
+                hierarchy.GetVisibleLeafLevelItems(out visibleItems);
                 if (visibleItems.Count > 0 && kbSelectionStart != null)
                 {
                     HierarchyItem firstVisibleLeafItem = (e.Key == Key.Home ? visibleItems[0] : visibleItems[visibleItems.Count - 1]);
@@ -378,7 +378,7 @@ namespace RalleLio.Silverlight.Controls
                     deepcloned = tmp;
                 }
                 // No cell to the right ends the walk at the last column.
-                if (deepcloned2 == null || deepcloned.IsSameAs(deepcloned2))
+                if (deepcloned2 == null || deepcloned2.ColumnItem == deepcloned.ColumnItem)
 				{
                     break;
 				}

@@ -797,6 +797,11 @@ namespace RalleLio.Silverlight.Controls
             else
             {
                 #region - Change Hierarchy
+                if (args.Cancel)
+                {
+                    return;
+                }
+
                 // remove from old hierarchy and add to new hierarchy
                 Hierarchy old_hierarchy = draggingItem.Hierarchy;
                 int old_index = draggingItem.ItemIndex;

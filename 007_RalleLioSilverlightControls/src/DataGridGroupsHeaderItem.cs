@@ -226,7 +226,8 @@ namespace RalleLio.Silverlight.Controls
             if (this.DataGridGroupsHeader != null)
             {
                 HierarchyItem headerItem = this.DataGridGroupsHeader.GetAssociatedItem(this);
-                headerItem.GridControl.ShowFilterForm(headerItem);
+                if (headerItem != null)
+                    headerItem.GridControl.ShowFilterForm(headerItem);
             }
 
             if (FilterButtonClicked != null)
@@ -272,7 +273,7 @@ namespace RalleLio.Silverlight.Controls
                     // Re-arranges the header content at the origin, narrowed by the filter
                     // button's width. Example: a header desired width of 120 and a filter button
                     // of 20 give a 100-wide slot, leaving room beside it.
-                    headerPresenter.Arrange(new Rect(0, 0, this.headerPresenter.DesiredSize.Width - this.filterButton.DesiredSize.Width, result.Height));
+                    headerPresenter.Arrange(new Rect(0, 0, Math.Max(0, this.headerPresenter.DesiredSize.Width - this.filterButton.DesiredSize.Width), result.Height));
                 }
             }
 

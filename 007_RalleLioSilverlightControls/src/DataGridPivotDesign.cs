@@ -443,6 +443,10 @@ namespace RalleLio.Silverlight.Controls
             {
                 return;
             }
+            if (layout == null)
+            {
+                return;
+            }
             // Row 0 is reset to star, and the splitter's drag state and its Min/Max limits are
             // cleared before the new mode is applied. Otherwise limits left from a drag would
             // override the fixed 30 px header used by the area-only modes.
@@ -1517,6 +1521,7 @@ namespace RalleLio.Silverlight.Controls
             }
             catch (Exception e)
             {
+                EndUpdate();
             }
             // This runs outside the try block, so visual states and PivotTableUpdated follow even
             // when the update threw.

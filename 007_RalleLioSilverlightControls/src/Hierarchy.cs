@@ -342,7 +342,7 @@ namespace RalleLio.Silverlight.Controls
                 if (!selectedItems.ContainsKey(parentItem))
                 {
                     hier.selectedItems.Add(parentItem, new ItemSelection(true));
-                    GridControl.OnHierarchyItemSelectionChanged(item);
+                    GridControl.OnHierarchyItemSelectionChanged(parentItem);
                 }
                 else
                 {

@@ -254,9 +254,9 @@ namespace RalleLio.Silverlight.Controls
             // These must be read before the host changes. Selected asks the current hierarchy, and
             // for row items Width reads that hierarchy's column width, so after the swap they
             // would report the new host's values.
-            bool fIsSelected = Selected;
-            bool fIsHidden = Hidden;
-            double nWidth = Width;
+            bool fIsSelected = item.Selected;
+            bool fIsHidden = item.Hidden;
+            double nWidth = item.Width;
 
             // Items that have no real hierarchy yet live in the shared static host. Moving out of
             // it removes the item from both its Items and SummaryItems lists.
@@ -500,7 +500,7 @@ namespace RalleLio.Silverlight.Controls
                             for (int k = 0; k < list.Count; k++)
                             {
                                 if (list[k].Hidden) continue;
-                                nChildItemsWidth += this.items[k].WidthWithChildren;
+                                nChildItemsWidth += list[k].WidthWithChildren;
                             }
                         }
                         for (int k = 0; k < listSum.Count; k++)
@@ -2016,7 +2016,7 @@ namespace RalleLio.Silverlight.Controls
                 
             }
 
-            if (bestSize.Width > nExpanderButtonWidth)
+            if (bestSize.Width > -nExpanderButtonWidth)
             {
                 return new Size(bestSize.Width + nExpanderButtonWidth, bestSize.Height);
             }
@@ -2471,10 +2471,12 @@ namespace RalleLio.Silverlight.Controls
         {
             get
             {
+                if (ItemProperties == null) return true;
                 return ItemProperties.IsDirty(this);
             }
             set
             {
+                if (ItemProperties == null) return;
                 if (value)
                 {
                     ItemProperties.SetDirty(this);

@@ -447,6 +447,11 @@ namespace RalleLio.Tests
             Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
             grid.Refresh();
             Assert.Equal(new[] { false, true, true }, rows.Select(r => r.Filtered));
+
+            // a text that is no number, or no date, meets no condition
+            IFilterBase lessThanThree = new NumericFilter { ComparisonOperator = NumericComparisonOperator.LESS_THAN, Value = 3 };
+            IFilterBase beforeToday = new DateTimeFilter { ComparisonOperator = DateTimeComparisonOperator.LESS_THAN, Value = DateTime.Today };
+            Assert.Equal(new[] { false, false }, new[] { lessThanThree.Evaluate("n/a"), beforeToday.Evaluate("n/a") });
         }
 
         [Fact]

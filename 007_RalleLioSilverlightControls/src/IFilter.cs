@@ -187,7 +187,7 @@ namespace RalleLio.Silverlight.Controls
 			// en-US, "(1,234.50)" gives -1234.5.
 			if (!double.TryParse(value.ToString(),
 						System.Globalization.NumberStyles.Any,
-						System.Globalization.CultureInfo.CurrentCulture, out i_value) &&
+						System.Globalization.CultureInfo.CurrentCulture, out i_value) ||
 						string.IsNullOrEmpty(value.ToString()))
 			{
 
@@ -305,6 +305,7 @@ namespace RalleLio.Silverlight.Controls
 
 					return false;
 				}
+				return false;
 				
 				
 			}

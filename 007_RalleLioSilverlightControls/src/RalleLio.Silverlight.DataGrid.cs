@@ -863,10 +863,7 @@ namespace RalleLio.Silverlight.Controls
 					{
 						object value = GetSubPropertyValue(obj, columnItem.BoundField.DataField);
 
-						if (value != null)
-						{
-							return value;
-						}
+						return value;
 					}
 				}
 			}

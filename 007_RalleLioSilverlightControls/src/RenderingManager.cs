@@ -98,7 +98,8 @@ namespace RalleLio.Silverlight.Controls {
         }
 
         public void ScrollToOffset(double x, double y) {
-            ViewPort = new Rect(x, y, ViewPort.Width, ViewPort.Height);
+            viewPort.X = x;
+            viewPort.Y = y;
             // The whole layer moves by the negative offset, so items keep their absolute X and Y
             // and scrolling needs no per-item repositioning.
             elementsCanvas.SetValue(Canvas.LeftProperty, -x);

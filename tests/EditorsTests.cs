@@ -89,6 +89,13 @@ namespace RalleLio.Tests
             Assert.False(editor.IsDropDownOpen);
             Assert.Equal("Apricot", editor.SelectedItem);
             Assert.Equal("Apricot", textBox.Text);
+
+            Plugin.MouseDown(new Point(155, 21));
+            Plugin.MouseUp(new Point(155, 21));
+            Assert.True(editor.IsDropDownOpen);
+            Plugin.KeyDown(Key.Escape);
+            Plugin.KeyDown(Key.Enter);
+            Assert.True(editor.IsDropDownOpen);
         }
 
         [Fact]

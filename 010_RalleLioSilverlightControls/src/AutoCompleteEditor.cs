@@ -931,6 +931,7 @@ namespace RalleLio.Silverlight.Controls
 			if (this.toggleButton != null)
 			{
 				this.toggleButton.IsTabStop = false;
+				this.toggleButton.OpenDropDownOnFocus = false;
 				this.toggleButton.Click += new RoutedEventHandler(this.ToggleButton_Click);
 				this.toggleButton.ArrowButtonClick += new EventHandler(this.toggleButton_ArrowButtonClick);
 			}
@@ -962,7 +963,8 @@ namespace RalleLio.Silverlight.Controls
 			// drop-down still reach OnKeyDown.
 			KeyEventHandler keyDownHandler = new KeyEventHandler((object sender, KeyEventArgs e) =>
 			{
-				OnKeyDown(e);
+				if (!object.ReferenceEquals(sender, this))
+					OnKeyDown(e);
 			});
 			this.KeyDown += keyDownHandler;
 			this.SizeChanged += new SizeChangedEventHandler(this.PopupChild_SizeChanged);
@@ -1259,7 +1261,7 @@ namespace RalleLio.Silverlight.Controls
 		private void toggleButton_ArrowButtonClick(object sender, EventArgs e)
 		{
 
-			if (!IsEnabled)
+			if (IsEnabled)
 			{
 				ToggleOpenedState();
 			}

@@ -196,6 +196,7 @@ namespace RalleLio.Silverlight.Controls
             // more than once, Checked and IsEnabledChanged will fire their handlers once per
             // application.
             base.Checked += new RoutedEventHandler(CheckBox_Checked);
+            base.Unchecked += new RoutedEventHandler(CheckBox_Unchecked);
             IsEnabledChanged += new DependencyPropertyChangedEventHandler(CheckBox_IsEnabledChanged);
 
             // This applies the alignment that may have been set before the template parts were
@@ -204,6 +205,11 @@ namespace RalleLio.Silverlight.Controls
         }
 
         private void CheckBox_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            SynchronizeCheckMarkBrushs();
+        }
+
+        private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             SynchronizeCheckMarkBrushs();
         }
@@ -326,14 +332,14 @@ namespace RalleLio.Silverlight.Controls
                         checkbox.Layout.ColumnDefinitions[0].Width = new GridLength();
                         checkbox.Layout.RowDefinitions[1].Height = new GridLength(16);
                         checkbox.Layout.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
-                        checkbox.Check.SetValue(Grid.ColumnProperty, 2);
+                        checkbox.Check.SetValue(Grid.ColumnProperty, 0);
                         checkbox.Check.SetValue(Grid.RowSpanProperty, 1);
                         checkbox.Check.SetValue(Grid.RowProperty, 1);
-                        checkbox.Check.SetValue(Grid.ColumnSpanProperty, 1);
+                        checkbox.Check.SetValue(Grid.ColumnSpanProperty, 2);
                         checkbox.ContentPresenter.SetValue(Grid.RowProperty, 0);
-                        checkbox.ContentPresenter.SetValue(Grid.ColumnProperty, 2);
+                        checkbox.ContentPresenter.SetValue(Grid.ColumnProperty, 0);
                         checkbox.ContentPresenter.SetValue(Grid.RowSpanProperty, 1);
-                        checkbox.ContentPresenter.SetValue(Grid.ColumnSpanProperty, 1);
+                        checkbox.ContentPresenter.SetValue(Grid.ColumnSpanProperty, 2);
                         break;
                 }
             }
@@ -359,7 +365,7 @@ namespace RalleLio.Silverlight.Controls
                 bool value = (bool)e.NewValue;
                 // Turning grouping on while this box is already checked clears the other grouped
                 // siblings at once. Turning it off does nothing to them.
-                if (value)
+                if (value && source.IsChecked == true)
                 {
                     source.UpdateCheckStates();
                 }
@@ -448,9 +454,9 @@ namespace RalleLio.Silverlight.Controls
         protected virtual void SynchronizeCheckMarkBrushs()
         {
             // Later assignments override earlier ones, giving the precedence disabled, then hover,
-            // then pressed or checked. When none of the conditions holds, CheckMarkBrush keeps
-            // whatever it held last. Because CheckMarkBrush is itself overwritten here, a value
-            // set directly on it is replaced on the next state change.
+            // then pressed or checked. When none of the conditions holds, the local brush is
+            // cleared, so the styled or default brush shows again. Because CheckMarkBrush is itself
+            // overwritten here, a value set directly on it is replaced on the next state change.
             if (this.IsPressed || (this.IsChecked.HasValue && this.IsChecked.Value))
             {
                 CheckMarkBrush = CheckMarkBrushPressed;
@@ -464,6 +470,10 @@ namespace RalleLio.Silverlight.Controls
                 // This assignment runs last so that a disabled box shows the disabled brush even
                 // while the mouse is over it.
                 this.CheckMarkBrush = this.CheckMarkBrushDisabled;
+            }
+            if (this.IsEnabled && !this.IsMouseOver && !this.IsPressed && !(this.IsChecked.HasValue && this.IsChecked.Value))
+            {
+                this.ClearValue(CheckMarkBrushProperty);
             }
         }
 

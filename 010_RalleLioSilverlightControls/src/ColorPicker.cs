@@ -49,6 +49,7 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         private DateTime closedDateTime;
         private bool isMouseDown;
+        private object builtInHeader;
         private bool isMouseOvered;
         private bool isPartMouseOvered;
         private Border be;
@@ -501,9 +502,9 @@ namespace RalleLio.Silverlight.Controls
             this.Content = null;
 
             // The built-in header is created only while neither content nor template is supplied.
-            // Once assigned, DefaultHeaderContent is no longer null, and later refreshes keep that
-            // same header.
-            if (this.DefaultHeaderContent == null && this.DefaultHeaderContentTemplate == null)
+            // A header built here is rebuilt on each refresh, while content supplied by the caller
+            // is kept.
+            if ((this.DefaultHeaderContent == null || object.ReferenceEquals(this.DefaultHeaderContent, this.builtInHeader)) && this.DefaultHeaderContentTemplate == null)
             {
                 Button header = new Button();
                 header.Style = this.DefaultButtonStyle;
@@ -528,6 +529,7 @@ namespace RalleLio.Silverlight.Controls
                 tb.VerticalAlignment = VerticalAlignment.Center;
                 tb.Margin = new Thickness(2, 0, 0, 0);
                 headerPanel.Children.Add(tb);
+                this.builtInHeader = header;
                 DefaultHeaderContent = header;
             }
             
@@ -1252,11 +1254,11 @@ namespace RalleLio.Silverlight.Controls
                                     verticalOffset = y;
                                     break;
                                 case PopupPosition.Right:
-                                    horizontalOffset = this.ActualWidth;
+                                    horizontalOffset = comboBoxActualWidth;
                                     verticalOffset = y;
                                     break;
                                 case PopupPosition.Top:
-                                    verticalOffset = verticalOffset - this.ActualHeight - maxHeight;
+                                    verticalOffset = y - maxHeight;
                                     break;
                                 case PopupPosition.Bottom:
                                     verticalOffset = y + comboBoxActualHeight;

@@ -195,6 +195,11 @@ namespace RalleLio.Silverlight.Controls
             this.presenter = this.GetTemplateChild(ContentPresenterName) as ContentPresenter;
             this.buttonDefaultRectangle = this.GetTemplateChild(DefaultRectangleName) as Rectangle;
             this.buttonDefaultTransparentRectangle = this.GetTemplateChild(DefaultTransparentRectangleName) as Rectangle;
+
+            if (this.ArrowAlignment != HorizontalAlignment.Right)
+            {
+                ArrowAlignmentPropertyChanged(this, default(DependencyPropertyChangedEventArgs));
+            }
         }
 
         /// <summary>
@@ -320,7 +325,7 @@ namespace RalleLio.Silverlight.Controls
             if (button != null)
             {
                 // Margins are applied only after the template parts exist. An alignment set before
-                // the template is applied changes no margins, because nothing reapplies it.
+                // the template is applied is reapplied from OnApplyTemplate.
                 if (button.arrow != null && button.presenter != null)
                 {
                     if (button.ArrowAlignment == HorizontalAlignment.Left)

@@ -304,6 +304,12 @@ namespace RalleLio.Tests
             Plugin.MouseUp(new Point(600, 400));
             Assert.False(button.IsDropDownOpen);
             Assert.DoesNotContain(Plugin.Roots, r => Ui.Find<Border>(r, b => b == content) != null);
+
+            var page = (Panel)button.Parent;
+            page.Children.Remove(button);
+            page.Children.Add(button);
+            Plugin.Click(button);
+            Assert.True(button.IsDropDownOpen);
         }
 
         [Fact]

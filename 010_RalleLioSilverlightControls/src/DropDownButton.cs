@@ -351,6 +351,30 @@ namespace RalleLio.Silverlight.Controls
         {
             this.DefaultStyleKey = typeof(DropDownButton);         
             this.IsEnabledChanged += DropDownButton_IsEnabledChanged;
+            this.Loaded += DropDownButton_Loaded;
+        }
+
+        private void DropDownButton_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (toggleButton != null)
+            {
+                toggleButton.Click -= ToggleButton_Click;
+                toggleButton.Click += ToggleButton_Click;
+                toggleButton.Unchecked -= toggleButton_Unchecked;
+                toggleButton.Unchecked += toggleButton_Unchecked;
+                toggleButton.Checked -= toggleButton_Checked;
+                toggleButton.Checked += toggleButton_Checked;
+                toggleButton.ButtonStateChanged -= toggleButton_ButtonStateChanged;
+                toggleButton.ButtonStateChanged += toggleButton_ButtonStateChanged;
+                toggleButton.MouseEnter -= toggleButton_MouseEnter;
+                toggleButton.MouseEnter += toggleButton_MouseEnter;
+                toggleButton.MouseLeave -= toggleButton_MouseLeave;
+                toggleButton.MouseLeave += toggleButton_MouseLeave;
+            }
+            this.IsEnabledChanged -= DropDownButton_IsEnabledChanged;
+            this.IsEnabledChanged += DropDownButton_IsEnabledChanged;
+            Unloaded -= DropDownButton_Unloaded;
+            Unloaded += DropDownButton_Unloaded;
         }
 
         private void DropDownButton_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -580,8 +604,8 @@ namespace RalleLio.Silverlight.Controls
                 popupChild.VerticalAlignment = VerticalAlignment.Top;
 
                 // An explicit PopupPosition overrides the placement chosen above. Left and Right
-                // align the panel's top with the button. Top moves the panel up from the position
-                // already computed, by the button height plus the panel height.
+                // align the panel's top with the button. Top puts the panel's bottom at the
+                // button's top.
                 switch (this.PopupPosition)
                 {
                     case PopupPosition.Left:
@@ -589,11 +613,11 @@ namespace RalleLio.Silverlight.Controls
                         popupY = ddbY;
                         break;
                     case PopupPosition.Right:
-                        popupX = this.ActualWidth;
+                        popupX = ddbActualWidth;
                         popupY = ddbY;
                         break;
                     case PopupPosition.Top:
-                        popupY = popupY - this.ActualHeight - popupActualHeight ;
+                        popupY = ddbY - popupActualHeight;
                         break;
                     case PopupPosition.Bottom:
                         popupY = ddbY + ddbActualHeight;
@@ -711,7 +735,7 @@ namespace RalleLio.Silverlight.Controls
             }
            
             // Handlers are detached when the control is unloaded. If the same control is reloaded,
-            // OnApplyTemplate must run again before they are attached again.
+            // they are attached again when it is loaded.
             Unloaded += DropDownButton_Unloaded;
             ApplyButtonPosition();
         }

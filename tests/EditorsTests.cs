@@ -353,6 +353,8 @@ namespace RalleLio.Tests
             Plugin.Pump();
             Assert.Equal(200, box.ActualHeight);
             Assert.Equal(2, changes);
+
+            Assert.True(PageHost.Show(new GroupBox { IsCollapsed = true, PrimaryHeaderContent = "Header" }).IsCollapsed);
         }
     }
 

@@ -338,7 +338,7 @@ namespace RalleLio.Silverlight.Controls
                 // The button's content is expected to be a StackPanel with at least two children.
                 // Child 1 shows while collapsed and child 0 while expanded. Any other content
                 // leaves the button unchanged.
-                StackPanel stackPanel = groupBox.collapseButton.Content as StackPanel;
+                StackPanel stackPanel = groupBox.collapseButton != null ? groupBox.collapseButton.Content as StackPanel : null;
                 if (groupBox.IsCollapsed)
                 {
                     groupBox.DoCollapse();
@@ -372,6 +372,10 @@ namespace RalleLio.Silverlight.Controls
 
         protected virtual void DoCollapse()
         {
+            if (!HasCollapseParts())
+            {
+                return;
+            }
             // Layout animations are turned off and the caches cleared before anything is measured.
             // This keeps the DesiredSize read below from reflecting a layout the panels are still
             // animating.
@@ -689,6 +693,10 @@ namespace RalleLio.Silverlight.Controls
 
         protected virtual void DoExpand()
         {
+            if (!HasCollapseParts())
+            {
+                return;
+            }
             this.dockPanelSecondary.EnableLayoutAnimations = false;
             this.dockPanelPrimary.EnableLayoutAnimations = false;
             this.dockPanelSecondary.ClearCaches();
@@ -1243,6 +1251,15 @@ namespace RalleLio.Silverlight.Controls
             this.headerPrimaryBorder.BorderThickness = thicknessPrimary;
             this.headerSecondaryBorder.BorderThickness = thicknessSecondary;
             this.headerSecondaryHighlightBorder.BorderThickness = thicknessSecondary;
+        }
+
+        private bool HasCollapseParts()
+        {
+            return this.dockPanelPrimary != null &&
+                this.dockPanelSecondary != null &&
+                this.primaryHeaderLayout != null &&
+                this.secondaryHeaderLayout != null &&
+                this.content != null;
         }
 
         /// <summary>

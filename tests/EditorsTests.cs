@@ -374,6 +374,11 @@ namespace RalleLio.Tests
             Plugin.Advance(TimeSpan.FromMilliseconds(100));
             Assert.Equal(new[] { new Point(1, 1), new Point(1, 31), new Point(1, 61), new Point(101, 1), new Point(101, 31) }, children.Select(c => Ui.Offset(c, panel)));
             Assert.False(panel.IsAnimating);
+
+            panel.EnableLayoutAnimations = false;
+            panel.LayoutMode = LayoutModes.Vertical;
+            Plugin.Pump();
+            Assert.Equal(new[] { 1.0, 31, 61, 91, 121 }, children.Select(c => Ui.Offset(c, panel).Y));
         }
     }
 

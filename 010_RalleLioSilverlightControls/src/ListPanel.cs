@@ -268,14 +268,13 @@ namespace RalleLio.Silverlight.Controls
             {
                 panel.oldLayoutMode = (LayoutModes)e.OldValue;
                 if (DesignerProperties.IsInDesignTool) return;
-                // When animations are disabled the timer never starts, so isAnimating stays true
-                // with progress 0 and items stay at their old-mode positions until another tick
-                // source resets them.
+                // When animations are disabled the timer never starts, so no transition is
+                // flagged and items go straight to their new-mode positions.
                 if (panel.EnableLayoutAnimations)
                 {
                     panel.layoutTimer.Start();
                 }
-                panel.isAnimating = true;
+                panel.isAnimating = panel.EnableLayoutAnimations;
                 panel.InvalidateMeasure();
                 panel.InvalidateArrange();
                 // The synchronous layout runs while progress is still at its current value;
@@ -492,7 +491,7 @@ namespace RalleLio.Silverlight.Controls
                                 }                                
                             }
                         }
-                        heightResult = maxValue;
+                        heightResult = Math.Max(maxValue, heigth);
                         break;
                     }
                 case LayoutModes.HorizontalWrap:
@@ -571,6 +570,7 @@ namespace RalleLio.Silverlight.Controls
                                     }
                             }
                         }
+                        widthResult = Math.Max(widthResult, width);
                         // The reported width is clamped to the wrap width when that is finite and
                         // never falls below one column.
                         if (!double.IsNaN(constraint.Width) && !double.IsInfinity(constraint.Width))

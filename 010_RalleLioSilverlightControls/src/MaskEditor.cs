@@ -338,6 +338,8 @@ namespace RalleLio.Silverlight.Controls
         {
             symbol = culture.NumberFormat.CurrencySymbol;
             position = 0;
+            if (symbol.Length > 0)
+                descriptor.Character = symbol[symbol.Length - 1];
             descriptor.CanEdit = false;
         }
 

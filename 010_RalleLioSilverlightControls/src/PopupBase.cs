@@ -396,7 +396,10 @@ namespace RalleLio.Silverlight.Controls
             // EditorKeyPressed is raised for either.
             KeyEventHandler keyDownEvent = delegate(object sender, KeyEventArgs e)
             {
-                this.OnKeyDown(e);
+                if (!object.ReferenceEquals(sender, this))
+                {
+                    this.OnKeyDown(e);
+                }
             };
             base.KeyDown += keyDownEvent;
             // A size change of this control or of the popup content places the popup again,

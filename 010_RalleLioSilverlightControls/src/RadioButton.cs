@@ -140,6 +140,7 @@ namespace RalleLio.Silverlight.Controls
             // Handlers are added each time the template is applied, so a control whose template is
             // applied more than once gets them attached again.
             this.Checked += new RoutedEventHandler(RadioButton_Checked);
+            this.Unchecked += new RoutedEventHandler(RadioButton_Unchecked);
             this.IsEnabledChanged += new DependencyPropertyChangedEventHandler(RadioBox_IsEnabledChanged);
 
             // Template parts only exist from here on, so an alignment set earlier is applied now.
@@ -158,6 +159,11 @@ namespace RalleLio.Silverlight.Controls
 
             // Checked does not change IsMouseOver, so a click under the pointer still shows the
             // highlight brush until the pointer leaves.
+            SynchronizeRadioMarkBrushs();
+        }
+
+        private void RadioButton_Unchecked(object sender, RoutedEventArgs e)
+        {
             SynchronizeRadioMarkBrushs();
         }
          /// <summary>
@@ -273,16 +279,14 @@ namespace RalleLio.Silverlight.Controls
                     // remaining height.
                     RadioButton.Layout.RowDefinitions[1].Height = new GridLength(16);
                     RadioButton.Layout.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
-                    // Column 2 is beyond two columns. The Grid places out-of-range indices in its
-                    // last column, so with two columns both elements land in column 1.
-                    RadioButton.Radio.SetValue(Grid.ColumnProperty, 2);
+                    RadioButton.Radio.SetValue(Grid.ColumnProperty, 0);
                     RadioButton.Radio.SetValue(Grid.RowSpanProperty, 1);
                     RadioButton.Radio.SetValue(Grid.RowProperty, 1);
-                    RadioButton.Radio.SetValue(Grid.ColumnSpanProperty, 1);
+                    RadioButton.Radio.SetValue(Grid.ColumnSpanProperty, 2);
                     RadioButton.ContentPresenter.SetValue(Grid.RowProperty, 0);
-                    RadioButton.ContentPresenter.SetValue(Grid.ColumnProperty, 2);
+                    RadioButton.ContentPresenter.SetValue(Grid.ColumnProperty, 0);
                     RadioButton.ContentPresenter.SetValue(Grid.RowSpanProperty, 1);
-                    RadioButton.ContentPresenter.SetValue(Grid.ColumnSpanProperty, 1);
+                    RadioButton.ContentPresenter.SetValue(Grid.ColumnSpanProperty, 2);
                 }
             }
         }
@@ -304,8 +308,8 @@ namespace RalleLio.Silverlight.Controls
         protected virtual void SynchronizeRadioMarkBrushs()
         {
             // Later checks overwrite earlier ones, so precedence is disabled, then hover, then
-            // pressed or checked. When none applies the brush keeps its last value rather than
-            // reverting to a base colour.
+            // pressed or checked. When none applies the local brush is cleared, so the styled or
+            // default brush shows again.
             if (this.IsPressed || (this.IsChecked.HasValue && this.IsChecked.Value))
             {
                 // A null pressed brush is copied as is, leaving the mark with no brush while
@@ -323,6 +327,10 @@ namespace RalleLio.Silverlight.Controls
             if (!this.IsEnabled)
             {
                 this.RadioMarkBrush = this.RadioMarkBrushDisabled;
+            }
+            if (this.IsEnabled && !this.IsMouseOver && !this.IsPressed && !(this.IsChecked.HasValue && this.IsChecked.Value))
+            {
+                this.ClearValue(RadioMarkBrushProperty);
             }
         }
 

@@ -111,7 +111,7 @@ namespace RalleLio.Silverlight.Controls
             }
             else
             {
-                VisualStateManager.GoToState(this, "UnFocused", useTransitions);
+                VisualStateManager.GoToState(this, "Unfocused", useTransitions);
             }
 
         }

@@ -905,7 +905,8 @@ namespace RalleLio.Silverlight.Controls
 		void secondaryButton_Checked(object sender, EventArgs e)
 		{
 			// The primary half mirrors the arrow's checked state, so both halves change together.
-			primaryButton.IsChecked = secondaryButton.IsChecked;
+			if (primaryButton != null)
+				primaryButton.IsChecked = secondaryButton.IsChecked;
 			ChangeVisualState(true);
 		}
 
@@ -1009,7 +1010,8 @@ namespace RalleLio.Silverlight.Controls
 
 		void secondaryButton_Unchecked(object sender, EventArgs e)
 		{
-			primaryButton.IsChecked = secondaryButton.IsChecked;
+			if (primaryButton != null)
+				primaryButton.IsChecked = secondaryButton.IsChecked;
 			ChangeVisualState(true);
 		}
 
@@ -1259,7 +1261,7 @@ namespace RalleLio.Silverlight.Controls
 							popupChild.HorizontalAlignment = HorizontalAlignment.Left;
 							popupChild.VerticalAlignment = VerticalAlignment.Top;
 							// An explicit PopupPosition overrides the placement above. Left and
-							// Right replace both offsets, and Bottom replaces the vertical one,
+							// Right replace both offsets, and Top and Bottom the vertical one,
 							// dropping the overflow adjustments.
 							switch (this.PopupPosition)
 							{
@@ -1270,12 +1272,12 @@ namespace RalleLio.Silverlight.Controls
 									_calcPopupVerticalOffset = mainTop;
 									break;
 								case PopupPosition.Right:
-									_calcPopupHorizontalOffset = this.ActualWidth;
+									_calcPopupHorizontalOffset = _mainWidth;
 
 									_calcPopupVerticalOffset = mainTop;
 									break;
 								case PopupPosition.Top:
-									_calcPopupVerticalOffset = _calcPopupVerticalOffset - (ActualHeight + _popupOriginalHeight);
+									_calcPopupVerticalOffset = mainTop - _popupOriginalHeight;
 									break;
 								case PopupPosition.Bottom:
 									_calcPopupVerticalOffset = mainTop + _mainHeight;

@@ -208,9 +208,8 @@ namespace RalleLio.Silverlight.Controls
             /// </summary>
             protected override void SynchronizeForegrounds()
             {
-                // IsChecked.Value throws while the button is indeterminate, so this runs only when
-                // IsChecked has a value.
-                if (this.IsPressed || this.IsChecked.Value)
+                // An indeterminate IsChecked is treated as not checked here.
+                if (this.IsPressed || this.IsChecked == true)
                 {
                     this.Foreground = this.ForegroundPressed;
                 }
@@ -297,9 +296,8 @@ namespace RalleLio.Silverlight.Controls
                 }
                 else
                 {
-                    // This state name is spelled "UnFocused", which differs from the declared
-                    // "Unfocused" state.
-                    VisualStateManager.GoToState(this, "UnFocused", useTransitions);
+                    // This state name matches the declared "Unfocused" state.
+                    VisualStateManager.GoToState(this, "Unfocused", useTransitions);
                 }
             }
             #region ISkinable Members
@@ -442,7 +440,7 @@ namespace RalleLio.Silverlight.Controls
                 else
                 {
                     // A null value is treated as Indeterminate. SynchronizeForegrounds is not
-                    // called here, because it would throw on a null IsChecked.
+                    // called here.
                     toggleButton.OnIndeterminate(EventArgs.Empty);
                 }
             }

@@ -244,6 +244,17 @@ namespace RalleLio.Tests
             Plugin.KeyUp(Key.Escape);
             Assert.False(service.AreKeyTipsVisible);
             Assert.Empty(service.Children);
+
+            service.Detach(page.Ribbon);
+            page.Ribbon.InvalidateMeasure();
+            Plugin.Pump();
+            Plugin.KeyUp(Key.F10);
+            Assert.False(service.AreKeyTipsVisible);
+            service.Attach(page.Ribbon);
+            page.Ribbon.InvalidateMeasure();
+            Plugin.Pump();
+            Plugin.KeyUp(Key.F10);
+            Assert.True(service.AreKeyTipsVisible);
         }
 
         [Fact]

@@ -219,12 +219,14 @@ namespace RalleLio.Silverlight.Controls
         {
             if (ribbon == null)
                 return;
+            ribbon.LayoutUpdated -= new EventHandler(ribbon_LayoutUpdated);
             this.Children.Clear();
 
             if (this.applicationRoot != null)
             {
                 this.applicationRoot.RemoveHandler(KeyUpEvent, new KeyEventHandler(OnWindowKeyUp));
                 this.applicationRoot.RemoveHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnWindowMouseUp));
+                this.applicationRoot = null;
             }
         }
 
@@ -317,7 +319,8 @@ namespace RalleLio.Silverlight.Controls
                             if (item.RenderSize.Height > 0)
                             {
                                 KeyTip tip = this.AddKeyTip(item, text, key, this);
-                                tip.Style = this.RibbonBar.KeyTipStyle;
+                                if (this.RibbonBar != null)
+                                    tip.Style = this.RibbonBar.KeyTipStyle;
                                 tip.CreateNewPopup();
                                 // keyTips is the list matched against pressed keys, while Children
                                 // holds the tips on display, and Hide() empties both.
@@ -390,8 +393,10 @@ namespace RalleLio.Silverlight.Controls
             {
                 this.Hide();
             }
-            // Unlike Show(), this leaves AreKeyTipsVisible false and does not reset showTime.
+            // Like Show(), this sets AreKeyTipsVisible and resets showTime.
+            showTime = DateTime.Now;
             ShowKeyTips(element);
+            this.AreKeyTipsVisible = true;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace RalleLio.Silverlight.Controls
         public static readonly DependencyProperty PopupHeaderBackgroundProperty =
          DependencyProperty.Register("PopupHeaderBackground",
          typeof(Brush),
-         typeof(BackstageApplicationMenuItem),
+         typeof(QuickAccessToolbar),
          new PropertyMetadata(
             new SolidColorBrush(Color.FromArgb(255, 240, 242, 245)), 
              PopupHeaderBackgroundPropertyChanged));

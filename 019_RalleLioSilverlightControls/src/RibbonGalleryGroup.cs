@@ -38,23 +38,26 @@ namespace RalleLio.Silverlight.Controls
             // cannot sit in two ItemsControls at once. Adding to the parent before clearing would
             // fail.
             this.parentGroup = group;
-            List<RibbonGalleryItem> items = new List<RibbonGalleryItem>();
+            List<object> items = new List<object>();
             // A null group only stores the field. Items stay where they are and nothing is moved
             // back.
             if (this.parentGroup != null)
             {
                 for (int i = 0; i < this.Items.Count; i++)
                 {
-                    RibbonGalleryItem item = this.Items[i] as RibbonGalleryItem;
-                    items.Add(item);
+                    items.Add(this.Items[i]);
                 }
                 this.Items.Clear();
-                foreach (RibbonGalleryItem item in items)
+                foreach (object entry in items)
                 {
+                    RibbonGalleryItem item = entry as RibbonGalleryItem;
                     // Each moved item still records this group as its owner, even though it now
                     // lives in the parent's Items.
-                    item.RibbonGalleryGroup = this;
-                    this.parentGroup.Items.Add(item);
+                    if (item != null)
+                    {
+                        item.RibbonGalleryGroup = this;
+                    }
+                    this.parentGroup.Items.Add(entry);
                 }
             }
         }

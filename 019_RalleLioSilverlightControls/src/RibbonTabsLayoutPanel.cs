@@ -128,15 +128,15 @@ namespace RalleLio.Silverlight.Controls
             for (int i = 0; i < this.Children.Count; i++)
             {
                 bool isFirstItem = i == 0;
-                // With one child, slot 0 counts as the first item, so the last-item branch never
-                // runs and only tabs with ItemIndex of 0 or less are returned.
+                // With one child, slot 0 is both the first and the last item, so every tab is
+                // returned.
                 bool isLastItem = i == this.Children.Count - 1;
                 for (int j = 0; j < listToSortInternally.Count; j++)
                 {
                     RibbonTabItem item = listToSortInternally[j];
                     if (isFirstItem)
                     {
-                        if (item.ItemIndex <= i && !tabList.Contains(item))
+                        if ((item.ItemIndex <= i || isLastItem) && !tabList.Contains(item))
                         {
                             tabList.Add(item);
                         }

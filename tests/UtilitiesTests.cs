@@ -128,6 +128,9 @@ namespace RalleLio.Tests
             Plugin.KeyDown(Key.Escape);
             Assert.True(canceled);
             Assert.False(manager.IsDragging);
+            canceled = false;
+            Plugin.KeyDown(Key.Escape);
+            Assert.False(canceled);
 
             manager.Clear();
             Assert.Equal(0, manager.Count);

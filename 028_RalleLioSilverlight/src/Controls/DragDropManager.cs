@@ -358,13 +358,13 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         public void AddDragDropElement(FrameworkElement element, bool allowDrag)
         {
-            // This overload does not subscribe LostMouseCapture, so losing the capture does not
-            // end a drag started from these elements.
+            // Losing the capture ends a drag started from these elements.
             if (!elements.Contains(element))
             {
                 elements.Add(element);
                 element.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(element_MouseLeftButtonDown), true);
                 element.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(element_MouseLeftButtonUp), true);
+                element.LostMouseCapture += new MouseEventHandler(element_LostMouseCapture);
                 element.MouseMove += new MouseEventHandler(element_MouseMove);
                 element.Unloaded += new RoutedEventHandler(element_Unloaded);
                 SetAllowDrag(element, allowDrag);
@@ -671,6 +671,10 @@ namespace RalleLio.Silverlight.Controls
                 dragElement.ReleaseMouseCapture();
                 dragElement = null;
                 isDragging = false;
+                if (Application.Current.RootVisual != null)
+                {
+                    Application.Current.RootVisual.RemoveHandler(UIElement.KeyDownEvent, new KeyEventHandler(frameWorkElement_KeyDown));
+                }
                 dragPopup.IsOpen = false;
                 feedbackPopup.IsOpen = false;
             }

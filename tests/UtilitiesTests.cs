@@ -235,6 +235,10 @@ namespace RalleLio.Tests
             Assert.Equal(216, bar.Value);
             Plugin.KeyDown(Key.PageUp);
             Assert.Equal(116, bar.Value);
+            viewer.ScrollAnimationMode = ScrollViewerAnimationMode.SMOOTH_SCROLL;
+            viewer.PageUp();
+            viewer.PageUp();
+            Assert.Equal(0, bar.Value);
         }
 
         [Fact]

@@ -1068,11 +1068,14 @@ namespace RalleLio.Silverlight.Controls
 		{
 			HandleVerticalScroll(new ScrollEventArgs(ScrollEventType.LargeDecrement,
 				vScrollBar.Value));
-			// The bar only moves when at least one full LargeChange remains above 0. With a
-			// smaller Value, the bar stays where it is.
+			// A partial step is clamped to 0 when less than one full LargeChange remains.
 			if (vScrollBar.Value >= vScrollBar.LargeChange)
 			{
 				vScrollBar.Value -= vScrollBar.LargeChange;
+			}
+			else
+			{
+				vScrollBar.Value = 0;
 			}
 		}
 
@@ -1098,11 +1101,14 @@ namespace RalleLio.Silverlight.Controls
 		{
 			HandleHorizontalScroll(new ScrollEventArgs(ScrollEventType.SmallDecrement,
 				hScrollBar.Value));
-			// The bar only moves when Value is strictly greater than SmallChange. A Value of
-			// exactly SmallChange or less stays unchanged.
-			if (hScrollBar.Value > hScrollBar.SmallChange)
+			// A partial step is clamped to 0 when Value is below SmallChange.
+			if (hScrollBar.Value >= hScrollBar.SmallChange)
 			{
 				hScrollBar.Value -= hScrollBar.SmallChange;
+			}
+			else
+			{
+				hScrollBar.Value = 0;
 			}
 		}
 

@@ -138,8 +138,13 @@ namespace RalleLio.Tests
             HierarchyItem column = ThreeRows(out rows);
             column.SortMode = GridItemSortMode.Automatic;
             HierarchyItemElement header = Ui.Find<HierarchyItemElement>(grid, e => e.Text == "Amount" && e.Visibility == Visibility.Visible);
+            // two rows without values tie, and their first children decide
+            HierarchyItem[] parents = { grid.RowsHierarchy.Items.Add("P"), grid.RowsHierarchy.Items.Add("Q") };
+            grid.CellsArea.SetCellValue(parents[0].Items.Add("P1"), column, 5.0);
+            grid.CellsArea.SetCellValue(parents[1].Items.Add("Q1"), column, 4.0);
             grid.SortBy(column, false);
             Assert.Equal(new[] { "C", "A", "B" }, RowsTopDown(rows));
+            Assert.Equal(new[] { "Q", "P" }, RowsTopDown(parents));
             grid.SortBy(column, true);
             Assert.Equal(new[] { "B", "A", "C" }, RowsTopDown(rows));
             Assert.True(grid.IsRowsSortOrderDESC);
@@ -274,6 +279,19 @@ namespace RalleLio.Tests
             grid.ColumnsHierarchy.SetColumnWidth(0, 150);
             column.Width = 150;
             Assert.Equal(150, column.Width);
+        }
+
+        [Fact]
+        public void AMergedSpanSetBackToOneCellLeavesTheCellsSingle()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            grid.AllowCellMerge = true;
+            grid.CellsArea.SetCellSpan(rows[0], column, 2, 1);
+            grid.CellsArea.ClearSelection(); // draws the cells again
+            Assert.True(grid.CellsArea.IsCellMerged(rows[1], column));
+            grid.CellsArea.SetCellSpan(rows[0], column, 1, 1);
+            Assert.Equal(1, grid.CellsArea.GetCellSpan(rows[1], column).RowsCount);
         }
 
         [Fact]
@@ -429,6 +447,34 @@ namespace RalleLio.Tests
             Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
             grid.Refresh();
             Assert.Equal(new[] { false, true, true }, rows.Select(r => r.Filtered));
+
+            // a text that is no number, or no date, meets no condition
+            IFilterBase lessThanThree = new NumericFilter { ComparisonOperator = NumericComparisonOperator.LESS_THAN, Value = 3 };
+            IFilterBase beforeToday = new DateTimeFilter { ComparisonOperator = DateTimeComparisonOperator.LESS_THAN, Value = DateTime.Today };
+            Assert.Equal(new[] { false, false }, new[] { lessThanThree.Evaluate("n/a"), beforeToday.Evaluate("n/a") });
+        }
+
+        [Fact]
+        public void ACustomTextFilterJoinedWithOrOpensAgainWithOr()
+        {
+            HierarchyItem[] rows;
+            HierarchyItem column = ThreeRows(out rows);
+            foreach (HierarchyItem row in rows)
+                grid.CellsArea.SetCellValue(row, column, row.Text);
+            column.Width = 200;
+            OpenFilterWindow(column);
+            Plugin.Click(Ui.Named<ToggleButton>(grid, "buttonCustomFilter"));
+            Ui.Named<ComboBox>(grid, "comboBoxFilters1").SelectedIndex = 1 + (int)StringFilterComparisonOperator.CONTAINS;
+            Ui.Named<TextBox>(grid, "textBoxValue1").Text = "A";
+            Ui.Named<ComboBox>(grid, "comboBoxFilters2").SelectedIndex = 1 + (int)StringFilterComparisonOperator.CONTAINS;
+            Ui.Named<TextBox>(grid, "textBoxValue2").Text = "C";
+            Ui.Named<RadioButton>(grid, "radioButtonFilterOR").IsChecked = true;
+            Plugin.Click(Ui.Named<Button>(grid, "btnFilterWindowOk"));
+            grid.Refresh();
+            Assert.Equal(new[] { false, true, false }, rows.Select(r => r.Filtered));
+
+            OpenFilterWindow(column);
+            Assert.Equal(true, Ui.Named<RadioButton>(grid, "radioButtonFilterOR").IsChecked);
         }
 
         [Fact]

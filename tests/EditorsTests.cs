@@ -89,6 +89,13 @@ namespace RalleLio.Tests
             Assert.False(editor.IsDropDownOpen);
             Assert.Equal("Apricot", editor.SelectedItem);
             Assert.Equal("Apricot", textBox.Text);
+
+            Plugin.MouseDown(new Point(155, 21));
+            Plugin.MouseUp(new Point(155, 21));
+            Assert.True(editor.IsDropDownOpen);
+            Plugin.KeyDown(Key.Escape);
+            Plugin.KeyDown(Key.Enter);
+            Assert.True(editor.IsDropDownOpen);
         }
 
         [Fact]
@@ -297,6 +304,12 @@ namespace RalleLio.Tests
             Plugin.MouseUp(new Point(600, 400));
             Assert.False(button.IsDropDownOpen);
             Assert.DoesNotContain(Plugin.Roots, r => Ui.Find<Border>(r, b => b == content) != null);
+
+            var page = (Panel)button.Parent;
+            page.Children.Remove(button);
+            page.Children.Add(button);
+            Plugin.Click(button);
+            Assert.True(button.IsDropDownOpen);
         }
 
         [Fact]
@@ -340,6 +353,8 @@ namespace RalleLio.Tests
             Plugin.Pump();
             Assert.Equal(200, box.ActualHeight);
             Assert.Equal(2, changes);
+
+            Assert.True(PageHost.Show(new GroupBox { IsCollapsed = true, PrimaryHeaderContent = "Header" }).IsCollapsed);
         }
     }
 
@@ -359,6 +374,11 @@ namespace RalleLio.Tests
             Plugin.Advance(TimeSpan.FromMilliseconds(100));
             Assert.Equal(new[] { new Point(1, 1), new Point(1, 31), new Point(1, 61), new Point(101, 1), new Point(101, 31) }, children.Select(c => Ui.Offset(c, panel)));
             Assert.False(panel.IsAnimating);
+
+            panel.EnableLayoutAnimations = false;
+            panel.LayoutMode = LayoutModes.Vertical;
+            Plugin.Pump();
+            Assert.Equal(new[] { 1.0, 31, 61, 91, 121 }, children.Select(c => Ui.Offset(c, panel).Y));
         }
     }
 

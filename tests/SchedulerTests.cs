@@ -136,6 +136,16 @@ namespace RalleLio.Tests
             Assert.Equal(Monday.AddDays(-7), s.View.From);
             s.GoToDate(new DateTime(2027, 3, 1, 15, 0, 0));
             Assert.Equal(new DateTime(2027, 3, 1), s.View.From);
+
+            // A month of five columns steps a week each way.
+            s.DisplayViewMode = ViewMode.Month;
+            s.GetMonthView().VisibleColumns = 5;
+            Plugin.Pump();
+            DateTime first = s.View.From;
+            Plugin.Click(Part<FrameworkElement>(s, "RightNavigationButton"));
+            Assert.Equal(first.AddDays(7), s.View.From);
+            Plugin.Click(Part<FrameworkElement>(s, "LeftNavigationButton"));
+            Assert.Equal(first, s.View.From);
         }
 
         [Fact]
@@ -148,6 +158,9 @@ namespace RalleLio.Tests
             s.WorkTime.StartHour = 7;
             s.GoToWorkTime();
             Assert.Equal(14 * s.TimeslotHeight, area.VScrollBar.Value);
+            s.WorkTime.StartMinute = 30;
+            s.GoToWorkTime();
+            Assert.Equal(15 * s.TimeslotHeight, area.VScrollBar.Value);
         }
 
         [Fact]
@@ -367,6 +380,13 @@ namespace RalleLio.Tests
             Assert.Null(Named<RalleLio.Silverlight.Controls.ComboBox>(dialog, "ResourceComboBox").SelectedItem);
             Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
             Assert.Null(next.Category);
+
+            // A cleared start is refused too: the dialog stays open.
+            s.ShowAppointmentDialog(meeting);
+            from.SelectedDate = null;
+            Plugin.Click(Named<FrameworkElement>(dialog, "OKButton"));
+            Assert.True(dialog.IsOpen);
+            Assert.Equal(Monday.AddHours(10), meeting.From);
         }
 
         [Fact]
@@ -451,6 +471,27 @@ namespace RalleLio.Tests
             s.GoToDate(Monday.AddDays(7));
             Plugin.Pump();
             Assert.Equal(new[] { Monday.AddDays(7).AddHours(10) }, Items("Meeting").Select(i => i.From).ToArray());
+
+            IAppointment trip = s.CreateAppointment();
+            trip.Subject = "Trip";
+            trip.IsAllDay = true;
+            trip.From = Monday;
+            trip.To = Monday.AddDays(1);
+            s.AddAppointment(trip);
+            s.ShowAppointmentDialog(trip);
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "RepeatCheckBox"));
+            recurrence = Window<RecurrenceDialog>();
+            Plugin.Click(Named<FrameworkElement>(recurrence, "ToButton"));
+            Named<DateTimePicker>(recurrence, "RecurrenceRangeToDateTimePicker").SelectedDate = Monday.AddDays(21);
+            Plugin.Click(Named<FrameworkElement>(recurrence, "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            s.ShowAppointmentDialog(trip);
+            Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "EditHyperlinkButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<RecurrenceDialog>(), "OKButton"));
+            Plugin.Click(Named<FrameworkElement>(Window<AppointmentDialog>(), "OKButton"));
+            Assert.Equal(Monday.AddDays(2), trip.To);
+            Assert.Equal(Monday.AddDays(21), trip.RecurrencePattern.To.Date);
         }
 
         [Fact]
@@ -483,6 +524,7 @@ namespace RalleLio.Tests
             Plugin.Pump();
             Assert.Equal(16, Assert.IsType<MonthRecurrencePattern>(meeting.RecurrencePattern).DayNumber);
             Assert.Equal(new[] { 16 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new DateTime(2027, 4, 30), new MonthRecurrencePattern(new DateTime(2027, 4, 1), 31).GetNewOccurenceDate(0, null));
 
             s.ShowAppointmentDialog(meeting);
             Plugin.Click(Named<FrameworkElement>(Window<OccurenceAppointmentDialog>(), "OKButton"));
@@ -498,6 +540,7 @@ namespace RalleLio.Tests
             YearRecurrencePattern yearly = Assert.IsType<YearRecurrencePattern>(meeting.RecurrencePattern);
             Assert.Equal(new[] { 12, 17 }, new[] { yearly.MonthNumber, yearly.DayNumber });
             Assert.Equal(new[] { 17 }, Items("Meeting").Select(i => i.From.Day).ToArray());
+            Assert.Equal(new DateTime(2028, 2, 29), new YearRecurrencePattern(new DateTime(2027, 1, 1), 2, 29, 1).GetNewOccurenceDate(1, null));
         }
 
         [Fact]
@@ -753,6 +796,29 @@ namespace RalleLio.Tests
             Plugin.MouseMove(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
             Plugin.MouseUp(new Point(edge.X, edge.Y + s.TimeslotHeight + 2));
             Assert.Equal(TimeSpan.FromHours(1.5), meeting.Duration);
+        }
+
+        [Fact]
+        public void EscapeRightAfterPressingTheEdgeOfAnAllDayAppointmentLeavesItAsItWas()
+        {
+            Scheduler s = Scheduler;
+            IAppointment trip = s.CreateAppointment();
+            trip.Subject = "Trip";
+            trip.IsAllDay = true;
+            trip.From = Monday;
+            trip.To = Monday.AddDays(1);
+            s.AddAppointment(trip);
+            s.DisplayViewMode = ViewMode.Month;
+            Plugin.Pump();
+            AppointmentItem item = Items("Trip").Single();
+            Point center = PointOf(item);
+            ClickOnce(center);
+            Point edge = new Point(center.X + item.ActualWidth / 2 - 2, center.Y);
+            Plugin.MouseDown(edge);
+            Plugin.KeyDown(System.Windows.Input.Key.Escape);
+            Plugin.MouseUp(edge);
+            Assert.Equal(Monday.AddDays(2), trip.To);
+            Assert.Equal(1, item.Opacity);
         }
 
         [Fact]

@@ -128,6 +128,9 @@ namespace RalleLio.Tests
             Plugin.KeyDown(Key.Escape);
             Assert.True(canceled);
             Assert.False(manager.IsDragging);
+            canceled = false;
+            Plugin.KeyDown(Key.Escape);
+            Assert.False(canceled);
 
             manager.Clear();
             Assert.Equal(0, manager.Count);
@@ -232,6 +235,10 @@ namespace RalleLio.Tests
             Assert.Equal(216, bar.Value);
             Plugin.KeyDown(Key.PageUp);
             Assert.Equal(116, bar.Value);
+            viewer.ScrollAnimationMode = ScrollViewerAnimationMode.SMOOTH_SCROLL;
+            viewer.PageUp();
+            viewer.PageUp();
+            Assert.Equal(0, bar.Value);
         }
 
         [Fact]

@@ -1,41 +1,23 @@
+using System.Windows;
 using System.Windows.Controls;
+
+using RalleLio.Silverlight.Examples.TreeView;
+using RalleLio.Silverlight.Utilities;
+using RalleLio.Silverlight.Controls;
 
 namespace IntegratedDemo
 {
-	public class SpecificDevice
-	{
-		public SpecificDevice()
+    /// <summary>
+    /// Represents the Dell laptop device.
+    /// </summary>
+    public sealed class Dell : Laptop
+    {
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public Dell()
         {
-		}
 
-		public virtual string Vendor
-		{
-			get;
-			set;
-		}
-
-		public virtual string Model
-		{
-			get;
-			set;
-		}
-	}
-
-	public class FaxDevice : SpecificDevice
-	{
-		public FaxDevice()
-        {
-		}
-
-		/// <summary>
-		/// Looked up on each access, so every caller gets the result of a fresh GetImage call.
-		/// </summary>
-		public static Image Icon
-		{
-			get
-			{
-				return RalleLio.Silverlight.Examples.TreeView.ResourcesManager.GetImage("faxdevice.png");
-			}
-		}
-	}
+        }
+    }
 }

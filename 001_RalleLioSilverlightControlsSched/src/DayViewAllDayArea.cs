@@ -255,8 +255,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
                 this.AppointmentsArea.Children.Clear();
                 this.appointments.Clear();
 
-                // On a valid navigation the area is left empty after clearing.
-                if (this.IsValidNavigation)
+                // During fast navigation the area is left empty after clearing.
+                if (this.IsFastNavigating)
                 {
                     return;
                 }

@@ -871,7 +871,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 				this.appointments.Clear();
 				// During fast navigation, items are not built. A feedback panel shows the date
 				// range and appointment count instead.
-				if (IsValidNavigation)
+				if (IsFastNavigating)
 				{
 					this.feedback.Opacity = 1;
 					Grid gr = new Grid();
@@ -1014,7 +1014,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
 			}
 			else
 			{
-				if (IsValidNavigation)
+				if (IsFastNavigating)
 				{
 					// During fast navigation, existing items are shrunk to zero size instead of
 					// being laid out.

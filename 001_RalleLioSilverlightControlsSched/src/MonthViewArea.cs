@@ -593,7 +593,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
 
                 // During fast navigation, appointments are not built. The feedback border instead
                 // shows the period and the appointment count.
-                if (IsValidNavigation) {
+                if (IsFastNavigating) {
                     feedback.Opacity = 1;
                     Grid grid = new Grid();
                     grid.RowDefinitions.Add(new RowDefinition());
@@ -740,7 +740,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler {
             } else {
                 // A non-recreating update during fast navigation only collapses the existing items
                 // to zero size.
-                if (IsValidNavigation) {
+                if (IsFastNavigating) {
                     foreach (AppointmentItem item in AppointmentsArea.Children) {
                         item.Width = 0;
                         item.Height = 0;

@@ -303,7 +303,7 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// True only when fast navigation is enabled and the scheduler is navigating at that
         /// moment.
         /// </summary>
-        internal bool IsValidNavigation
+        internal bool IsFastNavigating
         {
             get
             {

@@ -356,24 +356,18 @@ namespace RalleLio.Silverlight.Controls
 
         private void DropDownButton_Loaded(object sender, RoutedEventArgs e)
         {
+            // Dispose detaches the handlers first, so none is attached twice.
+            Dispose();
             if (toggleButton != null)
             {
-                toggleButton.Click -= ToggleButton_Click;
                 toggleButton.Click += ToggleButton_Click;
-                toggleButton.Unchecked -= toggleButton_Unchecked;
                 toggleButton.Unchecked += toggleButton_Unchecked;
-                toggleButton.Checked -= toggleButton_Checked;
                 toggleButton.Checked += toggleButton_Checked;
-                toggleButton.ButtonStateChanged -= toggleButton_ButtonStateChanged;
                 toggleButton.ButtonStateChanged += toggleButton_ButtonStateChanged;
-                toggleButton.MouseEnter -= toggleButton_MouseEnter;
                 toggleButton.MouseEnter += toggleButton_MouseEnter;
-                toggleButton.MouseLeave -= toggleButton_MouseLeave;
                 toggleButton.MouseLeave += toggleButton_MouseLeave;
             }
-            this.IsEnabledChanged -= DropDownButton_IsEnabledChanged;
             this.IsEnabledChanged += DropDownButton_IsEnabledChanged;
-            Unloaded -= DropDownButton_Unloaded;
             Unloaded += DropDownButton_Unloaded;
         }
 

@@ -72,6 +72,13 @@ namespace RalleLio.Tests
                 grid.DataBind();
                 Assert.Equal(pair.Item2, Convert.ToDouble(grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "East"), Item(grid.ColumnsHierarchy, "2020").SummaryItems[0])));
             }
+
+            // taken off the page and put back, as on a tab switch, the grid keeps its fields and data
+            PageHost.Show(new System.Windows.Controls.Canvas());
+            PageHost.Show(grid);
+            grid.Refresh();
+            Assert.Equal(GridBindingState.BoundPivot, grid.BindingState);
+            Assert.Equal(30.0, Convert.ToDouble(grid.CellsArea.GetCellValue(Item(grid.RowsHierarchy, "East"), Item(grid.ColumnsHierarchy, "2020").SummaryItems[0])));
         }
 
         [Fact]

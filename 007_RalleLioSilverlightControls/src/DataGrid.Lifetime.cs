@@ -314,8 +314,8 @@ namespace RalleLio.Silverlight.Controls
             GroupingColumns.CollectionChanged += new EventHandler(GroupingColumns_CollectionChanged);
 
             // Unloaded is raised whenever the control leaves the visual tree, not only when it is
-            // discarded, so this subscription ties disposal to removal unless CanDispose is false.
-            Unloaded += new RoutedEventHandler(DataGrid_Unloaded);
+            // discarded (a tab switch, a move to another panel), so it is not tied to Dispose: the
+            // grid is released only when Dispose is called.
             
         }
 
@@ -395,10 +395,8 @@ namespace RalleLio.Silverlight.Controls
         /// </summary>
         public virtual void Dispose()
         {
-            // Dispose also runs from the Unloaded handler. A grid that is removed from the visual
-            // tree and later added back must have CanDispose set to false first, or it returns
-            // with its collections cleared and its handlers detached. IsDisposed makes repeated
-            // calls a no-op.
+            // A disposed grid keeps its collections cleared and its handlers detached.
+            // IsDisposed makes repeated calls a no-op.
             if (!this.CanDispose || this.IsDisposed)
                 return;
 

@@ -199,6 +199,14 @@ namespace RalleLio.Tests
             AppointmentItem lunch = Items("Lunch").Single();
             Assert.Equal(meeting.Bounds.Width, lunch.Bounds.Width, 1);
             Assert.True(lunch.Bounds.Left >= meeting.Bounds.Right - 1);
+
+            // taken off the page and put back, as on a tab switch, the scheduler keeps its appointments and navigates
+            PageHost.Show(new Canvas());
+            PageHost.Show(s);
+            s.GoToDate(Monday.AddDays(7));
+            s.GoToDate(Monday);
+            Assert.Equal(2, s.Appointments.Count);
+            Assert.Single(Items("Lunch"));
         }
 
         [Fact]

@@ -528,10 +528,9 @@ namespace RalleLio.Silverlight.Controls.Scheduler
             ApplyView();
             if (!DesignerProperties.IsInDesignTool)
             {
-                // Subscribed on each template application. Unloaded calls Dispose, which removes
-                // both handlers again.
+                // Subscribed on each template application; Dispose removes it again. Unloaded is
+                // also raised on a tab switch or a move, so it does not dispose the scheduler.
                 this.Loaded += new RoutedEventHandler(Scheduler_Loaded);
-                this.Unloaded += new RoutedEventHandler(Scheduler_Unloaded);
             }
             // A time requested by GoToTime before the template existed is applied now, and again
             // on Loaded.
@@ -552,9 +551,8 @@ namespace RalleLio.Silverlight.Controls.Scheduler
         /// </summary>
         public virtual void Dispose()
         {
-            // Unloading the control disposes it. The collections are cleared while their change
-            // handlers are still attached, so the clearing still goes through
-            // OnAppointmentsChanged and OnResourcesChanged.
+            // The collections are cleared while their change handlers are still attached, so the
+            // clearing still goes through OnAppointmentsChanged and OnResourcesChanged.
             if (this.contextMenu != null && this.contextMenu.IsOpened)
             {
                 this.contextMenu.Close();
